@@ -1,0 +1,19 @@
+using Zenject;
+
+namespace ValviNia.Cheats
+{
+    public class CheatsInstaller : MonoInstaller<CheatsInstaller>
+    {
+        [UnityEngine.SerializeField] private Block[] _blocksPrefabs;
+        [UnityEngine.SerializeField] private CheatsMenu _menu;
+
+        public override void InstallBindings()
+        {
+            // CheatsMenu.Construct receives this prefab array.
+            Container.BindInstance(_blocksPrefabs);
+
+            // The menu is a scene object, so it is injected explicitly.
+            Container.Inject(_menu);
+        }
+    }
+}

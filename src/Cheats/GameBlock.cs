@@ -1,0 +1,10 @@
+namespace ValviNia.Cheats
+{
+    public class GameBlock : Block
+    {
+        public override string ParentScene
+        {
+            get { return "Game"; }
+        }
+    }
+}

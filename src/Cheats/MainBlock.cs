@@ -1,0 +1,10 @@
+namespace ValviNia.Cheats
+{
+    public class MainBlock : Block
+    {
+        public override string ParentScene
+        {
+            get { return "Main"; }
+        }
+    }
+}

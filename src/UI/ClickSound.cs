@@ -1,0 +1,41 @@
+using ValviNia.SoundFX;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenject;
+using Zenject.Commands;
+
+namespace ValviNia.UI
+{
+    /// <summary>
+    /// Needs a Button on the same object, which is injected through Construct.
+    /// </summary>
+    [RequireComponent( typeof(Button) )]
+    public class ClickSound : MonoBehaviour
+    {
+        private Button _button;
+        [SerializeField] private Track.Name _clickTrack = Track.Name.ButtonClick;
+        
+        [Inject]
+        private void Construct (Button button)
+        {
+            _button = button;
+        }
+        
+        private void OnEnable ()
+        {
+            _button.onClick.AddListener(OnClick);
+        }
+
+        private void OnDisable ()
+        {
+            // Removes every listener on the button, including ones added by other components, not
+            // just OnClick.
+            _button.onClick.RemoveAllListeners();
+        }
+
+        private void OnClick ()
+        {
+            Sounds.Play(_clickTrack);
+        }
+    }
+}
