@@ -7,7 +7,6 @@ using ValviNia.UI.Windows;
 using Mitaro.Obscuring;
 using UnityEngine;
 using Zenject;
-using Zenject.Asteroids;
 using Achievement = ValviNia.Achievements.Achievement;
 using WaitForEndOfFrame = UnityEngine.WaitForEndOfFrame;
 

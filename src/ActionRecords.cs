@@ -1,4 +1,3 @@
-using ValviNia.Entities;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -7,7 +7,6 @@ using ValviNia.Extensions;
 using Mitaro.Obscuring;
 using UnityEngine;
 using Zenject;
-using Zenject.Asteroids;
 
 namespace ValviNia.Achievements
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenject;
-using Zenject.Asteroids;
 
 namespace ValviNia.Ads
 {

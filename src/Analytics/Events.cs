@@ -4,7 +4,6 @@ using ValviNia.Config;
 using ValviNia.Data;
 using ValviNia.Game;
 using ValviNia.Game.Boosters;
-using ValviNia.GPGS.Dispatchers;
 using ValviNia.Languages;
 using ValviNia.Rooms;
 using ValviNia.UI.Wheel;

@@ -3,7 +3,6 @@ using ValviNia.Game;
 using ValviNia.Game.Destructions;
 using ValviNia.Game.Field;
 using ValviNia.Game.Operations;
-using ValviNia.Game.Operations.LinesBonusOperation;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;

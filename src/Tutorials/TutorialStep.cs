@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
-using ValviNia.Game.Score;
 using ValviNia.Game.Signals;
 using ValviNia.Languages;
 using ValviNia.Rooms.Signals;
 using ValviNia.Signals;
 using ValviNia.UI.Windows;
-using ValviNia.UI.Windows.QuestWindow;
 using ValviNia.UI.Windows.Settings;
 using ValviNia.UI.Windows.Shop;
 using DG.Tweening;

@@ -2,7 +2,6 @@ using ValviNia.SoundFX;
 using UnityEngine;
 using UnityEngine.UI;
 using Zenject;
-using Zenject.Commands;
 
 namespace ValviNia.UI
 {

@@ -1,6 +1,5 @@
 using ValviNia.Achievements;
 using ValviNia.Extensions;
-using ValviNia.Game.CommandList;
 using ValviNia.Game.Combinations;
 using ValviNia.Game.Counters;
 using ValviNia.Game.Destructions;

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
-using ValviNia.Data.Storing;
 using ValviNia.Game.Destructions;
-using ValviNia.Game.Field.Handlers;
 using ValviNia.Game.Items.Model;
 using ValviNia.Game.Items.View;
 using ValviNia.Game.Operations;

@@ -1,6 +1,4 @@
 using ValviNia.Data;
-using ValviNia.Data.Storing;
-using ValviNia.Game.Field.Handlers;
 using ValviNia.Tutorials;
 using Mitaro.Obscuring;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValviNia.Game;
-using ValviNia.Utils;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

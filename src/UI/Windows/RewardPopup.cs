@@ -4,7 +4,6 @@ using ValviNia.Game;
 using ValviNia.Languages;
 using ValviNia.SoundFX;
 using ValviNia.Sprites;
-using ValviNia.Utils;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

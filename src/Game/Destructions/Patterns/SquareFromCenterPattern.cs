@@ -1,6 +1,4 @@
-using ValviNia.Game.Effects.ViewTween.Instances;
 using ValviNia.Game.Explosions;
-using ValviNia.Game.Items.Logic.AnimationLogic;
 using ValviNia.Game.Items.View;
 using ValviNia.Game.Field;
 

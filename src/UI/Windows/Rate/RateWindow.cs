@@ -8,7 +8,6 @@ using DG.Tweening;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Networking;
 using Zenject;
 
 namespace ValviNia.UI.Windows.Rate
