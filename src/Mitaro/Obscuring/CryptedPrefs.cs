@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Mitaro.ExtendedAppMetrica.Json;
+using ValviNia.Data.JSON;
 using UnityEngine;
 using ValviNia.GPGS;
 
@@ -145,7 +145,7 @@ namespace Mitaro.Obscuring
                 {
                     json.fields.Add(pair.Key, pair.Value);
                 }
-                return json.serialized;
+                return json.Serialized;
             }
         }
 

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Mitaro.ExtendedAppMetrica.Json;
+using ValviNia.Data.JSON;
 
 namespace Mitaro.Obscuring
 {

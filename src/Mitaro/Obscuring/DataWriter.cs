@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Mitaro.ExtendedAppMetrica.Json;
+using ValviNia.Data.JSON;
 
 namespace Mitaro.Obscuring
 {
@@ -41,7 +41,7 @@ namespace Mitaro.Obscuring
                 json.fields.Add(GetPrefsKey(property), GetJsonObjectForMember(property.PropertyType, obj, property.GetCustomAttributes(false)));
             }
 
-            return json.serialized;
+            return json.Serialized;
         }
 
         private object GetJsonObjectForMember(Type memberType, object value, object[] customAttributes)

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using Mitaro.Obscuring;
+using Zenject;
+
+namespace ValviNia.Data
+{
+	/// <summary>
+	/// With Config.SyncGoogle, loads the cloud save at start; once it is loaded, every data holder
+	/// reads its values again from the restored table.
+	/// </summary>
+	public class Synchronizer : IInitializable
+	{
+		#region Fields
+
+		[Inject] private Config.Config _config = null;
+		[Inject] private List<ICryptedDataHolder> _holders = null;
+
+		#endregion
+
+		#region Methods
+
+		public void Initialize()
+		{
+			if (!_config.SyncGoogle)
+				return;
+
+			CryptedPrefs.CloudLoadDone += OnCloudLoadDone;
+			CryptedPrefs.LoadCloud();
+		}
+
+		private void OnCloudLoadDone()
+		{
+			CryptedPrefs.CloudLoadDone -= OnCloudLoadDone;
+			_holders.ForEach(holder => holder.Read());
+		}
+
+		#endregion
+	}
+}

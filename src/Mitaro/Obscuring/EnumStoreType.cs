@@ -1,0 +1,21 @@
+using System;
+
+namespace Mitaro.Obscuring
+{
+    public enum EnumStoreType
+    {
+        Value,
+        Name
+    }
+
+    [AttributeUsageAttribute(AttributeTargets.Field | AttributeTargets.Property)]
+    public class EnumStoreTypeAttribute : Attribute
+    {
+        public readonly EnumStoreType StoreType;
+
+        public EnumStoreTypeAttribute(EnumStoreType storeType)
+        {
+            StoreType = storeType;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mitaro.Obscuring
+{
+    public interface ICryptedDataHolder
+    {
+        void Read();
+
+        void Write();
+    }
+}

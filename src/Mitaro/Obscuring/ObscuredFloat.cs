@@ -1,0 +1,7 @@
+namespace Mitaro.Obscuring
+{
+    public struct ObscuredFloat
+    {
+        public float Value { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Mitaro.Obscuring
+{
+    public class ObscuredString
+    {
+        public string Value { get; set; }
+    }
+}
