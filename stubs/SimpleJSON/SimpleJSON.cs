@@ -2,6 +2,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace ValviNia.Analytics.Tracker
@@ -12,7 +13,11 @@ namespace ValviNia.Analytics.Tracker
         public virtual int Count => 0;
         public virtual string Value => "";
 
+        private static readonly JsonSerializerOptions Plain = new JsonSerializerOptions {Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping};
+
         public static implicit operator JSONNode(string value) => new JSONData(value, true);
+
+        internal static string Quote(string value) => JsonSerializer.Serialize(value, Plain);
 
         public static JSONNode Parse(string json)
         {
@@ -55,7 +60,7 @@ namespace ValviNia.Analytics.Tracker
 
         public override string Value => _value;
 
-        public override string ToString() => _quoted ? JsonSerializer.Serialize(_value) : _value;
+        public override string ToString() => _quoted ? Quote(_value) : _value;
     }
 
     public class JSONClass : JSONNode, IEnumerable<KeyValuePair<string, JSONNode>>
@@ -75,7 +80,7 @@ namespace ValviNia.Analytics.Tracker
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public override string ToString() =>
-            "{" + string.Join(",", _items.Select(x => JsonSerializer.Serialize(x.Key) + ":" + x.Value)) + "}";
+            "{" + string.Join(",", _items.Select(x => Quote(x.Key) + ":" + x.Value)) + "}";
     }
 
     public class JSONArray : JSONNode, IEnumerable<JSONNode>
