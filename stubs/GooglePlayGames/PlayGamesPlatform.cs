@@ -15,8 +15,8 @@ namespace GooglePlayGames
 {
     public class PlayGamesPlatform
     {
-        public const string LocalUserId = "local";
-        public const string LocalUserName = "Player";
+        private const string LocalUserId = "local";
+        private const string LocalUserName = "Player";
 
         private bool _authenticated;
 
@@ -113,7 +113,7 @@ namespace GooglePlayGames
         private static List<PlayGamesScore> Ranked(string leaderboardId) =>
             File.ReadAllLines(DataFile("scores")).Select(x => x.Split('\t')).Where(x => x[0] == leaderboardId)
                 .OrderByDescending(x => long.Parse(x[2]))
-                .Select((x, i) => new PlayGamesScore(leaderboardId, x[1], long.Parse(x[2]), i + 1)).ToList();
+                .Select((x, i) => new PlayGamesScore(x[1], long.Parse(x[2]), i + 1)).ToList();
 
         private static List<Achievement> Achievements() =>
             File.ReadAllLines(DataFile("achievements")).Select(x => x.Split('\t'))
@@ -131,7 +131,7 @@ namespace GooglePlayGames
         }
     }
 
-    public class PlayGamesUserProfile : IUserProfile
+    internal class PlayGamesUserProfile : IUserProfile
     {
         public PlayGamesUserProfile(string id, string userName)
         {
@@ -143,19 +143,17 @@ namespace GooglePlayGames
         public string userName { get; }
     }
 
-    public class PlayGamesScore : IScore
+    internal class PlayGamesScore : IScore
     {
-        public PlayGamesScore(string leaderboardID, string userID, long value, int rank)
+        public PlayGamesScore(string userID, long value, int rank)
         {
-            this.leaderboardID = leaderboardID;
             this.userID = userID;
             this.value = value;
             this.rank = rank;
         }
 
-        public string leaderboardID { get; }
         public string userID { get; }
-        public long value { get; set; }
+        public long value { get; }
         public int rank { get; }
     }
 }
