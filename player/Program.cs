@@ -1,6 +1,9 @@
-// The host example: a console program doing the Unity editor's part. It takes the start scene
-// (`--scene NAME`, scene 0 when none is named) and turns typed commands into input.
+// The host example: a console program doing the Unity editor's part. It registers the scenes, loads the
+// start scene (`--scene NAME`, scene 0 when none is named), runs frames and turns typed commands
+// into input until `quit`, the end of input or Application.Quit.
 using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Match3.Player
 {
@@ -8,16 +11,24 @@ namespace Match3.Player
     {
         public static int Main(string[] args)
         {
-            var scene = "Splashes";
+            string scene = null;
             for (var i = 0; i < args.Length - 1; i++)
                 if (args[i] == "--scene") scene = args[i + 1];
-            Console.WriteLine("player: scene " + scene);
-            string line;
-            while ((line = Console.ReadLine()) != null)
+            Scenes.Register();
+            if (scene != null) Host.LoadScene(scene);
+            else
             {
-                if (line.Trim() == "quit") break;
-                Console.WriteLine("player: unknown command: " + line);
+                SceneManager.LoadScene(0);
+                Host.Frame();
             }
+            Host.Frame();
+            string line;
+            while (!Host.Quitting && (line = Console.ReadLine()) != null)
+            {
+                var output = Host.Command(line);
+                if (output != "") Console.WriteLine(output);
+            }
+            Host.Quit();
             return 0;
         }
     }

@@ -11,6 +11,7 @@ namespace TMPro
         [SerializeField] float m_fontSize = 36;
         public Material fontSharedMaterial;
         public Color32 outlineColor;
+        public VertexGradient colorGradient;
 
         public string text { get => m_text; set => m_text = value; }
         public float fontSize { get => m_fontSize; set => m_fontSize = value; }

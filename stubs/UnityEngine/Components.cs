@@ -30,6 +30,8 @@ namespace UnityEngine
             if (clip != null) Console.WriteLine("audio: " + clip.name);
         }
 
+        public void Stop() { }
+
         public void PlayOneShot(AudioClip clip, float volumeScale) => Console.WriteLine("audio: " + clip.name);
     }
 

@@ -101,8 +101,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random s_Random = new System.Random();
-        internal static void Reset() => s_Random = new System.Random();
+        static readonly System.Random s_Random = new System.Random();
         public static int Range(int min, int max) => max <= min ? min : s_Random.Next(min, max);
         public static float Range(float min, float max) => min + (float)s_Random.NextDouble() * (max - min);
     }

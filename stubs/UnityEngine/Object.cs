@@ -57,7 +57,6 @@ namespace UnityEngine
         }
 
         public Transform transform => (Transform)components[0];
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy =>
             !destroyed && active && (transform.parentField == null ? sceneData != null : transform.parentField.gameObject.activeInHierarchy);
@@ -97,8 +96,6 @@ namespace UnityEngine
 
         internal IEnumerable<T> Found<T>() => components.Where(c => !c.destroyed).OfType<T>();
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         public static GameObject FindGameObjectWithTag(string tag) =>
             Host.SceneObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
         public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
@@ -111,15 +108,12 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
 
         public T GetComponent<T>() => go.GetComponent<T>();
         public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
-        public bool CompareTag(string tag) => go.tag == tag;
     }
 
     public class Behaviour : Component
@@ -137,15 +131,12 @@ namespace UnityEngine
                 Host.SyncOne(this);
             }
         }
-
-        public bool isActiveAndEnabled => enabledState;
     }
 
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Host.StartCoroutine(this, routine);
         public void StopCoroutine(Coroutine routine) => Host.StopCoroutine(routine);
-        public void StopAllCoroutines() => Host.StopCoroutines(this);
     }
 
     public class ScriptableObject : Object
