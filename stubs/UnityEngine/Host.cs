@@ -34,7 +34,7 @@ namespace UnityEngine
         static readonly List<Component> s_PendingFill = new List<Component>();
         static readonly Dictionary<string, (int index, Action build)> s_Scenes = new Dictionary<string, (int, Action)>();
         static readonly List<SceneData> s_Loaded = new List<SceneData>();
-        static readonly List<(string name, LoadSceneMode mode)> s_PendingLoads = new List<(string, LoadSceneMode)>();
+        static readonly List<(string name, LoadSceneMode mode, AsyncOperation operation)> s_PendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
         static List<Behaviour> s_PendingAwake;
@@ -464,7 +464,7 @@ namespace UnityEngine
                 }
                 var ready = c.wait is WaitForEndOfFrame ? endOfFrame
                     : !endOfFrame && c.steppedFrame < s_Frame && (c.wait is WaitForSeconds ? Time.time >= c.resumeAt - 1e-4f
-                        : !(c.wait is Coroutine other) || other.done);
+                        : c.wait is Coroutine other ? other.done : !(c.wait is AsyncOperation operation) || operation.isDone);
                 if (ready) Step(c);
             }
             s_Coroutines.RemoveAll(c => c.done);
@@ -474,7 +474,7 @@ namespace UnityEngine
 
         internal static string SceneName(int buildIndex) => s_Scenes.FirstOrDefault(p => p.Value.index == buildIndex).Key;
 
-        internal static void QueueLoad(string name, LoadSceneMode mode) => s_PendingLoads.Add((name, mode));
+        internal static void QueueLoad(string name, LoadSceneMode mode, AsyncOperation operation = null) => s_PendingLoads.Add((name, mode, operation));
 
         // Runs the scene's build method, then Awake/OnEnable by execution order and creation order.
         public static void LoadScene(string name) => Load(name, LoadSceneMode.Single);
@@ -549,7 +549,11 @@ namespace UnityEngine
             s_DestroyQueue.Clear();
             var loads = s_PendingLoads.ToList();
             s_PendingLoads.Clear();
-            foreach (var (name, mode) in loads) Load(name, mode);
+            foreach (var (name, mode, operation) in loads)
+            {
+                Load(name, mode);
+                if (operation != null) operation.isDone = true;
+            }
             s_Key = KeyCode.None;
             Input.mouseUp = false;
         }

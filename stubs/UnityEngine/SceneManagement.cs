@@ -46,6 +46,13 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new Scene(Host.ActiveScene);
         public static void LoadScene(int sceneBuildIndex) => Host.QueueLoad(Host.SceneName(sceneBuildIndex), LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Host.QueueLoad(sceneName, mode);
+
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
+        {
+            var operation = new AsyncOperation();
+            Host.QueueLoad(sceneName, mode, operation);
+            return operation;
+        }
     }
 }
 
