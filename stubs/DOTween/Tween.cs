@@ -53,7 +53,7 @@ namespace DG.Tweening
                 Render(_time + delta);
         }
 
-        /// <summary>Shows the tween at a time counted from its creation, delay included, raising the callbacks passed.</summary>
+        /// <summary>Shows the tween at a time counted from its creation, delay included, raising the callbacks it passes.</summary>
         internal void Render(float time)
         {
             var back = time < _time;
