@@ -37,6 +37,7 @@ namespace UnityEngine
         static readonly List<(string name, LoadSceneMode mode, AsyncOperation operation)> s_PendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
+        static readonly Dictionary<Type, int> s_Orders = new Dictionary<Type, int>();
         static List<Behaviour> s_PendingAwake;
         static SceneData s_Building, s_DontDestroy;
         static bool s_Filling;
@@ -256,6 +257,8 @@ namespace UnityEngine
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 CopyFields(pair.Key, pair.Value, map);
             copy.name = source.name + "(Clone)";
+            copy.transform.localPos = source.transform.position;
+            copy.transform.localRot = source.transform.rotation;
             if (parent != null) MoveToScene(copy, parent.gameObject.sceneData, parent.gameObject.isPrefab);
             copy.transform.SetParent(parent, worldPositionStays);
             if (s_PendingAwake != null) s_PendingAwake.AddRange(Tree(copy).SelectMany(g => g.components.OfType<Behaviour>()));
@@ -357,21 +360,21 @@ namespace UnityEngine
 
         // ---- messages and coroutines
 
-        static MethodInfo Method(Type type, string name)
+        static MethodInfo Method(Type type, string name, int parameters)
         {
             if (s_Methods.TryGetValue((type, name), out var m)) return m;
             for (var t = type; t != null && m == null && t != typeof(Behaviour); t = t.BaseType)
-                m = t.GetMethods(Members).FirstOrDefault(x => x.Name == name && x.GetParameters().Length <= 1);
+                m = t.GetMethods(Members).FirstOrDefault(x => x.Name == name && x.GetParameters().Length == parameters);
             return s_Methods[(type, name)] = m;
         }
 
         static void Send(Behaviour target, string message, object arg = null)
         {
-            var m = Method(target.GetType(), message);
+            var m = Method(target.GetType(), message, arg == null ? 0 : 1);
             if (m == null) return;
             try
             {
-                var result = m.Invoke(target, m.GetParameters().Length == 0 ? null : new[] { arg });
+                var result = m.Invoke(target, arg == null ? null : new[] { arg });
                 if (result is IEnumerator routine && target is MonoBehaviour mb) StartCoroutine(mb, routine);
             }
             catch (TargetInvocationException e)
@@ -387,8 +390,13 @@ namespace UnityEngine
             return list;
         }
 
-        static int Order(Behaviour b) =>
-            b.GetType().GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+        static int Order(Behaviour b)
+        {
+            var type = b.GetType();
+            if (!s_Orders.TryGetValue(type, out var order))
+                s_Orders[type] = order = type.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0;
+            return order;
+        }
 
         static void SendAll(string message, object arg = null)
         {
