@@ -60,8 +60,8 @@ namespace UnityEngine
         // A fresh world: every object gone, no scenes or prefabs registered, Time and PlayerPrefs anew.
         public static void Reset(string dataFolder)
         {
-            foreach (var go in s_Objects) go.destroyed = true;
-            foreach (var b in s_Behaviours) b.destroyed = true;
+            foreach (var s in s_Loaded.ToList()) Unload(s);
+            foreach (var go in s_Objects.Where(g => g.transform.parentField == null).ToList()) DestroyNow(go);
             Init(dataFolder);
             Resetting?.Invoke();
         }
@@ -88,7 +88,6 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Resources.prefabs.Clear();
             Resources.cache.Clear();
-            SceneManager.Reset();
             EventSystem.current = null;
             ActiveScene = new SceneData { name = "Untitled" };
             s_Loaded.Add(ActiveScene);

@@ -37,11 +37,6 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
         internal static void RaiseUnloaded(Scene scene) => sceneUnloaded?.Invoke(scene);
-        internal static void Reset()
-        {
-            sceneLoaded = null;
-            sceneUnloaded = null;
-        }
 
         public static Scene GetActiveScene() => new Scene(Host.ActiveScene);
         public static void LoadScene(int sceneBuildIndex) => Host.QueueLoad(Host.SceneName(sceneBuildIndex), LoadSceneMode.Single);
