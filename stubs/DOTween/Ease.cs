@@ -7,8 +7,8 @@ namespace DG.Tweening
     {
         Linear,
         InSine, OutSine, InOutSine,
-        InQuad, OutQuad, InOutQuad,
-        InCubic, OutCubic, InOutCubic,
+        OutQuad,
+        OutCubic, InOutCubic,
         InBack, OutBack, InOutBack
     }
 

@@ -21,9 +21,7 @@ namespace GooglePlayGames.BasicApi
 
     public enum LeaderboardTimeSpan
     {
-        Daily = 1,
-        Weekly = 2,
-        AllTime = 3
+        Weekly = 2
     }
 
     public enum LeaderboardStart
@@ -34,14 +32,12 @@ namespace GooglePlayGames.BasicApi
 
     public enum LeaderboardCollection
     {
-        Public = 1,
-        Social = 2
+        Public = 1
     }
 
     public enum DataSource
     {
-        ReadCacheOrNetwork,
-        ReadNetworkOnly
+        ReadCacheOrNetwork
     }
 
     public class LeaderboardScoreData
@@ -53,8 +49,6 @@ namespace GooglePlayGames.BasicApi
 
     public class Achievement
     {
-        public string Id { get; internal set; }
         public bool IsUnlocked { get; internal set; }
-        public int CurrentSteps { get; internal set; }
     }
 }

@@ -3,7 +3,6 @@
 // ranked; saved games are files there; the Show*UI calls print.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using GooglePlayGames.BasicApi;
@@ -55,7 +54,7 @@ namespace GooglePlayGames
 
         public void ShowAchievementsUI(Action<UIStatus> callback)
         {
-            Debug.Log("GPGS achievements: " + string.Join(", ", Achievements().Select(x => x.Id + (x.IsUnlocked ? " unlocked" : " " + x.CurrentSteps))));
+            Debug.Log("GPGS achievements unlocked: " + string.Join(", ", Unlocked()));
             callback?.Invoke(UIStatus.Valid);
         }
 
@@ -88,19 +87,13 @@ namespace GooglePlayGames
         /// <summary>A progress of 100 or more unlocks the achievement.</summary>
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            if (progress >= 100)
-                SaveAchievement(achievementID, a => a.IsUnlocked = true);
-            callback?.Invoke(true);
-        }
-
-        public void IncrementAchievement(string achievementID, int steps, Action<bool> callback)
-        {
-            SaveAchievement(achievementID, a => a.CurrentSteps += steps);
+            if (progress >= 100 && !Unlocked().Contains(achievementID))
+                File.AppendAllText(DataFile("achievements"), achievementID + "\n");
             callback?.Invoke(true);
         }
 
         public Achievement GetAchievement(string achievementId) =>
-            Achievements().FirstOrDefault(x => x.Id == achievementId) ?? new Achievement {Id = achievementId};
+            new Achievement {IsUnlocked = Unlocked().Contains(achievementId)};
 
         internal static string DataFile(string name)
         {
@@ -115,20 +108,7 @@ namespace GooglePlayGames
                 .OrderByDescending(x => long.Parse(x[2]))
                 .Select((x, i) => new PlayGamesScore(x[1], long.Parse(x[2]), i + 1)).ToList();
 
-        private static List<Achievement> Achievements() =>
-            File.ReadAllLines(DataFile("achievements")).Select(x => x.Split('\t'))
-                .Select(x => new Achievement {Id = x[0], CurrentSteps = int.Parse(x[1]), IsUnlocked = x[2] == "1"}).ToList();
-
-        private static void SaveAchievement(string id, Action<Achievement> change)
-        {
-            var all = Achievements();
-            var achievement = all.FirstOrDefault(x => x.Id == id);
-            if (achievement == null)
-                all.Add(achievement = new Achievement {Id = id});
-            change(achievement);
-            File.WriteAllLines(DataFile("achievements"),
-                all.Select(x => x.Id + "\t" + x.CurrentSteps.ToString(CultureInfo.InvariantCulture) + "\t" + (x.IsUnlocked ? "1" : "0")));
-        }
+        private static string[] Unlocked() => File.ReadAllLines(DataFile("achievements"));
     }
 
     internal class PlayGamesUserProfile : IUserProfile

@@ -7,8 +7,7 @@ namespace GooglePlayGames.BasicApi.SavedGame
 {
     public enum ConflictResolutionStrategy
     {
-        UseLongestPlaytime,
-        UseMostRecentlySaved
+        UseLongestPlaytime
     }
 
     public enum SavedGameRequestStatus
@@ -31,8 +30,6 @@ namespace GooglePlayGames.BasicApi.SavedGame
         public class Builder
         {
             private SavedGameMetadataUpdate _update;
-
-            public Builder WithUpdatedDescription(string description) => this;
 
             public Builder WithUpdatedPlayedTime(TimeSpan playedTime)
             {

@@ -31,7 +31,7 @@ namespace OnePF
         {
             var inventory = new Inventory();
             foreach (var sku in skus)
-                inventory.Details[sku] = new SkuDetails {Sku = sku, PriceValue = "0.99", CurrencyCode = "USD"};
+                inventory.Details[sku] = new SkuDetails {PriceValue = "0.99", CurrencyCode = "USD"};
             OpenIABEventManager.QueryInventorySucceeded(inventory);
         }
 
@@ -95,7 +95,6 @@ namespace OnePF
 
     public class SkuDetails
     {
-        public string Sku { get; set; }
         public string PriceValue { get; set; }
         public string CurrencyCode { get; set; }
     }
