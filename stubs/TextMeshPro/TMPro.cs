@@ -12,6 +12,7 @@ namespace TMPro
         public Material fontSharedMaterial;
         public Color32 outlineColor;
         public VertexGradient colorGradient;
+        public bool enableVertexGradient;
 
         public string text { get => m_text; set => m_text = value; }
         public float fontSize { get => m_fontSize; set => m_fontSize = value; }
@@ -31,5 +32,13 @@ namespace TMPro
     {
         public Color topLeft, topRight, bottomLeft, bottomRight;
         public VertexGradient(Color color) { topLeft = topRight = bottomLeft = bottomRight = color; }
+
+        public VertexGradient(Color topLeft, Color topRight, Color bottomLeft, Color bottomRight)
+        {
+            this.topLeft = topLeft;
+            this.topRight = topRight;
+            this.bottomLeft = bottomLeft;
+            this.bottomRight = bottomRight;
+        }
     }
 }

@@ -73,6 +73,18 @@ namespace UnityEngine
             Save();
         }
 
+        public static void DeleteKey(string key)
+        {
+            Values.Remove(key);
+            Save();
+        }
+
+        public static void DeleteAll()
+        {
+            Values.Clear();
+            Save();
+        }
+
         public static void Save()
         {
             Directory.CreateDirectory(Host.DataFolder);

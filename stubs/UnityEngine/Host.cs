@@ -34,7 +34,7 @@ namespace UnityEngine
         static readonly List<Component> s_PendingFill = new List<Component>();
         static readonly Dictionary<string, (int index, Action build)> s_Scenes = new Dictionary<string, (int, Action)>();
         static readonly List<SceneData> s_Loaded = new List<SceneData>();
-        static readonly List<(string name, LoadSceneMode mode, AsyncOperation operation)> s_PendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
+        static readonly List<(string name, LoadSceneMode? mode, AsyncOperation operation)> s_PendingLoads = new List<(string, LoadSceneMode?, AsyncOperation)>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
         static readonly Dictionary<Type, int> s_Orders = new Dictionary<Type, int>();
@@ -481,7 +481,8 @@ namespace UnityEngine
 
         internal static string SceneName(int buildIndex) => s_Scenes.FirstOrDefault(p => p.Value.index == buildIndex).Key;
 
-        internal static void QueueLoad(string name, LoadSceneMode mode, AsyncOperation operation = null) => s_PendingLoads.Add((name, mode, operation));
+        // A null mode unloads the scene.
+        internal static void QueueLoad(string name, LoadSceneMode? mode, AsyncOperation operation = null) => s_PendingLoads.Add((name, mode, operation));
 
         // Runs the scene's build method, then Awake/OnEnable by execution order and creation order.
         public static void LoadScene(string name) => Load(name, LoadSceneMode.Single);
@@ -522,6 +523,7 @@ namespace UnityEngine
             foreach (var go in SceneObjects().Where(g => g.sceneData == scene && g.transform.parent == null)) DestroyNow(go);
             scene.loaded = false;
             s_Loaded.Remove(scene);
+            if (ActiveScene == scene && s_Loaded.Count > 0) ActiveScene = s_Loaded[0];
             SceneManager.RaiseUnloaded(new Scene(scene));
         }
 
@@ -558,7 +560,8 @@ namespace UnityEngine
             s_PendingLoads.Clear();
             foreach (var (name, mode, operation) in loads)
             {
-                Load(name, mode);
+                if (mode != null) Load(name, mode.Value);
+                else if (s_Loaded.FirstOrDefault(s => s.name == name) is SceneData scene) Unload(scene);
                 if (operation != null) operation.isDone = true;
             }
             s_Key = KeyCode.None;

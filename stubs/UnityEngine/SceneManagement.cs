@@ -48,6 +48,13 @@ namespace UnityEngine.SceneManagement
             Host.QueueLoad(sceneName, mode, operation);
             return operation;
         }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            var operation = new AsyncOperation();
+            Host.QueueLoad(sceneName, null, operation);
+            return operation;
+        }
     }
 }
 
