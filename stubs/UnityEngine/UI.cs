@@ -25,6 +25,7 @@ namespace UnityEngine.UI
         {
             [NonSerialized] readonly List<UnityAction> m_Listeners = new List<UnityAction>();
             public void AddListener(UnityAction call) => m_Listeners.Add(call);
+            public void RemoveListener(UnityAction call) => m_Listeners.Remove(call);
             public void RemoveAllListeners() => m_Listeners.Clear();
             public void Invoke()
             {
