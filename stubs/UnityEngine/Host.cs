@@ -535,7 +535,7 @@ namespace UnityEngine
             Time.time += FrameTime;
             List<Behaviour> starting;
             while ((starting = Ordered().Where(b => b.enabledState && !b.started && !b.destroyed).ToList()).Count > 0)
-                foreach (var b in starting.Where(b => !b.started))
+                foreach (var b in starting.Where(b => !b.started && b.enabledState))
                 {
                     b.started = true;
                     Send(b, "Start");
@@ -554,8 +554,12 @@ namespace UnityEngine
             SendAll("OnGUI");
             s_GuiClick = null;
             StepCoroutines(true);
-            foreach (var obj in s_DestroyQueue.ToList()) DestroyNow(obj);
-            s_DestroyQueue.Clear();
+            while (s_DestroyQueue.Count > 0)
+            {
+                var destroys = s_DestroyQueue.ToList();
+                s_DestroyQueue.Clear();
+                foreach (var obj in destroys) DestroyNow(obj);
+            }
             var loads = s_PendingLoads.ToList();
             s_PendingLoads.Clear();
             foreach (var (name, mode, operation) in loads)
