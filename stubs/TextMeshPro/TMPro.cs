@@ -9,7 +9,7 @@ namespace TMPro
     {
         [SerializeField] string m_text = "";
         [SerializeField] float m_fontSize = 36;
-        public Material fontSharedMaterial;
+        public Material fontSharedMaterial = new Material { name = "Font Material" };
         public Color32 outlineColor;
         public VertexGradient colorGradient;
         public bool enableVertexGradient;

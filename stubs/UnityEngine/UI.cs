@@ -9,7 +9,7 @@ namespace UnityEngine.UI
     public abstract class Graphic : Behaviour
     {
         public Color color = Color.white;
-        public Material material;
+        public Material material = new Material { name = "Default UI Material" };
         public RectTransform rectTransform => (RectTransform)transform;
     }
 
