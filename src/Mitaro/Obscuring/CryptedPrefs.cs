@@ -24,9 +24,9 @@ namespace Mitaro.Obscuring
         {
             if (!PlayerPrefs.HasKey(PLAYER_PREFS_KEY))
             {
-                // On first launch, an empty encrypted table is stored. _init remains false, so the
-                // one-argument Flush without force does nothing during this run.
+                // On first launch, an empty encrypted table is stored.
                 Flush(Crypting.Encrypt(Serialized), true);
+                _init = true;
                 return;
             }
             Read();
