@@ -1,7 +1,6 @@
 // Stands in for Zenject's ProjectContext, SceneContext and ZenjectSceneLoader.
 // The first SceneContext makes the ProjectContext from the Resources prefab "ProjectContext"
-// (a GameObject with ProjectContext and its MonoInstaller components) or, with none registered,
-// an empty one. Each context installs the MonoInstallers on its GameObject, injects, resolves
+// (a GameObject with ProjectContext and its MonoInstaller components). Each context installs the MonoInstallers on its GameObject, injects, resolves
 // NonLazy bindings, runs Initialize on its first Start, Tick every Update and Dispose on destroy.
 using System;
 using System.Collections.Generic;
@@ -74,28 +73,19 @@ namespace Zenject
 			}
 		}
 
+		// With no "ProjectContext" prefab registered, the engine hands back a blank one.
 		private static void Create()
 		{
 			var prefab = Resources.Load<GameObject>("ProjectContext");
-			GameObject gameObject;
-			if (prefab == null)
-			{
-				gameObject = new GameObject("ProjectContext");
-				gameObject.SetActive(false);
-				gameObject.AddComponent<ProjectContext>();
-			}
-			else
-			{
-				var active = prefab.activeSelf;
-				prefab.SetActive(false);
-				gameObject = Instantiate(prefab);
-				prefab.SetActive(active);
-			}
-
+			var active = prefab.activeSelf;
+			prefab.SetActive(false);
+			var gameObject = Instantiate(prefab);
+			prefab.SetActive(active);
+			gameObject.name = "ProjectContext";
 			DontDestroyOnLoad(gameObject);
-			_instance = gameObject.GetComponent<ProjectContext>();
+			_instance = gameObject.GetComponent<ProjectContext>() ?? gameObject.AddComponent<ProjectContext>();
 			_instance.Install(null, gameObject.GetComponentsInChildren<MonoBehaviour>(true), null);
-			gameObject.SetActive(true);
+			gameObject.SetActive(active);
 		}
 	}
 
@@ -147,11 +137,11 @@ namespace Zenject
 		}
 
 		// A child scene's container has this loader's container as parent; otherwise the project's.
-		public void LoadScene(string sceneName, LoadSceneMode loadMode = LoadSceneMode.Single, Action<DiContainer> extraBindings = null, LoadSceneRelationship containerMode = LoadSceneRelationship.None)
+		public AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode loadMode = LoadSceneMode.Single, Action<DiContainer> extraBindings = null, LoadSceneRelationship containerMode = LoadSceneRelationship.None)
 		{
 			SceneContext.NextParent = containerMode == LoadSceneRelationship.Child ? _container : null;
 			SceneContext.NextExtraBindings = extraBindings;
-			SceneManager.LoadScene(sceneName, loadMode);
+			return SceneManager.LoadSceneAsync(sceneName, loadMode);
 		}
 	}
 }
