@@ -230,7 +230,8 @@ namespace Zenject
 			return null;
 		}
 
-		internal object Instantiate(Type type, List<(Type Type, object Value)> args)
+		// A singleton is known before its members are injected, so members may point back at it.
+		internal object Instantiate(Type type, List<(Type Type, object Value)> args, Action<object> made = null)
 		{
 			args = args?.ToList();
 			var constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
@@ -239,6 +240,7 @@ namespace Zenject
 				.First();
 			var instance = constructor.Invoke(constructor.GetParameters()
 				.Select(p => Value(type, null, p.ParameterType, p.GetCustomAttribute<InjectAttributeBase>(), args)).ToArray());
+			made?.Invoke(instance);
 			InjectMembers(instance, args);
 			return instance;
 		}
@@ -376,9 +378,10 @@ namespace Zenject
 				return Create(context, null);
 
 			var key = (Concrete, Scope == Scope.Single && From == null ? null : this);
-			if (!Container.Singles.TryGetValue(key, out var instance))
-				Container.Singles[key] = instance = Create(context, null);
-			return instance;
+			if (Container.Singles.TryGetValue(key, out var instance))
+				return instance;
+			instance = From != null ? From(context, null) : Container.Instantiate(Concrete, null, made => Container.Singles[key] = made);
+			return Container.Singles[key] = instance;
 		}
 
 		public object Create(InjectContext context, List<(Type Type, object Value)> args)
