@@ -49,6 +49,8 @@ namespace UnityEngine.SceneManagement
             return operation;
         }
 
+        public static void MoveGameObjectToScene(GameObject go, Scene scene) => Host.MoveToScene(go, scene.data, false);
+
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
             var operation = new AsyncOperation();
