@@ -73,7 +73,7 @@ namespace Zenject
 			{
 				var gameObject = new GameObject(_target.Name ?? _target.Concrete.Name);
 				gameObject.SetActive(false);
-				gameObject.transform.SetParent(_target.Parent?.Invoke(context) ?? Container.DefaultParent, false);
+				Container.Place(gameObject, _target.Parent?.Invoke(context));
 				var component = Container.AddComponent(gameObject, _target.Concrete, args);
 				gameObject.SetActive(true);
 				return component;

@@ -21,8 +21,8 @@ namespace Zenject
 		{
 			var toInject = behaviours.ToList();
 			Container = new DiContainer(parent);
-			if (parent == null)
-				Container.DefaultParent = transform;
+			Container.DefaultParent = parent == null ? transform : null;
+			Container.Scene = gameObject.scene;
 			extraBindings?.Invoke(Container);
 			foreach (var installer in GetComponents<MonoInstaller>())
 			{

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
 namespace Zenject
@@ -48,6 +49,7 @@ namespace Zenject
 		internal readonly List<Binding> NonLazy = new List<Binding>();
 		internal readonly HashSet<object> Injected = new HashSet<object>();
 		internal Transform DefaultParent;
+		internal Scene Scene;
 		internal event Action Disposing;
 
 		public DiContainer(DiContainer parent)
@@ -303,14 +305,24 @@ namespace Zenject
 			var template = prefab as GameObject ?? ((Component)prefab).gameObject;
 			var active = template.activeSelf;
 			template.SetActive(false);
-			var gameObject = Object.Instantiate(template, parent ?? DefaultParent);
+			var gameObject = Object.Instantiate(template);
 			template.SetActive(active);
+			Place(gameObject, parent);
 			if (name != null)
 				gameObject.name = name;
 			foreach (var behaviour in gameObject.GetComponentsInChildren<MonoBehaviour>(true))
 				InjectMembers(behaviour, null);
 			gameObject.SetActive(active);
 			return gameObject;
+		}
+
+		// Under the parent given, else the context's default parent, else at the root of its scene.
+		internal void Place(GameObject gameObject, Transform parent)
+		{
+			if ((parent ?? DefaultParent) is Transform transform)
+				gameObject.transform.SetParent(transform, false);
+			else
+				SceneManager.MoveGameObjectToScene(gameObject, Scene);
 		}
 
 		internal Component AddComponent(GameObject gameObject, Type type, List<(Type Type, object Value)> args)
