@@ -104,7 +104,8 @@ namespace Zenject
 		{
 			return From((context, args) => Container
 				.InstantiatePrefab(Resources.Load(path), _target.Parent?.Invoke(context), _target.Name)
-				.GetComponentInChildren(_target.Concrete, true));
+				.GetComponentInChildren(_target.Concrete, true)
+				?? throw new InvalidOperationException($"The prefab at Resources path {path} has no {_target.Concrete}"));
 		}
 
 		// The custom factory is made once by the container and asked for every item.
