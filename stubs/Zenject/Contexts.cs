@@ -1,13 +1,13 @@
 // Stands in for Zenject's ProjectContext, SceneContext and ZenjectSceneLoader.
 // The first SceneContext makes the ProjectContext from the Resources prefab "ProjectContext"
-// (a GameObject with ProjectContext and its MonoInstaller components). Each context installs the MonoInstallers on its GameObject, injects, resolves
-// NonLazy bindings, runs Initialize on its first Start, Tick every Update and Dispose on destroy.
+// (a GameObject with just ProjectContext and its MonoInstaller components). Each context installs
+// the MonoInstallers on its GameObject, injects, resolves NonLazy bindings, runs Initialize on its
+// first Start, Tick every Update and Dispose on destroy.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Object = UnityEngine.Object;
 
 namespace Zenject
 {
@@ -73,19 +73,15 @@ namespace Zenject
 			}
 		}
 
-		// With no "ProjectContext" prefab registered, the engine hands back a blank one.
+		// With no "ProjectContext" prefab registered, the engine hands back a blank one. The copy is
+		// active while it installs, so the objects its container makes wake once injected.
 		private static void Create()
 		{
-			var prefab = Resources.Load<GameObject>("ProjectContext");
-			var active = prefab.activeSelf;
-			prefab.SetActive(false);
-			var gameObject = Instantiate(prefab);
-			prefab.SetActive(active);
+			var gameObject = Instantiate(Resources.Load<GameObject>("ProjectContext"));
 			gameObject.name = "ProjectContext";
 			DontDestroyOnLoad(gameObject);
 			_instance = gameObject.GetComponent<ProjectContext>() ?? gameObject.AddComponent<ProjectContext>();
 			_instance.Install(null, gameObject.GetComponentsInChildren<MonoBehaviour>(true), null);
-			gameObject.SetActive(active);
 		}
 	}
 
