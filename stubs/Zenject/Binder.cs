@@ -54,27 +54,27 @@ namespace Zenject
 
 		public Binder FromInstance(object instance)
 		{
-			return From((context, args) => instance);
+			return From((context, args, made) => instance);
 		}
 
 		public Binder FromMethod<TResult>(Func<InjectContext, TResult> method)
 		{
-			return From((context, args) => method(context));
+			return From((context, args, made) => method(context));
 		}
 
 		public Binder FromResource(string path)
 		{
-			return From((context, args) => Resources.Load(path, _target.Concrete));
+			return From((context, args, made) => Resources.Load(path, _target.Concrete));
 		}
 
 		public Binder FromNewComponentOnNewGameObject()
 		{
-			return From((context, args) =>
+			return From((context, args, made) =>
 			{
 				var gameObject = new GameObject(_target.Name ?? _target.Concrete.Name);
 				gameObject.SetActive(false);
 				Container.Place(gameObject, _target.Parent?.Invoke(context));
-				var component = Container.AddComponent(gameObject, _target.Concrete, args);
+				var component = Container.AddComponent(gameObject, _target.Concrete, args, made);
 				gameObject.SetActive(true);
 				return component;
 			});
@@ -82,44 +82,51 @@ namespace Zenject
 
 		public Binder FromNewComponentOn(GameObject gameObject)
 		{
-			return From((context, args) => Container.AddComponent(gameObject, _target.Concrete, args));
+			return From((context, args, made) => Container.AddComponent(gameObject, _target.Concrete, args, made));
 		}
 
 		// Takes the component already on the injected object's GameObject, else adds one.
 		public Binder FromNewComponentSibling()
 		{
-			return From((context, args) =>
+			return From((context, args, made) =>
 			{
 				var gameObject = ((Component)context.ObjectInstance).gameObject;
-				return gameObject.GetComponent(_target.Concrete) ?? Container.AddComponent(gameObject, _target.Concrete, args);
+				return gameObject.GetComponent(_target.Concrete) ?? Container.AddComponent(gameObject, _target.Concrete, args, made);
 			});
 		}
 
 		public Binder FromComponentInHierarchy()
 		{
-			return From((context, args) => Object.FindObjectsOfType(_target.Concrete).FirstOrDefault());
+			return From((context, args, made) => Object.FindObjectsOfType(_target.Concrete).FirstOrDefault());
 		}
 
 		public Binder FromComponentInNewPrefabResource(string path)
 		{
-			return From((context, args) => Container
-				.InstantiatePrefab(Resources.Load(path), _target.Parent?.Invoke(context), _target.Name)
-				.GetComponentInChildren(_target.Concrete, true)
-				?? throw new InvalidOperationException($"The prefab at Resources path {path} has no {_target.Concrete}"));
+			return From((context, args, made) =>
+			{
+				Component component = null;
+				Container.InstantiatePrefab(Resources.Load(path), _target.Parent?.Invoke(context), _target.Name, gameObject =>
+				{
+					component = gameObject.GetComponentInChildren(_target.Concrete, true)
+						?? throw new InvalidOperationException($"The prefab at Resources path {path} has no {_target.Concrete}");
+					made?.Invoke(component);
+				});
+				return component;
+			});
 		}
 
 		// The custom factory is made once by the container and asked for every item.
 		public Binder FromFactory<TFactory>()
 		{
 			object factory = null;
-			return From((context, args) =>
+			return From((context, args, made) =>
 			{
 				factory = factory ?? Container.Instantiate(typeof(TFactory), null);
 				return typeof(TFactory).GetMethod("Create", Type.EmptyTypes).Invoke(factory, null);
 			});
 		}
 
-		private Binder From(Func<InjectContext, System.Collections.Generic.List<(Type Type, object Value)>, object> from)
+		private Binder From(Source from)
 		{
 			_target.From = from;
 			return this;

@@ -122,10 +122,10 @@ namespace Zenject
 			var item = new Binding { Container = this, Concrete = typeof(TItem) };
 			var binder = new Binder(Add(typeof(TPool), typeof(TPool)), item);
 			binder.Binding.Scope = Scope.Cached;
-			binder.Binding.From = (context, args) =>
+			binder.Binding.From = (context, args, made) =>
 			{
-				var pool = Instantiate<TPool>();
-				pool.Fill(binder.Size, binder.Expand, () => (TItem)item.Create(new InjectContext { MemberType = typeof(TItem) }, null));
+				var pool = (TPool)Instantiate(typeof(TPool), null, made);
+				pool.Fill(binder.Size, binder.Expand, () => (TItem)item.Create(new InjectContext { MemberType = typeof(TItem) }, null, null));
 				return pool;
 			};
 			return binder;
@@ -174,9 +174,9 @@ namespace Zenject
 			var item = new Binding { Container = this, Concrete = value };
 			var binding = Add(factory, factory);
 			binding.Scope = Scope.Cached;
-			binding.From = (context, args) =>
+			binding.From = (context, args, made) =>
 			{
-				var instance = (FactoryBase)Instantiate(factory, null);
+				var instance = (FactoryBase)Instantiate(factory, null, made);
 				instance.Target = item;
 				return instance;
 			};
@@ -300,7 +300,7 @@ namespace Zenject
 		}
 
 		// The prefab is copied inactive, so its behaviours are injected before their Awake.
-		internal GameObject InstantiatePrefab(Object prefab, Transform parent, string name)
+		internal GameObject InstantiatePrefab(Object prefab, Transform parent, string name, Action<GameObject> made = null)
 		{
 			var template = prefab as GameObject ?? ((Component)prefab).gameObject;
 			var active = template.activeSelf;
@@ -310,6 +310,7 @@ namespace Zenject
 			Place(gameObject, parent);
 			if (name != null)
 				gameObject.name = name;
+			made?.Invoke(gameObject);
 			foreach (var behaviour in gameObject.GetComponentsInChildren<MonoBehaviour>(true))
 				InjectMembers(behaviour, null);
 			gameObject.SetActive(active);
@@ -325,9 +326,10 @@ namespace Zenject
 				SceneManager.MoveGameObjectToScene(gameObject, Scene);
 		}
 
-		internal Component AddComponent(GameObject gameObject, Type type, List<(Type Type, object Value)> args)
+		internal Component AddComponent(GameObject gameObject, Type type, List<(Type Type, object Value)> args, Action<object> made)
 		{
 			var component = gameObject.AddComponent(type);
+			made?.Invoke(component);
 			InjectMembers(component, args);
 			return component;
 		}
@@ -349,12 +351,12 @@ namespace Zenject
 
 		internal void Initialize()
 		{
-			_initializables.ForEach(i => i.Initialize());
+			_initializables?.ForEach(i => i.Initialize());
 		}
 
 		internal void Tick()
 		{
-			_tickables.ForEach(t => t.Tick());
+			_tickables?.ForEach(t => t.Tick());
 		}
 
 		internal void Dispose()
@@ -371,6 +373,9 @@ namespace Zenject
 		Single
 	}
 
+	// Makes a binding's instance; made hears of it before its members are injected.
+	internal delegate object Source(InjectContext context, List<(Type Type, object Value)> args, Action<object> made);
+
 	internal class Binding
 	{
 		public DiContainer Container;
@@ -378,7 +383,7 @@ namespace Zenject
 		public object Id;
 		public Scope Scope;
 		public Func<InjectContext, bool> When;
-		public Func<InjectContext, List<(Type Type, object Value)>, object> From;
+		public Source From;
 		public Func<InjectContext, Transform> Parent;
 		public string Name;
 
@@ -387,18 +392,18 @@ namespace Zenject
 		public object Get(InjectContext context)
 		{
 			if (Scope == Scope.Transient)
-				return Create(context, null);
+				return Create(context, null, null);
 
 			var key = (Concrete, Scope == Scope.Single && From == null ? null : this);
 			if (Container.Singles.TryGetValue(key, out var instance))
 				return instance;
-			instance = From != null ? From(context, null) : Container.Instantiate(Concrete, null, made => Container.Singles[key] = made);
+			instance = Create(context, null, made => Container.Singles[key] = made);
 			return Container.Singles[key] = instance;
 		}
 
-		public object Create(InjectContext context, List<(Type Type, object Value)> args)
+		public object Create(InjectContext context, List<(Type Type, object Value)> args, Action<object> made)
 		{
-			return From != null ? From(context, args) : Container.Instantiate(Concrete, args);
+			return From != null ? From(context, args, made) : Container.Instantiate(Concrete, args, made);
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace Zenject
 		{
 			var list = new List<(Type, object)>(args);
 			return Target != null
-				? Target.Create(new InjectContext { MemberType = value }, list)
+				? Target.Create(new InjectContext { MemberType = value }, list, null)
 				: _container.Instantiate(value, list);
 		}
 	}
