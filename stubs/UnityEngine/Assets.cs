@@ -131,7 +131,9 @@ namespace UnityEngine
                 foreach (var e in json.EnumerateArray()) list.Add(Read(type.GetGenericArguments()[0], e, null));
                 return list;
             }
-            var obj = current ?? Activator.CreateInstance(type, true);
+            // As Unity's serializer, a class without a parameterless constructor is made without one.
+            var obj = current ?? (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type));
             Fill(obj, json);
             return obj;
         }
