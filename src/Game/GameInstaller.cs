@@ -54,7 +54,7 @@ namespace ValviNia.Game
 			Components.Installer.Install(Container);
 			// Move.Factory is bound here, after the sub-installers, and is used by Generator for
 			// falls and spawns.
-			Container.BindFactory<Items.Model.Item, Coords, Move, Move.Factory>();
+			Container.BindFactory<Items.Model.Item, Items.Model.Coords, Move, Move.Factory>();
 			ReInstaller.Install(Container);
 		}
 	}

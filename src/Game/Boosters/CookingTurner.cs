@@ -16,7 +16,7 @@ namespace ValviNia.Game.Boosters
     /// <summary>
     /// Booster that clears a fixed spiral of cells; unlocks at level 2.
     /// </summary>
-    public class CookingTurner : IBooster, IInitializable
+    public class CookingTurner : IBooster, IInitializable, IDisposable
     {
         private readonly CryptedDataHolder<BoostersData> _dataHolder;
         private readonly Field.Field _model;

@@ -16,7 +16,7 @@ namespace ValviNia.Game.Boosters
     /// <summary>
     /// Booster that destroys every piece of the most common colour; unlocks at level 4.
     /// </summary>
-    public class Pin : IBooster, IInitializable
+    public class Pin : IBooster, IInitializable, IDisposable
     {
         public event Action OnChange;
 

@@ -263,7 +263,7 @@ namespace ValviNia.Game.Field
             _loose = false;
             _win = false;
             // Only the normal game mode offers to buy moves; any other mode exits at once.
-            if (GameParameters.Mode == GameParameters.ModeType.Game)
+            if (GameParameters.Mode == GameMode.Classic)
             {
                 var window = WindowsManager.Open<BuyMovesWindow>();
                 window.OnClose(bought =>
@@ -351,7 +351,7 @@ namespace ValviNia.Game.Field
             // An empty container means the swap made no match.
             if (container.IsEmpty())
             {
-                AchievementsManager.Increment(Achievement.Kind.DoesntWorkLikeThat);
+                AchievementsManager.Increment(Achievement.Kind.DoesntWorkLikeThat, 1);
                 Sounds.Play(Track.Name.SwapFail);
                 ResetSelectedItems();
             }
@@ -397,7 +397,7 @@ namespace ValviNia.Game.Field
                 SelectNew(_firstSelectedItem, false);
                 _secondSelectedItem = item;
                 // The second item is passed first to the swap operation; keep this argument order.
-                _operator.GetFactory<SwapOperation.Factory>().Create(_secondSelectedItem, _firstSelectedItem).UpdateModel();
+                _operator.GetFactory<SwapOperation.Factory>().Create(_secondSelectedItem, _firstSelectedItem, false).UpdateModel();
                 _operator.VisualizeAll();
             }
             else

@@ -32,8 +32,10 @@ namespace ValviNia.Game.Field
 			Operator @operator, NewFieldState newFieldState,
 			[Inject(Id = ItemType.Plate)] Item.Pool platesPool, [Inject(Id = ItemType.Tile)] Item.Pool tilesPool,
 			Move.Factory move, [Inject(Id = ItemType.Tile)] ItemView.Pool tileViewsPool,
-			[Inject(Id = ItemType.Plate)] ItemView.Pool plateViewsPool, Field.View view)
+			[Inject(Id = ItemType.Plate)] ItemView.Pool plateViewsPool, Field.View view, [Inject(Id = "SEED")] int seed)
 		{
+			// -1 is the default; a fixed seed repeats the board.
+			if (seed != -1) Random.InitState(seed);
 			_tilesPool = tilesPool;
 			_move = move;
 			_tileViewsPool = tileViewsPool;
@@ -187,7 +189,7 @@ namespace ValviNia.Game.Field
 				{
 					var colorable = _model[i, j].Item as IColorable;
 					// Items that do not implement IColorable keep their colour.
-					colorable?.SetColor((ItemColor) UnityEngine.Random.Range(0, 6));
+					colorable?.SetColor((ItemColor) Random.Range(0, 6));
 				}
 			} while (_model.HasCombinations());
 

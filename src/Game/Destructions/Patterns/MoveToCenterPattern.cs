@@ -34,8 +34,8 @@ namespace ValviNia.Game.Destructions.Patterns
         public void Run(DestroyGroup group, Action callback = null)
         {
             ValviNia.SoundFX.Sounds.MatchSound.Add(group.TargetSuperType == SuperType.SuperLong
-                                      ? Track.Name.SuperLongUnion
-                                      : Track.Name.SimpleUnion);
+                                      ? Track.Name.MoveToCenter5
+                                      : Track.Name.MoveToCenter4);
 
             _group = group;
 

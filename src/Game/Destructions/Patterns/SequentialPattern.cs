@@ -53,7 +53,7 @@ namespace ValviNia.Game.Destructions.Patterns
             }
             // No per-node callback: completion follows the queue, not the end of the damage
             // effects.
-            _destroyer.VisualizeNodeDamage(_nodes.Dequeue());
+            _destroyer.VisualizeNodeDamage(_nodes.Dequeue(), null);
             _monoView.StartCoroutine(VisualizeNext(delay, callback));
         }
     }

@@ -27,7 +27,7 @@ namespace ValviNia.Game.Destructions.Patterns
 
             var line = ExplosionLines.Spawn();
             line.transform.SetParent(parent);
-            line.LaunchTwoSide(item.Position);
+            line.LaunchTwoSide(item.Position, 0f);
 
             line = ExplosionLines.Spawn();
             line.transform.SetParent(parent);

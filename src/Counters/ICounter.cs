@@ -1,0 +1,11 @@
+using System;
+
+namespace ValviNia.Counters
+{
+    public interface ICounter
+    {
+        float Amount { get; }
+        string Header { get; }
+        event Action OnChange;
+    }
+}

@@ -1,0 +1,9 @@
+namespace ValviNia.Game.Boosters
+{
+    public enum BoosterType
+    {
+        Pin,
+        Turner,
+        Blender
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValviNia.Game.Combinations
+{
+    public enum CombinationDirection
+    {
+        Horizontal,
+        Vertical
+    }
+}

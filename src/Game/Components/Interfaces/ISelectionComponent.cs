@@ -1,0 +1,7 @@
+namespace ValviNia.Game.Components.Interfaces
+{
+    public interface ISelectionComponent : IComponent
+    {
+        void SetActive(bool active);
+    }
+}

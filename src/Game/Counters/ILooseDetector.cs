@@ -1,0 +1,9 @@
+using System;
+
+namespace ValviNia.Game.Counters
+{
+    public interface ILooseDetector
+    {
+        event Action OnLoose;
+    }
+}

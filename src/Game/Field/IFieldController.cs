@@ -1,0 +1,9 @@
+using System;
+using Zenject;
+
+namespace ValviNia.Game.Field
+{
+    public interface IFieldController : IInitializable, IDisposable
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace ValviNia.Game.Items.Model
+{
+	public interface ISuperable
+	{
+		SuperType SuperType { get; }
+		void SetSuperType(SuperType type);
+	}
+}

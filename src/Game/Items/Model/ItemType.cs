@@ -1,0 +1,8 @@
+namespace ValviNia.Game.Items.Model
+{
+	public enum ItemType
+	{
+		Tile,
+		Plate
+	}
+}

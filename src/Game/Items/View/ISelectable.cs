@@ -1,0 +1,7 @@
+namespace ValviNia.Game.Items.View
+{
+    public interface ISelectable
+    {
+        void Select(bool active);
+    }
+}
