@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using ValviNia.Game.Items.Model;
 
 namespace ValviNia.Game.Operations
 {
     /// <summary>
-    /// Returns every item of the board to its pool; the view releases their views.
+    /// Returns every item of the board to its pool; the view blows up and releases their views.
     /// </summary>
     public class ClearFieldOperation : Operation
     {
@@ -28,15 +29,26 @@ namespace ValviNia.Game.Operations
             _field.Clear();
         }
 
+        /// <summary>
+        /// Every view explodes; the callbacks run once all are released, so a new board never
+        /// meets a view still registered for a reused item.
+        /// </summary>
         public override void UpdateView(Action callback = null)
         {
-            foreach (var item in _items)
+            var views = _items.Select(item => _view[item]).Where(view => view != null).ToList();
+            var left = views.Count;
+            Action finish = () =>
             {
-                var view = _view[item];
-                if (view != null) view.RequestRelease();
-            }
-            callback?.Invoke();
-            FireFinalCallback();
+                callback?.Invoke();
+                FireFinalCallback();
+            };
+            foreach (var view in views)
+                view.Explode(() =>
+                {
+                    view.RequestRelease();
+                    if (--left == 0) finish();
+                }, 1f);
+            if (views.Count == 0) finish();
         }
 
         public class Factory : Zenject.Factory<ClearFieldOperation>
