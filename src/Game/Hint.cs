@@ -26,7 +26,7 @@ namespace ValviNia.Game
 		public void Start(List<Coords> items, float delay)
 		{
 			Stop();
-			if (items == null || items.Count <= 0)
+			if (items.Count <= 0)
 				return;
 
 			// Skips the hint if any item or its view is missing, such as during a refill.

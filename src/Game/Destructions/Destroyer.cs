@@ -61,10 +61,6 @@ namespace ValviNia.Game.Destructions
             itemView.Explode(() =>
             { 
                 if (callback != null) callback();
-                // Model items are released only after the explosion finishes, so the view can
-                // still use them during the animation.
-                node.CachedCell.Item.RequestRelease();
-                if (node.CachedCell.Bottom != null) node.CachedCell.Bottom.RequestRelease();
             }, breakAnimationOn);
         }
 

@@ -6,7 +6,8 @@ using ValviNia.Game.Items.Model;
 namespace ValviNia.Game.Operations
 {
     /// <summary>
-    /// Returns every item of the board to its pool; the view blows up and releases their views.
+    /// Blows up every piece of the board; each view takes its item back to the pool when its
+    /// explosion ends.
     /// </summary>
     public class ClearFieldOperation : Operation
     {
@@ -26,12 +27,11 @@ namespace ValviNia.Game.Operations
         {
             _operator.AddToVisualization(this);
             _items = _field.GetAllItemsAndBottoms();
-            _field.Clear();
         }
 
         /// <summary>
-        /// Every view explodes; the callbacks run once all are released, so a new board never
-        /// meets a view still registered for a reused item.
+        /// The callbacks run when the explosions end. The last view is released just after them,
+        /// so a board built by a callback takes other items from the pools.
         /// </summary>
         public override void UpdateView(Action callback = null)
         {
@@ -45,7 +45,6 @@ namespace ValviNia.Game.Operations
             foreach (var view in views)
                 view.Explode(() =>
                 {
-                    view.RequestRelease();
                     if (--left == 0) finish();
                 }, 1f);
             if (views.Count == 0) finish();

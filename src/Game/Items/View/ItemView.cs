@@ -153,8 +153,10 @@ namespace ValviNia.Game.Items.View
 
             private void OnNeedRelease(ItemView item)
             {
-                // The view is taken off the field before the pool recycles it.
+                // The view is taken off the field before the pool recycles it. Its model item goes
+                // back only now, after the explosion, so no new view is made for it meanwhile.
                 _view.RemoveItem(item);
+                item.Item.RequestRelease();
                 Despawn(item);
             }
         }
