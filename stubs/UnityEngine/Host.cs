@@ -34,7 +34,7 @@ namespace UnityEngine
         static readonly List<Component> s_PendingFill = new List<Component>();
         static readonly Dictionary<string, (int index, Action build)> s_Scenes = new Dictionary<string, (int, Action)>();
         static readonly List<SceneData> s_Loaded = new List<SceneData>();
-        static readonly List<(string name, LoadSceneMode mode, AsyncOperation operation)> s_PendingLoads = new List<(string, LoadSceneMode, AsyncOperation)>();
+        static readonly List<(string name, LoadSceneMode? mode, AsyncOperation operation)> s_PendingLoads = new List<(string, LoadSceneMode?, AsyncOperation)>();
         static readonly Dictionary<(Type, string), MethodInfo> s_Methods = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<Type, FieldInfo[]> s_Fields = new Dictionary<Type, FieldInfo[]>();
         static readonly Dictionary<Type, int> s_Orders = new Dictionary<Type, int>();
@@ -60,8 +60,8 @@ namespace UnityEngine
         // A fresh world: every object gone, no scenes or prefabs registered, Time and PlayerPrefs anew.
         public static void Reset(string dataFolder)
         {
-            foreach (var go in s_Objects) go.destroyed = true;
-            foreach (var b in s_Behaviours) b.destroyed = true;
+            foreach (var s in s_Loaded.ToList()) Unload(s);
+            foreach (var go in s_Objects.Where(g => g.transform.parentField == null).ToList()) DestroyNow(go);
             Init(dataFolder);
             Resetting?.Invoke();
         }
@@ -88,7 +88,6 @@ namespace UnityEngine
             PlayerPrefs.Reset();
             Resources.prefabs.Clear();
             Resources.cache.Clear();
-            SceneManager.Reset();
             EventSystem.current = null;
             ActiveScene = new SceneData { name = "Untitled" };
             s_Loaded.Add(ActiveScene);
@@ -482,7 +481,8 @@ namespace UnityEngine
 
         internal static string SceneName(int buildIndex) => s_Scenes.FirstOrDefault(p => p.Value.index == buildIndex).Key;
 
-        internal static void QueueLoad(string name, LoadSceneMode mode, AsyncOperation operation = null) => s_PendingLoads.Add((name, mode, operation));
+        // A null mode unloads the scene.
+        internal static void QueueLoad(string name, LoadSceneMode? mode, AsyncOperation operation = null) => s_PendingLoads.Add((name, mode, operation));
 
         // Runs the scene's build method, then Awake/OnEnable by execution order and creation order.
         public static void LoadScene(string name) => Load(name, LoadSceneMode.Single);
@@ -523,6 +523,7 @@ namespace UnityEngine
             foreach (var go in SceneObjects().Where(g => g.sceneData == scene && g.transform.parent == null)) DestroyNow(go);
             scene.loaded = false;
             s_Loaded.Remove(scene);
+            if (ActiveScene == scene && s_Loaded.Count > 0) ActiveScene = s_Loaded[0];
             SceneManager.RaiseUnloaded(new Scene(scene));
         }
 
@@ -534,7 +535,7 @@ namespace UnityEngine
             Time.time += FrameTime;
             List<Behaviour> starting;
             while ((starting = Ordered().Where(b => b.enabledState && !b.started && !b.destroyed).ToList()).Count > 0)
-                foreach (var b in starting.Where(b => !b.started))
+                foreach (var b in starting.Where(b => !b.started && b.enabledState))
                 {
                     b.started = true;
                     Send(b, "Start");
@@ -553,13 +554,18 @@ namespace UnityEngine
             SendAll("OnGUI");
             s_GuiClick = null;
             StepCoroutines(true);
-            foreach (var obj in s_DestroyQueue.ToList()) DestroyNow(obj);
-            s_DestroyQueue.Clear();
+            while (s_DestroyQueue.Count > 0)
+            {
+                var destroys = s_DestroyQueue.ToList();
+                s_DestroyQueue.Clear();
+                foreach (var obj in destroys) DestroyNow(obj);
+            }
             var loads = s_PendingLoads.ToList();
             s_PendingLoads.Clear();
             foreach (var (name, mode, operation) in loads)
             {
-                Load(name, mode);
+                if (mode != null) Load(name, mode.Value);
+                else if (s_Loaded.FirstOrDefault(s => s.name == name) is SceneData scene) Unload(scene);
                 if (operation != null) operation.isDone = true;
             }
             s_Key = KeyCode.None;

@@ -37,11 +37,6 @@ namespace UnityEngine.SceneManagement
 
         internal static void RaiseLoaded(Scene scene, LoadSceneMode mode) => sceneLoaded?.Invoke(scene, mode);
         internal static void RaiseUnloaded(Scene scene) => sceneUnloaded?.Invoke(scene);
-        internal static void Reset()
-        {
-            sceneLoaded = null;
-            sceneUnloaded = null;
-        }
 
         public static Scene GetActiveScene() => new Scene(Host.ActiveScene);
         public static void LoadScene(int sceneBuildIndex) => Host.QueueLoad(Host.SceneName(sceneBuildIndex), LoadSceneMode.Single);
@@ -51,6 +46,13 @@ namespace UnityEngine.SceneManagement
         {
             var operation = new AsyncOperation();
             Host.QueueLoad(sceneName, mode, operation);
+            return operation;
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName)
+        {
+            var operation = new AsyncOperation();
+            Host.QueueLoad(sceneName, null, operation);
             return operation;
         }
     }
