@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
 namespace Zenject
@@ -48,6 +49,7 @@ namespace Zenject
 		internal readonly List<Binding> NonLazy = new List<Binding>();
 		internal readonly HashSet<object> Injected = new HashSet<object>();
 		internal Transform DefaultParent;
+		internal Scene Scene;
 		internal event Action Disposing;
 
 		public DiContainer(DiContainer parent)
@@ -120,10 +122,10 @@ namespace Zenject
 			var item = new Binding { Container = this, Concrete = typeof(TItem) };
 			var binder = new Binder(Add(typeof(TPool), typeof(TPool)), item);
 			binder.Binding.Scope = Scope.Cached;
-			binder.Binding.From = (context, args) =>
+			binder.Binding.From = (context, args, made) =>
 			{
-				var pool = Instantiate<TPool>();
-				pool.Fill(binder.Size, binder.Expand, () => (TItem)item.Create(new InjectContext { MemberType = typeof(TItem) }, null));
+				var pool = (TPool)Instantiate(typeof(TPool), null, made);
+				pool.Fill(binder.Size, binder.Expand, () => (TItem)item.Create(new InjectContext { MemberType = typeof(TItem) }, null, null));
 				return pool;
 			};
 			return binder;
@@ -172,9 +174,9 @@ namespace Zenject
 			var item = new Binding { Container = this, Concrete = value };
 			var binding = Add(factory, factory);
 			binding.Scope = Scope.Cached;
-			binding.From = (context, args) =>
+			binding.From = (context, args, made) =>
 			{
-				var instance = (FactoryBase)Instantiate(factory, null);
+				var instance = (FactoryBase)Instantiate(factory, null, made);
 				instance.Target = item;
 				return instance;
 			};
@@ -230,7 +232,8 @@ namespace Zenject
 			return null;
 		}
 
-		internal object Instantiate(Type type, List<(Type Type, object Value)> args)
+		// A singleton is known before its members are injected, so members may point back at it.
+		internal object Instantiate(Type type, List<(Type Type, object Value)> args, Action<object> made = null)
 		{
 			args = args?.ToList();
 			var constructor = type.GetConstructors(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
@@ -239,6 +242,7 @@ namespace Zenject
 				.First();
 			var instance = constructor.Invoke(constructor.GetParameters()
 				.Select(p => Value(type, null, p.ParameterType, p.GetCustomAttribute<InjectAttributeBase>(), args)).ToArray());
+			made?.Invoke(instance);
 			InjectMembers(instance, args);
 			return instance;
 		}
@@ -296,24 +300,36 @@ namespace Zenject
 		}
 
 		// The prefab is copied inactive, so its behaviours are injected before their Awake.
-		internal GameObject InstantiatePrefab(Object prefab, Transform parent, string name)
+		internal GameObject InstantiatePrefab(Object prefab, Transform parent, string name, Action<GameObject> made = null)
 		{
 			var template = prefab as GameObject ?? ((Component)prefab).gameObject;
 			var active = template.activeSelf;
 			template.SetActive(false);
-			var gameObject = Object.Instantiate(template, parent ?? DefaultParent);
+			var gameObject = Object.Instantiate(template);
 			template.SetActive(active);
+			Place(gameObject, parent);
 			if (name != null)
 				gameObject.name = name;
+			made?.Invoke(gameObject);
 			foreach (var behaviour in gameObject.GetComponentsInChildren<MonoBehaviour>(true))
 				InjectMembers(behaviour, null);
 			gameObject.SetActive(active);
 			return gameObject;
 		}
 
-		internal Component AddComponent(GameObject gameObject, Type type, List<(Type Type, object Value)> args)
+		// Under the parent given, else the context's default parent, else at the root of its scene.
+		internal void Place(GameObject gameObject, Transform parent)
+		{
+			if ((parent ?? DefaultParent) is Transform transform)
+				gameObject.transform.SetParent(transform, false);
+			else
+				SceneManager.MoveGameObjectToScene(gameObject, Scene);
+		}
+
+		internal Component AddComponent(GameObject gameObject, Type type, List<(Type Type, object Value)> args, Action<object> made)
 		{
 			var component = gameObject.AddComponent(type);
+			made?.Invoke(component);
 			InjectMembers(component, args);
 			return component;
 		}
@@ -335,12 +351,12 @@ namespace Zenject
 
 		internal void Initialize()
 		{
-			_initializables.ForEach(i => i.Initialize());
+			_initializables?.ForEach(i => i.Initialize());
 		}
 
 		internal void Tick()
 		{
-			_tickables.ForEach(t => t.Tick());
+			_tickables?.ForEach(t => t.Tick());
 		}
 
 		internal void Dispose()
@@ -357,6 +373,9 @@ namespace Zenject
 		Single
 	}
 
+	// Makes a binding's instance; made hears of it before its members are injected.
+	internal delegate object Source(InjectContext context, List<(Type Type, object Value)> args, Action<object> made);
+
 	internal class Binding
 	{
 		public DiContainer Container;
@@ -364,7 +383,7 @@ namespace Zenject
 		public object Id;
 		public Scope Scope;
 		public Func<InjectContext, bool> When;
-		public Func<InjectContext, List<(Type Type, object Value)>, object> From;
+		public Source From;
 		public Func<InjectContext, Transform> Parent;
 		public string Name;
 
@@ -373,17 +392,18 @@ namespace Zenject
 		public object Get(InjectContext context)
 		{
 			if (Scope == Scope.Transient)
-				return Create(context, null);
+				return Create(context, null, null);
 
 			var key = (Concrete, Scope == Scope.Single && From == null ? null : this);
-			if (!Container.Singles.TryGetValue(key, out var instance))
-				Container.Singles[key] = instance = Create(context, null);
-			return instance;
+			if (Container.Singles.TryGetValue(key, out var instance))
+				return instance;
+			instance = Create(context, null, made => Container.Singles[key] = made);
+			return Container.Singles[key] = instance;
 		}
 
-		public object Create(InjectContext context, List<(Type Type, object Value)> args)
+		public object Create(InjectContext context, List<(Type Type, object Value)> args, Action<object> made)
 		{
-			return From != null ? From(context, args) : Container.Instantiate(Concrete, args);
+			return From != null ? From(context, args, made) : Container.Instantiate(Concrete, args, made);
 		}
 	}
 }
