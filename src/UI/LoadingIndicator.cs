@@ -63,7 +63,7 @@ namespace ValviNia.UI
         private void ChangeLanguage(Language lang)
         {
             // Any language other than Russian gets the English sprite.
-            var sprite = lang == Language.Russian ? _ruSprite : _engSprite;
+            var sprite = lang == Language.Ru ? _ruSprite : _engSprite;
 
             _main.sprite = sprite;
             _flare.sprite = sprite;

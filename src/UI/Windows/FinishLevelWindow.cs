@@ -65,13 +65,13 @@ namespace ValviNia.UI.Windows
 		{
 			// Classic and time-trial keep separate bests. The classic value is cast to int for the
 			// comparison.
-			var topScore = GameParameters.Mode == Mode.Classic
+			var topScore = GameParameters.Mode == GameMode.Classic
 				? (int) _progress.Data.ClassicTopScore
 				: _progress.Data.TimeTrialTopScore;
 
 			_topScore.text = topScore.ToString();
 
-			_score = _scoresCounter.Amount;
+			_score = (int) _scoresCounter.Amount;
 
 			// The check is strictly greater, so equalling the best is not a new record.
 			_newTopScore = _score > topScore;
@@ -154,12 +154,12 @@ namespace ValviNia.UI.Windows
 			var reason = param.Reason == Reason.Exit ? "exit" : string.Empty;
 			if (string.IsNullOrEmpty(reason))
 			{
-				reason = GameParameters.Mode == Mode.Classic ? "end moves" : "end time";
+				reason = GameParameters.Mode == GameMode.Classic ? "end moves" : "end time";
 			}
 			
 			Events.EndGame(reason,
 				_score,
-				GameParameters.Mode == Mode.Classic ? _movesCounter.MovesTotal : _timeCounter.TotalTime);
+				GameParameters.Mode == GameMode.Classic ? _movesCounter.MovesTotal : _timeCounter.TotalTime);
 		}
 
 		private void OnAcceptClick()
@@ -167,7 +167,7 @@ namespace ValviNia.UI.Windows
 			// The score is added to points on every accept, whether or not it is a record.
 			_progress.Data.Points += _score;
 
-			if (GameParameters.Mode == Mode.Classic)
+			if (GameParameters.Mode == GameMode.Classic)
 			{
 				if (_progress.Data.ClassicTopScore < _score)
 				{

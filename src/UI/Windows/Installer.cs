@@ -46,6 +46,10 @@ namespace ValviNia.UI.Windows
 				.FromMethod(GetAllWindows)
 				.AsSingle();
 
+			Container.BindInterfacesAndSelfTo<Localization>()
+				.AsSingle()
+				.NonLazy();
+
 			Container.Bind<SettingsWindow>()
 				.ToSelf()
 				.FromMethod(context => Object.FindObjectOfType<SettingsWindow>()

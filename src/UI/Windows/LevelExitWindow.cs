@@ -20,9 +20,9 @@ namespace ValviNia.UI.Windows
 
         public override void Init(Parameters parameters = null)
         {
-            // The mode decides which optional counter is read. In Moves mode _movesCounter must be
+            // The mode decides which optional counter is read. In Classic mode _movesCounter must be
             // bound, and in other modes _timeCounter must be bound.
-            Analytics.Events.ExitLevel((int)_scoresCounter.Amount,GameParameters.Mode == Mode.Moves ? _movesCounter.MovesTotal : _timeCounter.TotalTime);
+            Analytics.Events.ExitLevel((int)_scoresCounter.Amount,GameParameters.Mode == GameMode.Classic ? _movesCounter.MovesTotal : _timeCounter.TotalTime);
         }
 
         protected override void OnEnable()

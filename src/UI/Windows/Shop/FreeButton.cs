@@ -1,0 +1,47 @@
+using ValviNia.Ads;
+using ValviNia.Analytics;
+using UnityEngine;
+using UnityEngine.UI;
+using Zenject;
+
+namespace ValviNia.UI.Windows.Shop
+{
+	/// <summary>
+	/// The shop's coins-for-a-video button; it works while a video is ready.
+	/// </summary>
+	public class FreeButton : MonoBehaviour
+	{
+		[SerializeField] private int _coins = 20;
+
+		[Inject] private Button _button;
+
+		private void OnEnable()
+		{
+			_button.interactable = VideoAds.Ready;
+			_button.onClick.AddListener(OnClick);
+		}
+
+		private void OnDisable()
+		{
+			_button.onClick.RemoveListener(OnClick);
+		}
+
+		private void OnClick()
+		{
+			Events.PaidAdShop(VideoAds.PLUGIN_NAME);
+			Events.PaidAdStart(VideoAds.PLUGIN_NAME, this);
+
+			VideoAds.Show(success =>
+			{
+				Events.PaidAdFinish(VideoAds.PLUGIN_NAME, this, success ? "fully viewed" : "failed");
+
+				_button.interactable = VideoAds.Ready;
+
+				if (!success) return;
+
+				Events.PaidAdCoinReward(VideoAds.PLUGIN_NAME, _coins);
+				Resource.ShowView(Resource.Type.Coins, _coins, () => Resource.AddModel(Resource.Type.Coins, _coins));
+			});
+		}
+	}
+}
