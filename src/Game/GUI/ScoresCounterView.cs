@@ -1,5 +1,6 @@
 using System.Globalization;
 using ValviNia.Counters.Views;
+using ValviNia.Extensions;
 using ValviNia.Game.Signals;
 using ValviNia.UI;
 using DG.Tweening;

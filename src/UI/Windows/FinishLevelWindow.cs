@@ -7,6 +7,7 @@ using ValviNia.Game;
 using ValviNia.Game.Counters;
 using ValviNia.Languages;
 using ValviNia.SoundFX;
+using Mitaro.Obscuring;
 using DG.Tweening;
 using Spine.Unity;
 using TMPro;
