@@ -48,6 +48,9 @@ namespace ValviNia.Tutorials
         private void Awake()
         {
             _button.onClick.AddListener(OnButtonClick);
+
+            // The view starts hidden until a step shows it.
+            gameObject.SetActive(false);
         }
 
         private void OnButtonClick()

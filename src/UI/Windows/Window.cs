@@ -31,7 +31,7 @@ namespace ValviNia.UI.Windows
 
 		[SerializeField] private Button _closeButton;
 
-		[Inject(Id = "Blocker")] public GameObject Blocker;
+		[Inject(Id = "Blocker")] public GameObject Blocker { get; private set; }
 
 		[Inject] private List<AnimatedAppearance> _appearances;
 
