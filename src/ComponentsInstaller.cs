@@ -53,7 +53,7 @@ namespace ValviNia
         {
             var monoBehaviour = injectContext.ObjectInstance as MonoBehaviour;
 
-            return monoBehaviour != null ? monoBehaviour.GetComponentsInChildren<T>().ToList() : null;
+            return monoBehaviour != null ? monoBehaviour.GetComponentsInChildren<T>(true).ToList() : null;
         }
 
         /// <summary>
@@ -64,7 +64,7 @@ namespace ValviNia
         {
             var monoBehaviour = injectContext.ObjectInstance as MonoBehaviour;
 
-            return monoBehaviour != null ? monoBehaviour.GetComponentInChildren<T>() : null;
+            return monoBehaviour != null ? monoBehaviour.GetComponentInChildren<T>(true) : null;
         }
     }
 }

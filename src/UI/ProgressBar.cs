@@ -9,8 +9,9 @@ namespace ValviNia.UI
 	/// </summary>
 	public class ProgressBar : MonoBehaviour
 	{
+		private const float DURATION = 1f;
+
 		[SerializeField] private Transform _fill;
-		[SerializeField] private float _duration = 1f;
 
 		private float _min;
 		private float _max = 1f;
@@ -38,7 +39,7 @@ namespace ValviNia.UI
 				{
 					_value = x;
 					Refresh();
-				}, target, _duration)
+				}, target, DURATION)
 				.OnComplete(() =>
 				{
 					if (onDone != null) onDone();

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using ValviNia.Extensions;
 using ValviNia.SoundFX;
@@ -33,7 +32,7 @@ namespace ValviNia.UI.Windows
 
 		[Inject(Id = "Blocker")] public GameObject Blocker { get; private set; }
 
-		[Inject] private List<AnimatedAppearance> _appearances;
+		private AnimatedAppearance[] _appearances;
 
 		private Action<bool> _onClose;
 
@@ -59,7 +58,11 @@ namespace ValviNia.UI.Windows
 		protected virtual void OnEnable()
 		{
 			// Parts that appear later start hidden.
-			_appearances.ForEach(x => x.Hide());
+			_appearances = GetComponentsInChildren<AnimatedAppearance>();
+			foreach (var appearance in _appearances)
+			{
+				appearance.Hide();
+			}
 
 			if (_closeButton != null)
 			{
@@ -105,7 +108,7 @@ namespace ValviNia.UI.Windows
 		/// </summary>
 		protected void AppearGUI(Action callback)
 		{
-			if (_appearances.Count == 0)
+			if (_appearances.Length == 0)
 			{
 				if (callback != null) callback();
 				return;

@@ -2,18 +2,23 @@ using ValviNia.Ads;
 using ValviNia.Analytics;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenject;
 
 namespace ValviNia.UI.Windows.Shop
 {
 	/// <summary>
 	/// The shop's coins-for-a-video button; it works while a video is ready.
 	/// </summary>
+	[RequireComponent(typeof(Button))]
 	public class FreeButton : MonoBehaviour
 	{
 		[SerializeField] private int _coins = 20;
 
-		[Inject] private Button _button;
+		private Button _button;
+
+		private void Awake()
+		{
+			_button = GetComponent<Button>();
+		}
 
 		private void OnEnable()
 		{

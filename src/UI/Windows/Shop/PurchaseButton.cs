@@ -11,13 +11,19 @@ namespace ValviNia.UI.Windows.Shop
 	/// <summary>
 	/// One shop row: shows the item's price and buys it through the shop.
 	/// </summary>
+	[RequireComponent(typeof(Button))]
 	public class PurchaseButton : MonoBehaviour
 	{
 		[SerializeField] private PurchaseItem _item;
 		[SerializeField] private TextMeshProUGUI _price;
 
-		[Inject] private Button _button;
+		private Button _button;
 		[Inject] private IShop _shop;
+
+		private void Awake()
+		{
+			_button = GetComponent<Button>();
+		}
 
 		private void OnEnable()
 		{
