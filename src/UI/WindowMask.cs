@@ -4,31 +4,31 @@ using UnityEngine.UI;
 
 namespace ValviNia.UI
 {
-	/// <summary>
-	/// Dark screen behind windows and the cheats panel.
-	/// </summary>
-	public class WindowMask : MonoBehaviour
-	{
-		[SerializeField] private Image _image;
+    /// <summary>
+    /// Dark screen behind windows and the cheats panel.
+    /// </summary>
+    public class WindowMask : MonoBehaviour
+    {
+        [SerializeField] private Image _image;
 
-		private Tween _tween;
+        private Tween _tween;
 
-		public void Show(float alpha, float duration)
-		{
-			gameObject.SetActive(true);
-			Fade(alpha, duration);
-		}
+        public void Show(float alpha, float duration)
+        {
+            gameObject.SetActive(true);
+            Fade(alpha, duration);
+        }
 
-		public void Hide(float duration)
-		{
-			Fade(0f, duration).OnComplete(() => gameObject.SetActive(false));
-		}
+        public void Hide(float duration)
+        {
+            Fade(0f, duration).OnComplete(() => gameObject.SetActive(false));
+        }
 
-		private Tween Fade(float alpha, float duration)
-		{
-			if (_tween != null) _tween.Kill();
+        private Tween Fade(float alpha, float duration)
+        {
+            if (_tween != null) _tween.Kill();
 
-			return _tween = _image.DOFade(alpha, duration);
-		}
-	}
+            return _tween = _image.DOFade(alpha, duration);
+        }
+    }
 }
