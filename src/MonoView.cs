@@ -39,7 +39,7 @@ namespace ValviNia
 
 		private void OnGUI ()
 		{
-			var e = Event.current;
+			var e = UnityEngine.Event.current;
 			if (e.type != EventType.KeyDown) return;
 			// Key events with no key code, such as typed characters, are ignored.
 			if (e.keyCode == KeyCode.None) return;

@@ -57,7 +57,7 @@ namespace ValviNia.Analytics
 
             // Configures the tracker before the first Send, so the "run" event uses these
             // settings.
-            _tracker.Configuration = new Configuration
+            _tracker.Configuration = new Configuration("1.0", 10, 10)
             {
                 PacketUrl = "http://analytics.example/packet",
                 SingleUrl = "http://analytics.example/in",

@@ -1,6 +1,6 @@
 using ValviNia.Data;
 using ValviNia.Extensions;
-using ValviNia.GPGS.Leaderboards;
+using static ValviNia.GPGS.Leaderboards;
 using ValviNia.Game.Approval;
 using ValviNia.Game.Combinations;
 using ValviNia.Game.Components;

@@ -1,0 +1,7 @@
+namespace ValviNia.Analytics.Tracker
+{
+    public interface IConfigurable
+    {
+        Configuration Configuration { get; set; }
+    }
+}
