@@ -31,7 +31,7 @@ namespace ValviNia.Analytics.Tracker
 
         public void Send(string json)
         {
-            var node = JSONNode.Parse(json);
+            var node = (JSONClass) JSONNode.Parse(json);
 
             if (Configuration != null)
             {
