@@ -108,7 +108,7 @@ namespace ValviNia.IAPs
             }
 			// For example, with no SkuDetails for the item, value stays at -1 and GetDefaultPrice
 			// supplies the price.
-			return Math.Abs((value - (-1)) < 0.1f ) ? GetDefaultPrice(type) : value;
+			return Math.Abs(value - (-1)) < 0.1f ? GetDefaultPrice(type) : value;
 		}
 
 		public string GetCurrency(PurchaseItem item)
