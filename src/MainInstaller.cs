@@ -1,6 +1,9 @@
+using ValviNia.Counters.Views;
 using ValviNia.Sprites;
 using ValviNia.Support;
+using ValviNia.UI;
 using ValviNia.UI.Windows.Daily;
+using TMPro;
 using UnityEngine;
 using Zenject;
 
@@ -22,6 +25,10 @@ namespace ValviNia
 			Container.BindInterfacesAndSelfTo<DailyBonus>().AsSingle();
 			Container.BindInterfacesAndSelfTo<AchievementsWatcher>().AsSingle();
 			Container.Bind<Data.Data>().FromNewComponentOnNewGameObject().WithGameObjectName("Data").AsSingle().NonLazy();
+			// The level labels the progress counter raises on a level up.
+			Container.BindMemoryPool<TextMeshProUGUI, TextPool>()
+				.FromComponentInNewPrefabResource("Prefabs/Pools/ScoresText")
+				.WhenInjectedInto<ProgressCounterView>();
 
 			Rooms.Installer.Install(Container);
 			UI.Windows.Installer.Install(Container);
