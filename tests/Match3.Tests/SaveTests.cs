@@ -50,6 +50,7 @@ namespace Match3.Tests
             Assert.Equal(4321, container.Resolve<CryptedDataHolder<ProgressData>>().Data.Points);
             Assert.Equal(new[] { typeof(FirstStep) }, container.Resolve<CryptedDataHolder<TutorialsData>>().Data.StepsPassed);
             Assert.False(container.Resolve<CryptedDataHolder<SettingsData>>().Data.Music);
+            Directory.Delete(folder, true);
         }
 
         [Fact]
