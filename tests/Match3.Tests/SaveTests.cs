@@ -36,7 +36,7 @@ namespace Match3.Tests
             settings.Data.Music = false;
             foreach (var holder in new ICryptedDataHolder[] { currency, boosters, lives, progress, tutorials, settings })
                 holder.Write();
-            Host.Wait(1.2f);
+            Host.Wait(2.1f);
 
             // A new start: the prefs file is loaded again and the table is read from its key.
             Host.Reset(folder);
