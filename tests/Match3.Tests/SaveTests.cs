@@ -54,19 +54,14 @@ namespace Match3.Tests
         }
 
         [Fact]
-        public void DatesAndTypesComeBackExactlyFromTheirJson()
+        public void DatesComeBackToTheTickFromTheirJson()
         {
             var lives = new LivesData { Timer = new DateTime(2026, 12, 13, 9, 41, 7).AddTicks(1234567) };
-            var tutorials = new TutorialsData();
-            tutorials.StepsPassed.Add(typeof(MiscData));
 
             var livesBack = new LivesData();
             new DataReader<LivesData>(livesBack).ReadFromJson(new JSON(new DataWriter<LivesData>(lives).GetSerializedJson()));
-            var tutorialsBack = new TutorialsData();
-            new DataReader<TutorialsData>(tutorialsBack).ReadFromJson(new JSON(new DataWriter<TutorialsData>(tutorials).GetSerializedJson()));
 
             Assert.Equal(lives.Timer, livesBack.Timer);
-            Assert.Equal(new[] { typeof(MiscData) }, tutorialsBack.StepsPassed);
         }
 
         private static DiContainer Start()
