@@ -23,6 +23,9 @@ namespace ValviNia.Rooms
         [Inject]
         private ZenjectSceneLoader _sceneLoader;
 
+        [Inject]
+        private DiContainer _container;
+
         public Vector3 Position
         {
             get { return transform.position; }
@@ -75,6 +78,9 @@ namespace ValviNia.Rooms
             {
                 if (scene.name != _scene) return;
                 SceneManager.sceneUnloaded -= onUnloaded;
+                // The child scene re-injected the shared singletons with its bindings; they get this
+                // scene's back.
+                ReInstaller.Install(_container);
                 if (callback != null) callback();
             };
             SceneManager.sceneUnloaded += onUnloaded;
