@@ -1,9 +1,6 @@
-using System.IO;
-using Match3.Player;
 using ValviNia.Rooms;
 using ValviNia.Signals;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Zenject;
 
@@ -14,10 +11,7 @@ namespace Match3.Tests
         [Fact]
         public void SplashesAndPreloaderLeadToTheMenuRoom()
         {
-            Host.Reset(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()));
-            Scenes.Register();
-            SceneManager.LoadScene(0);
-            Host.Frame();
+            Game.Launch();
             var loaded = false;
             ProjectContext.Instance.Container.Resolve<AppLoaded>().Listen(() => loaded = true);
 

@@ -1,0 +1,48 @@
+using System.IO;
+using Match3.Player;
+using Mitaro.Obscuring;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Match3.Tests
+{
+    // Starts the game as the player does (its scenes, scene 0 unless another is named), each test on a
+    // data folder of its own, and runs it past the splashes and the preloader.
+    public static class Game
+    {
+        public static string Folder { get; private set; }
+
+        // A new player: an empty data folder and an empty save table.
+        public static void Start(string scene = null)
+        {
+            Launch(scene);
+            Host.Wait(15);
+        }
+
+        // A new player's first frame: the start scene is loaded and nothing has run yet.
+        public static void Launch(string scene = null)
+        {
+            Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Host.Reset(Folder);
+            CryptedPrefs.DeleteAll();
+            Load(scene);
+        }
+
+        // The same player starting the game again: the save table is read back from PlayerPrefs.
+        public static void Restart(string scene = null)
+        {
+            Host.Reset(Folder);
+            CryptedPrefs.Read();
+            Load(scene);
+            Host.Wait(15);
+        }
+
+        static void Load(string scene)
+        {
+            Scenes.Register();
+            if (scene == null) SceneManager.LoadScene(0);
+            else SceneManager.LoadScene(scene);
+            Host.Frame();
+        }
+    }
+}
