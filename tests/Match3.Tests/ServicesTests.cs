@@ -1,9 +1,16 @@
+using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using Match3.Player;
 using Mitaro.Obscuring;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using ValviNia;
+using ValviNia.Analytics.Tracker;
 using Xunit;
 
 namespace Match3.Tests
@@ -37,6 +44,63 @@ namespace Match3.Tests
             SceneManager.LoadScene(0);
             Host.Wait(15);
             Assert.Equal(600, Resource.Get(Resource.Type.Coins));
+        }
+    
+        [Fact]
+        public void EventsKeptWhileTheServerIsDownReachItLaterInPacketsWithFillersFields()
+        {
+            Game.Start();
+            var storage = EventTracker.Instance.EventStorage;
+            Host.Pause();
+            Host.Resume();
+            Thread.Sleep(500);
+            Host.Frame();
+            Assert.Contains(storage.Get(), e => e["event_id"].Value == "10.4");
+
+            var server = StartServer();
+            try
+            {
+                Until(() => !storage.Get().Any());
+                Host.Pause();
+                Until(() => File.ReadAllText(Path.Combine(Game.Folder, "analytics.log")).Contains("event_id=10.4&"));
+            }
+            finally
+            {
+                server.Kill();
+            }
+            var log = File.ReadAllLines(Path.Combine(Game.Folder, "analytics.log")).Select(WebUtility.UrlDecode).ToArray();
+            Assert.Contains(log, line => line.StartsWith("/packet ") && line.Contains("\"event_id\":\"10.4\""));
+            Assert.Contains(log, line => line.StartsWith("/in ") && line.Contains("event_id=10.4&") && line.Contains("app_version=1.0-1&") &&
+                                         line.Contains("device_model=Editor&") && line.Contains("device_language=English&") &&
+                                         line.Contains("balance_coin=500&") && line.Contains("level=1&") && line.Contains("location_mode=N/A&"));
+        }
+
+        // The analytics server stand-in on 127.0.0.1:80, logging into the game's data folder.
+        static Process StartServer()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Match3.sln"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            var start = new ProcessStartInfo("dotnet", Path.Combine(root, "stubs/AnalyticsServer/bin/Debug/net10.0/AnalyticsServer.dll")) { RedirectStandardOutput = true };
+            start.Environment["MATCH3_DATA"] = Game.Folder;
+            var server = Process.Start(start);
+            server.BeginOutputReadLine();
+            Until(() =>
+            {
+                try { new TcpClient("127.0.0.1", 80).Dispose(); return true; }
+                catch (SocketException) { return false; }
+            });
+            return server;
+        }
+
+        // Runs frames until the condition holds, giving the tracker's web requests real time.
+        static void Until(Func<bool> done)
+        {
+            for (var i = 0; i < 300 && !done(); i++)
+            {
+                Thread.Sleep(30);
+                Host.Frame();
+            }
+            Assert.True(done());
         }
     }
 }
