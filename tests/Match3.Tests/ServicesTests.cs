@@ -62,17 +62,52 @@ namespace Match3.Tests
             {
                 Until(() => !storage.Get().Any());
                 Host.Pause();
-                Until(() => File.ReadAllText(Path.Combine(Game.Folder, "analytics.log")).Contains("event_id=10.4&"));
+                Until(() => ServerLog().Contains("event_id=10.4&"));
             }
             finally
             {
                 server.Kill();
+                server.WaitForExit();
             }
-            var log = File.ReadAllLines(Path.Combine(Game.Folder, "analytics.log")).Select(WebUtility.UrlDecode).ToArray();
+            var log = ServerLog().Split('\n').Select(WebUtility.UrlDecode).ToArray();
             Assert.Contains(log, line => line.StartsWith("/packet ") && line.Contains("\"event_id\":\"10.4\""));
             Assert.Contains(log, line => line.StartsWith("/in ") && line.Contains("event_id=10.4&") && line.Contains("app_version=1.0-1&") &&
                                          line.Contains("device_model=Editor&") && line.Contains("device_language=English&") &&
                                          line.Contains("balance_coin=500&") && line.Contains("level=1&") && line.Contains("location_mode=N/A&"));
+        }
+
+        [Fact]
+        public void TrackerTestScreenSendsEventsAndPacketsToTheLocalServer()
+        {
+            Game.Launch("TrackerTest");
+            var storage = EventTracker.Instance.EventStorage;
+            var server = StartServer();
+            try
+            {
+                Host.Tap("Send event");
+                Host.Tap("Fail event");
+                Until(() => ServerLog().Contains("/in event=test&number=0&") && storage.Get().Count() == 1);
+                Host.Tap("Send packet");
+                Until(() => !storage.Get().Any());
+                Host.Tap("EventEmitter on: False");
+                Until(() => storage.Get().Any() || ServerLog().Contains("number=2&"));
+                Host.Tap("EventEmitter on: True");
+                Thread.Sleep(300);
+                Host.Tap("Delete events");
+                Assert.Empty(storage.Get());
+            }
+            finally
+            {
+                server.Kill();
+                server.WaitForExit();
+            }
+            Assert.Contains(ServerLog().Split('\n').Select(WebUtility.UrlDecode), line => line.StartsWith("/packet ") && line.Contains("\"number\":\"1\""));
+        }
+
+        static string ServerLog()
+        {
+            var log = Path.Combine(Game.Folder, "analytics.log");
+            return File.Exists(log) ? File.ReadAllText(log) : "";
         }
 
         // The analytics server stand-in on 127.0.0.1:80, logging into the game's data folder.
