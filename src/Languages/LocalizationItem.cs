@@ -19,6 +19,7 @@ namespace ValviNia.Languages
 		TutorialForthStep,
 		TutorialFifthStep,
 		Time,
+		Moves,
 		Approval1,
 		Approval2,
 		Approval3,
