@@ -13,22 +13,14 @@ namespace ValviNia.UI.Windows.Shop
 	{
 		[SerializeField] private int _coins = 20;
 
-		private Button _button;
-
-		private void Awake()
+		private void Start()
 		{
-			_button = GetComponent<Button>();
+			GetComponent<Button>().onClick.AddListener(OnClick);
 		}
 
 		private void OnEnable()
 		{
-			_button.interactable = VideoAds.Ready;
-			_button.onClick.AddListener(OnClick);
-		}
-
-		private void OnDisable()
-		{
-			_button.onClick.RemoveListener(OnClick);
+			GetComponent<Button>().interactable = VideoAds.Ready;
 		}
 
 		private void OnClick()
@@ -40,7 +32,7 @@ namespace ValviNia.UI.Windows.Shop
 			{
 				Events.PaidAdFinish(VideoAds.PLUGIN_NAME, this, success ? "fully viewed" : "failed");
 
-				_button.interactable = VideoAds.Ready;
+				GetComponent<Button>().interactable = VideoAds.Ready;
 
 				if (!success) return;
 

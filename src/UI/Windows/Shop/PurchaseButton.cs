@@ -17,23 +17,12 @@ namespace ValviNia.UI.Windows.Shop
 		[SerializeField] private PurchaseItem _item;
 		[SerializeField] private TextMeshProUGUI _price;
 
-		private Button _button;
 		[Inject] private IShop _shop;
 
-		private void Awake()
+		private void Start()
 		{
-			_button = GetComponent<Button>();
-		}
-
-		private void OnEnable()
-		{
+			GetComponent<Button>().onClick.AddListener(OnClick);
 			_price.text = _shop.GetPrice(_item).ToString(CultureInfo.InvariantCulture);
-			_button.onClick.AddListener(OnClick);
-		}
-
-		private void OnDisable()
-		{
-			_button.onClick.RemoveListener(OnClick);
 		}
 
 		private void OnClick()
