@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Match3.Player;
 using Mitaro.Obscuring;
@@ -11,6 +12,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using ValviNia;
 using ValviNia.Analytics.Tracker;
+using ValviNia.Languages;
 using Xunit;
 
 namespace Match3.Tests
@@ -102,6 +104,37 @@ namespace Match3.Tests
                 server.WaitForExit();
             }
             Assert.Contains(ServerLog().Split('\n').Select(WebUtility.UrlDecode), line => line.StartsWith("/packet ") && line.Contains("\"number\":\"1\""));
+        }
+
+        [Fact]
+        public void PausingWithFewerThanFiveLivesSchedulesTheRemindersAndResumingCancelsThem()
+        {
+            Game.Start();
+            Resource.AddModel(Resource.Type.Lives, -2);
+
+            var now = DateTime.Now;
+            var printed = Printed(Host.Pause);
+            var reminders = Regex.Matches(printed, @"time:(.*)\ntitle:ValviNia\nmessage:(.*)\n")
+                .Select(m => (after: DateTime.Parse(m.Groups[1].Value) - now, text: m.Groups[2].Value)).ToList();
+
+            // Only reminders falling between 10:00 and 20:59 are kept; the comeback ones skip day 1.
+            bool Daytime(DateTime time) => time.Hour > 9 && time.Hour < 21;
+            var lives = reminders.Where(r => r.text == Localization.GetText(LocalizationItem.PushLives)).ToList();
+            Assert.Equal(Daytime(now.AddHours(1)) ? 1 : 0, lives.Count);
+            Assert.All(lives, r => Assert.InRange(r.after.TotalSeconds, 3590, 3601));
+            Assert.Equal(Daytime(now) ? new[] { 2, 5, 7, 10, 14, 17, 21 } : new int[0],
+                reminders.Except(lives).Select(r => (int) Math.Round(r.after.TotalDays)));
+            Assert.Contains("CancelAllNotifications", Printed(Host.Resume));
+        }
+
+        static string Printed(Action action)
+        {
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { action(); }
+            finally { Console.SetOut(console); }
+            return output.ToString().Replace("\r", "");
         }
 
         static string ServerLog()
