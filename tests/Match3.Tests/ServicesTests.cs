@@ -13,6 +13,8 @@ using UnityEngine.SceneManagement;
 using ValviNia;
 using ValviNia.Analytics.Tracker;
 using ValviNia.Languages;
+using ValviNia.UI.Windows;
+using ValviNia.UI.Windows.Rate;
 using Xunit;
 
 namespace Match3.Tests
@@ -125,6 +127,21 @@ namespace Match3.Tests
             Assert.Equal(Daytime(now) ? new[] { 2, 5, 7, 10, 14, 17, 21 } : new int[0],
                 reminders.Except(lives).Select(r => (int) Math.Round(r.after.TotalDays)));
             Assert.Contains("CancelAllNotifications", Printed(Host.Resume));
+        }
+
+        [Fact]
+        public void LowRatingOpensTheSupportMailWithTheDeviceIdVersionAndModel()
+        {
+            Game.Start();
+            WindowsManager.Open<RateWindow>();
+            Host.Wait(1);
+            Host.Tap("Star2");
+
+            var url = Printed(() => Host.Tap("accept")).Trim();
+
+            Assert.StartsWith("open url: mailto:android.support@mail.example?subject=", url);
+            Assert.Contains("Id: " + SystemInfo.deviceUniqueIdentifier + "\nVersion: 1.0-1\nDevice: " + SystemInfo.deviceModel + "\n",
+                Uri.UnescapeDataString(url));
         }
 
         static string Printed(Action action)
