@@ -666,6 +666,14 @@ namespace UnityEngine
             Frame();
         }
 
+        // The text of the input field at PATH (or in its children), as if typed.
+        public static void Type(string path, string text)
+        {
+            var field = Resolve(path)?.GetComponentInChildren<TMPro.TMP_InputField>() ?? throw new ArgumentException("nothing to type in at " + path);
+            field.text = text;
+            Frame();
+        }
+
         // Pointer down on the first, held while it enters the second, released.
         public static void Drag(string from, string to)
         {
@@ -730,6 +738,7 @@ namespace UnityEngine
                 switch (c)
                 {
                     case TMPro.TMP_Text t: sb.Append(" \"").Append(t.text?.Replace("\n", "\\n")).Append('"'); break;
+                    case TMPro.TMP_InputField f: sb.Append(" \"").Append(f.text).Append('"'); break;
                     case Image i when i.sprite != null: sb.Append(" sprite=").Append(i.sprite.name); break;
                     case SpriteRenderer r when r.sprite != null: sb.Append(" sprite=").Append(r.sprite.name); break;
                     case Animator a when a.ints.Count > 0: sb.Append(' ').Append(string.Join(" ", a.ints.Select(p => p.Key + "=" + p.Value))); break;
@@ -750,6 +759,7 @@ namespace UnityEngine
                 switch (words[0])
                 {
                     case "tap" when words.Length > 1: Tap(string.Join(" ", words.Skip(1))); return "";
+                    case "type" when words.Length > 2: Type(words[1], string.Join(" ", words.Skip(2))); return "";
                     case "drag" when words.Length == 3: Drag(words[1], words[2]); return "";
                     case "key" when words.Length == 2: Key(words[1]); return "";
                     case "wait" when words.Length == 2:
@@ -765,7 +775,7 @@ namespace UnityEngine
             {
                 return e.Message;
             }
-            return "commands: tap PATH, drag PATH PATH, key NAME, wait SECONDS, screen [PATH], pause, resume, quit";
+            return "commands: tap PATH, type PATH TEXT, drag PATH PATH, key NAME, wait SECONDS, screen [PATH], pause, resume, quit";
         }
     }
 }

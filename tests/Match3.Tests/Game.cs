@@ -2,6 +2,7 @@ using System.IO;
 using Match3.Player;
 using Mitaro.Obscuring;
 using UnityEngine;
+using ValviNia.Analytics.Tracker;
 using UnityEngine.SceneManagement;
 
 namespace Match3.Tests
@@ -12,7 +13,7 @@ namespace Match3.Tests
     {
         public static string Folder { get; private set; }
 
-        // A new player: an empty data folder and an empty save table.
+        // A new player: an empty data folder, an empty save table and no stored analytics events.
         public static void Start(string scene = null)
         {
             Launch(scene);
@@ -25,6 +26,7 @@ namespace Match3.Tests
             Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Host.Reset(Folder);
             CryptedPrefs.DeleteAll();
+            CachedPlayerPrefs.DeleteAll();
             Load(scene);
         }
 

@@ -59,7 +59,7 @@ namespace Match3.Tests
             Host.Resume();
             Thread.Sleep(500);
             Host.Frame();
-            Assert.Contains(storage.Get(), e => e["event_id"].Value == "10.4");
+            Assert.Contains(storage.Get(), e => e.ToString().Contains("\"event_id\":\"10.4\""));
 
             var server = StartServer();
             try
