@@ -601,11 +601,18 @@ namespace UnityEngine
             {
                 var t = g.transform;
                 for (var i = parts.Length - 1; i >= 0; i--, t = t.parentField)
-                    if (t == null || t.gameObject.name != parts[i]) return false;
+                    if (t == null || t.gameObject.name != parts[i] && (!parts[i].EndsWith("]") || Indexed(t) != parts[i])) return false;
                 return true;
             }).ToList();
             var active = all.Where(g => g.activeInHierarchy).ToList();
             return active.Count > 0 ? active : all;
+        }
+
+        // "Name[k]": the k-th (from 0) of the children of one parent that share that name; null when unshared.
+        static string Indexed(Transform t)
+        {
+            var same = t.parentField?.children.Where(c => c.gameObject.name == t.gameObject.name).ToList();
+            return same == null || same.Count < 2 ? null : t.gameObject.name + "[" + same.IndexOf(t) + "]";
         }
 
         static GameObject Resolve(string path)
@@ -717,7 +724,7 @@ namespace UnityEngine
         static void Print(GameObject go, int depth, StringBuilder sb)
         {
             if (!go.activeInHierarchy) return;
-            sb.Append(' ', depth * 2).Append(go.name);
+            sb.Append(' ', depth * 2).Append(Indexed(go.transform) ?? go.name);
             var shown = go.components.Skip(1).Where(c => !(c is Behaviour b) || b.enabled).ToList();
             if (shown.Count > 0) sb.Append(" [").Append(string.Join(", ", shown.Select(c => c.GetType().Name))).Append(']');
             foreach (var c in shown)
