@@ -3,6 +3,7 @@ using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using ValviNia.Game;
 using ValviNia.Game.Combinations;
+using ValviNia.Game.Destructions;
 using ValviNia.Game.Field;
 using ValviNia.Game.Items.Model;
 using ValviNia.Rooms;
@@ -41,6 +42,58 @@ namespace Match3.Tests
 
         static bool Sent(string id) => Enumerable.Range(0, CachedPlayerPrefs.GetInt("lastEventIndex") + 1)
             .Any(i => CachedPlayerPrefs.GetString("event_" + i).Contains("\"event_id\":\"" + id + "\""));
+
+
+        // The base has no run and no scoring swap; a map changes colours only (as the tile cheats do).
+        static readonly string[] Base = { "RBGPOYR", "GPOYRBG", "OYRBGPO", "RBGPOYR", "GPOYRBG", "OYRBGPO", "RBGPOYR", "GPOYRBG" };
+
+        static void Paint(params (int i, int j, char c)[] changes)
+        {
+            for (var j = 0; j < 8; j++)
+                for (var i = 0; i < 7; i++)
+                    Set(i, j, (ItemColor)"RBGPOY".IndexOf(Base[j][i]));
+            foreach (var (i, j, c) in changes) Set(i, j, (ItemColor)"RBGPOY".IndexOf(c));
+        }
+
+        static void Set(int i, int j, ItemColor color)
+        {
+            var item = Field[i, j].Item;
+            ((IColorable)item).SetColor(color);
+            ((IColorable)Container.Resolve<Field.View>()[item]).SetColor(color);
+            Special(i, j, SuperType.Simple);
+        }
+
+        static void Special(int i, int j, SuperType type)
+        {
+            var item = Field[i, j].Item;
+            ((ISuperable)item).SetSuperType(type);
+            ((ISuperable)Container.Resolve<Field.View>()[item]).SetSuperType(type);
+        }
+
+        static void Swap(int i1, int j1, int i2, int j2)
+        {
+            Host.Tap(Tile(i1, j1));
+            Host.Tap(Tile(i2, j2));
+            Host.Wait(3);
+        }
+
+        static SuperType Super(int i, int j) => ((ISuperable)Field[i, j].Item).SuperType;
+        static bool Plate(int i, int j) => Field[i, j].Bottom != null;
+
+        static string Board()
+        {
+            var sb = new System.Text.StringBuilder();
+            for (var j = 0; j < 8; j++)
+            {
+                for (var i = 0; i < 7; i++)
+                {
+                    var it = Field[i, j].Item;
+                    sb.Append(it == null ? "." : "RBGPOY"[(int)((IColorable)it).Color].ToString() + (int)((ISuperable)it).SuperType).Append(Plate(i, j) ? "_ " : "  ");
+                }
+                sb.Append('\n');
+            }
+            return sb.ToString();
+        }
 
         [Fact]
         public void EachModeStartsOnAFullBoardWithNoReadyMatch()
@@ -81,6 +134,65 @@ namespace Match3.Tests
             Assert.Equal("60", Text("Scores/AmountText"));
             Assert.All(Field.GetAllCells(), cell => Assert.NotNull(cell.Item));
             Assert.False(Field.HasCombinations());
+        }
+    
+        [Fact]
+        public void AFourRunLeavesALinePieceThatClearsItsRow()
+        {
+            Play("PlayClassic");
+            Paint((0, 7, 'B'), (1, 7, 'B'), (3, 7, 'B'), (2, 6, 'B'));
+
+            Swap(2, 6, 2, 7);
+            Assert.Equal(SuperType.HLong, Super(2, 7));
+            Assert.False(Plate(0, 7) || Plate(1, 7) || Plate(3, 7));
+            Assert.True(Plate(4, 7));
+
+            // A run through the line piece sets it off.
+            Paint((2, 7, 'B'), (2, 5, 'B'), (3, 6, 'B'));
+            Special(2, 7, SuperType.HLong);
+            Swap(3, 6, 2, 6);
+            Assert.All(Enumerable.Range(0, 7), i => Assert.False(Plate(i, 7)));
+        }
+
+        static int Cleared(System.Collections.Generic.IEnumerable<DestroyGroup> groups) =>
+            groups.Sum(g => g.Nodes.Sum(n => (n.Cell != null ? 1 : 0) + (n.Group != null ? Cleared(new[] { n.Group }) : 0)));
+
+        [Fact]
+        public void RunsMakeSpecialsAndSwappedSpecialsClearAsTheRulesSay()
+        {
+            Play("PlayClassic");
+            var combinator = Container.Resolve<Combinator>();
+            var maker = Container.Resolve<GroupMaker>();
+
+            foreach (var (run, type) in new[]
+            {
+                (new[] { (0, 7, 'B'), (1, 7, 'B'), (2, 7, 'B'), (3, 7, 'B') }, SuperType.HLong),
+                (new[] { (0, 0, 'Y'), (0, 1, 'Y'), (0, 2, 'Y'), (0, 3, 'Y') }, SuperType.VLong),
+                (new[] { (1, 4, 'B'), (2, 4, 'B'), (3, 4, 'B'), (3, 6, 'B') }, SuperType.Cross),
+                (new[] { (0, 0, 'B'), (1, 0, 'B'), (2, 0, 'B'), (3, 0, 'B'), (4, 0, 'B') }, SuperType.SuperLong),
+            })
+            {
+                Paint(run);
+                Assert.Equal(type, maker.DivideIntoGroups(combinator.FindSimpleCombinations()).Single().TargetSuperType);
+            }
+
+            // (3,3) and its neighbour (4,3), an orange tile; the base has ten orange tiles.
+            foreach (var (first, second, cleared) in new[]
+            {
+                (SuperType.SuperLong, SuperType.Simple, 1 + 10),
+                (SuperType.SuperLong, SuperType.SuperLong, 56),
+                (SuperType.SuperLong, SuperType.VLong, 1 + 4 * 8),
+                (SuperType.Cross, SuperType.Cross, 4 * 3),
+                (SuperType.Cross, SuperType.HLong, 3 * 7),
+                (SuperType.HLong, SuperType.HLong, 7 + 8 - 1),
+            })
+            {
+                Paint();
+                Special(3, 3, first);
+                Special(4, 3, second);
+                var container = combinator.FindCombinationsAfterSwap(Field[3, 3].Item, Field[4, 3].Item);
+                Assert.Equal(cleared, Cleared(maker.DivideIntoGroups(container)));
+            }
         }
     }
 }
