@@ -71,7 +71,8 @@ namespace ValviNia.Tutorials
     }
 
     /// <summary>
-    /// Only fires the pass; it does not hide the view or dispose, and that makes SecondStep appear.
+    /// Only fires the pass and stops counting as active; it does not hide the view or dispose, and
+    /// that makes SecondStep appear.
     /// </summary>
     public class FirstStep : TutorialStep
     {
@@ -102,6 +103,7 @@ namespace ValviNia.Tutorials
         protected override void OnViewClick ()
         {
             Passed.Fire(GetType());
+            Active = false;
         }
 
         protected override void ShowView (bool updateGranny = true)
