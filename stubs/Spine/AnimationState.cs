@@ -33,6 +33,9 @@ namespace Spine
 
         public event Action<TrackEntry> Complete;
 
+        // What track 0 plays, for the screen.
+        internal string Current => _tracks.TryGetValue(0, out var entry) ? entry.animation.Name : null;
+
         public TrackEntry SetAnimation(int trackIndex, string animationName, bool loop)
         {
             var entry = new TrackEntry {animation = new Animation(animationName), Loop = loop};

@@ -729,6 +729,7 @@ namespace UnityEngine
                     case SpriteRenderer r when r.sprite != null: sb.Append(" sprite=").Append(r.sprite.name); break;
                     case Animator a when a.ints.Count > 0: sb.Append(' ').Append(string.Join(" ", a.ints.Select(p => p.Key + "=" + p.Value))); break;
                     case Button b when !b.interactable: sb.Append(" (not interactable)"); break;
+                    case Spine.Unity.SkeletonAnimation s when s.AnimationState.Current != null: sb.Append(" anim=").Append(s.AnimationState.Current); break;
                 }
             }
             sb.Append('\n');

@@ -1,0 +1,73 @@
+using System;
+using Mitaro.Obscuring;
+using ValviNia;
+using ValviNia.Data;
+using ValviNia.Rooms;
+using ValviNia.Tutorials;
+using ValviNia.UI.Wheel;
+using UnityEngine;
+using Xunit;
+using Zenject;
+
+namespace Match3.Tests
+{
+    public class MetaTests
+    {
+        static CryptedDataHolder<T> Holder<T>() where T : ICryptedPrefsData, new() => ProjectContext.Instance.Container.Resolve<CryptedDataHolder<T>>();
+
+        // A player past the tutorial who has had today's daily bonus, in the menu.
+        static void Menu()
+        {
+            Game.Launch();
+            Holder<DailyData>().Data.LastShowTime = DateTime.Now;
+            Holder<DailyData>().Write();
+            Holder<TutorialsData>().Data.StepsPassed.AddRange(new[] { typeof(FirstStep), typeof(SecondStep), typeof(ThirdStep), typeof(ForthStep), typeof(FifthStep) });
+            Holder<TutorialsData>().Write();
+            Host.Wait(15);
+        }
+
+        [Fact]
+        public void WheelUnlocksRollsASpinForARewardAndAsksTheShopWithoutOne()
+        {
+            Menu();
+            Host.Tap("WheelButton");
+            Host.Wait(3);
+            Assert.Equal("Menu", RoomManager.Current);
+
+            Holder<WheelData>().Data.Locked = false;
+            Host.Wait(1);
+            Host.Tap("WheelButton");
+            Host.Wait(4);
+            Assert.Equal("Wheel", RoomManager.Current);
+
+            Resource.SetModel(Resource.Type.Spin, 1);
+            Resource.SetModel(Resource.Type.Coins, 0);
+            var rewards = Resource.Get(Resource.Type.Lives) + Resource.Get(Resource.Type.Pin) + Resource.Get(Resource.Type.Turner) + Resource.Get(Resource.Type.Blender);
+            var reward = Wheel.Reward.Error;
+            Wheel.OnRoll += r => reward = r;
+            Host.Tap("RollButton");
+            Host.Frame();
+            Assert.Contains("anim=RouletteRoll", Host.Screen("WheelGranny"));
+            Host.Wait(3.1f);
+            var won = reward != Wheel.Reward.Empty1 && reward != Wheel.Reward.Empty2;
+            Assert.Contains(won ? "anim=RouletteWin" : "anim=RouletteLose", Host.Screen("WheelGranny"));
+            Assert.Equal(0, Resource.Get(Resource.Type.Spin));
+            var paid = Resource.Get(Resource.Type.Lives) + Resource.Get(Resource.Type.Pin) + Resource.Get(Resource.Type.Turner) + Resource.Get(Resource.Type.Blender) - rewards;
+            Assert.Equal(!won ? 0 : reward.ToString().EndsWith("X2") ? 2 : 1, paid);
+
+            // No spin and no coins to buy one: the shop is asked, nothing rolls.
+            reward = Wheel.Reward.Error;
+            Host.Tap("RollButton");
+            Host.Wait(1);
+            Assert.Equal(Wheel.Reward.Error, reward);
+            Assert.Equal(0, Resource.Get(Resource.Type.Spin));
+            Assert.Contains("ShopWindow", Host.Screen("Windows"));
+
+            Host.Tap("ShopWindow(Clone)/closeButton");
+            Host.Wait(2);
+            Host.Key("Escape");
+            Host.Wait(5);
+            Assert.Equal("Menu", RoomManager.Current);
+        }
+    }
+}
