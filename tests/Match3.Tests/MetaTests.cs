@@ -1,6 +1,10 @@
 using System;
+using System.IO;
+using System.Linq;
 using Mitaro.Obscuring;
 using ValviNia;
+using ValviNia.Achievements;
+using ValviNia.Counters;
 using ValviNia.Data;
 using ValviNia.Rooms;
 using ValviNia.Tutorials;
@@ -68,6 +72,27 @@ namespace Match3.Tests
             Host.Key("Escape");
             Host.Wait(5);
             Assert.Equal("Menu", RoomManager.Current);
+        }
+
+        [Fact]
+        public void LevelsUnlockAnAchievementThatPaysReachesTheServiceAndIsListedWithProgress()
+        {
+            Menu();
+            var lives = Resource.Get(Resource.Type.Lives);
+
+            // Level 1 to 2 counts two levels: FirstSteps (2) unlocks, JustTheBeginning (5) is at 40%.
+            Holder<ProgressData>().Data.Points = Levels.LevelToPoints(2) + 1;
+            Host.Wait(6);
+            Assert.Contains("icon [Image] sprite=FirstSteps", Host.Screen("AchievementPopup(Clone)"));
+            Assert.Equal(lives + 1, Resource.Get(Resource.Type.Lives));
+            Assert.Contains("ACHIEVEMENT_ID_FIRST_STEPS", File.ReadAllText(Path.Combine(Game.Folder, "gpgs-achievements")));
+
+            Host.Tap("AchievementsButton");
+            Host.Wait(8);
+            var list = Host.Screen("AchievementsWindow(Clone)");
+            Assert.Contains("title [TextMeshProUGUI] \"First steps\"", list);
+            Assert.Contains("progress [TextMeshProUGUI] \"40.00%\"", list);
+            Assert.Equal(AchievementsManager.Achievements.Count, list.Split('\n').Count(l => l.Contains("AchievementItem(Clone)")));
         }
     }
 }
