@@ -1,0 +1,174 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Match3.Player;
+using Mitaro.Obscuring;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using ValviNia;
+using ValviNia.Analytics.Tracker;
+using ValviNia.Languages;
+using Xunit;
+
+namespace Match3.Tests
+{
+    public class ServicesTests
+    {
+        const string SaveKey = "a===@c34";
+
+        [Fact]
+        public void EarningsAreFlushedEncryptedMirroredToTheCloudAndComeBackOnANewInstall()
+        {
+            Game.Start();
+            var cloud = Path.Combine(Game.Folder, "gpgs-save-save");
+            Resource.AddModel(Resource.Type.Coins, 100);
+            Host.Wait(2);
+            var saved = PlayerPrefs.GetString(SaveKey);
+            Assert.Equal(saved, File.ReadAllText(cloud));
+            Resource.AddModel(Resource.Type.Pin, 4);
+            Host.Pause();
+            Assert.NotEqual(saved, PlayerPrefs.GetString(SaveKey));
+            Assert.DoesNotContain("oins", PlayerPrefs.GetString(SaveKey));
+
+            Game.Restart();
+            Assert.Equal(600, Resource.Get(Resource.Type.Coins));
+
+            // A new install: the prefs are gone, the signed-in player's cloud copy is not.
+            File.Delete(Path.Combine(Game.Folder, "PlayerPrefs.txt"));
+            Host.Reset(Game.Folder);
+            CryptedPrefs.DeleteAll();
+            Scenes.Register();
+            SceneManager.LoadScene(0);
+            Host.Wait(15);
+            Assert.Equal(600, Resource.Get(Resource.Type.Coins));
+        }
+    
+        [Fact]
+        public void EventsKeptWhileTheServerIsDownReachItLaterInPacketsWithFillersFields()
+        {
+            Game.Start();
+            var storage = EventTracker.Instance.EventStorage;
+            Host.Pause();
+            Host.Resume();
+            Thread.Sleep(500);
+            Host.Frame();
+            Assert.Contains(storage.Get(), e => e["event_id"].Value == "10.4");
+
+            var server = StartServer();
+            try
+            {
+                Until(() => !storage.Get().Any());
+                Host.Pause();
+                Until(() => ServerLog().Contains("event_id=10.4&"));
+            }
+            finally
+            {
+                server.Kill();
+                server.WaitForExit();
+            }
+            var log = ServerLog().Split('\n').Select(WebUtility.UrlDecode).ToArray();
+            Assert.Contains(log, line => line.StartsWith("/packet ") && line.Contains("\"event_id\":\"10.4\""));
+            Assert.Contains(log, line => line.StartsWith("/in ") && line.Contains("event_id=10.4&") && line.Contains("app_version=1.0-1&") &&
+                                         line.Contains("device_model=Editor&") && line.Contains("device_language=English&") &&
+                                         line.Contains("balance_coin=500&") && line.Contains("level=1&") && line.Contains("location_mode=N/A&"));
+        }
+
+        [Fact]
+        public void TrackerTestScreenSendsEventsAndPacketsToTheLocalServer()
+        {
+            Game.Launch("TrackerTest");
+            var storage = EventTracker.Instance.EventStorage;
+            var server = StartServer();
+            try
+            {
+                Host.Tap("Send event");
+                Host.Tap("Fail event");
+                Until(() => ServerLog().Contains("/in event=test&number=0&") && storage.Get().Count() == 1);
+                Host.Tap("Send packet");
+                Until(() => !storage.Get().Any());
+                Host.Tap("EventEmitter on: False");
+                Until(() => storage.Get().Any() || ServerLog().Contains("number=2&"));
+                Host.Tap("EventEmitter on: True");
+                Thread.Sleep(300);
+                Host.Tap("Delete events");
+                Assert.Empty(storage.Get());
+            }
+            finally
+            {
+                server.Kill();
+                server.WaitForExit();
+            }
+            Assert.Contains(ServerLog().Split('\n').Select(WebUtility.UrlDecode), line => line.StartsWith("/packet ") && line.Contains("\"number\":\"1\""));
+        }
+
+        [Fact]
+        public void PausingWithFewerThanFiveLivesSchedulesTheRemindersAndResumingCancelsThem()
+        {
+            Game.Start();
+            Resource.AddModel(Resource.Type.Lives, -2);
+
+            var now = DateTime.Now;
+            var printed = Printed(Host.Pause);
+            var reminders = Regex.Matches(printed, @"time:(.*)\ntitle:ValviNia\nmessage:(.*)\n")
+                .Select(m => (after: DateTime.Parse(m.Groups[1].Value) - now, text: m.Groups[2].Value)).ToList();
+
+            // Only reminders falling between 10:00 and 20:59 are kept; the comeback ones skip day 1.
+            bool Daytime(DateTime time) => time.Hour > 9 && time.Hour < 21;
+            var lives = reminders.Where(r => r.text == Localization.GetText(LocalizationItem.PushLives)).ToList();
+            Assert.Equal(Daytime(now.AddHours(1)) ? 1 : 0, lives.Count);
+            Assert.All(lives, r => Assert.InRange(r.after.TotalSeconds, 3590, 3601));
+            Assert.Equal(Daytime(now) ? new[] { 2, 5, 7, 10, 14, 17, 21 } : new int[0],
+                reminders.Except(lives).Select(r => (int) Math.Round(r.after.TotalDays)));
+            Assert.Contains("CancelAllNotifications", Printed(Host.Resume));
+        }
+
+        static string Printed(Action action)
+        {
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { action(); }
+            finally { Console.SetOut(console); }
+            return output.ToString().Replace("\r", "");
+        }
+
+        static string ServerLog()
+        {
+            var log = Path.Combine(Game.Folder, "analytics.log");
+            return File.Exists(log) ? File.ReadAllText(log) : "";
+        }
+
+        // The analytics server stand-in on 127.0.0.1:80, logging into the game's data folder.
+        static Process StartServer()
+        {
+            var root = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "Match3.sln"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            var start = new ProcessStartInfo("dotnet", Path.Combine(root, "stubs/AnalyticsServer/bin/Debug/net10.0/AnalyticsServer.dll")) { RedirectStandardOutput = true };
+            start.Environment["MATCH3_DATA"] = Game.Folder;
+            var server = Process.Start(start);
+            server.BeginOutputReadLine();
+            Until(() =>
+            {
+                try { new TcpClient("127.0.0.1", 80).Dispose(); return true; }
+                catch (SocketException) { return false; }
+            });
+            return server;
+        }
+
+        // Runs frames until the condition holds, giving the tracker's web requests real time.
+        static void Until(Func<bool> done)
+        {
+            for (var i = 0; i < 300 && !done(); i++)
+            {
+                Thread.Sleep(30);
+                Host.Frame();
+            }
+            Assert.True(done());
+        }
+    }
+}
