@@ -276,7 +276,13 @@ namespace UnityEngine
             ((RectTransform)ct).sizeDelta = ((RectTransform)st).sizeDelta;
             map[st] = ct;
             foreach (var c in source.components.Skip(1)) map[c] = AddRaw(copy, c.GetType());
-            foreach (var child in st.children.ToList()) CopyTree(child.gameObject, map).transform.SetParent(ct, false);
+            // Linked without SetParent: nothing in the copy wakes before its fields are copied.
+            foreach (var child in st.children.ToList())
+            {
+                var t = CopyTree(child.gameObject, map).transform;
+                t.parentField = ct;
+                ct.children.Add(t);
+            }
             return copy;
         }
 
