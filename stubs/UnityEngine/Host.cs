@@ -281,7 +281,13 @@ namespace UnityEngine
             ((RectTransform)ct).sizeDelta = ((RectTransform)st).sizeDelta;
             map[st] = ct;
             foreach (var c in source.components.Skip(1)) map[c] = AddRaw(copy, c.GetType());
-            foreach (var child in st.children.ToList()) CopyTree(child.gameObject, map).transform.SetParent(ct, false);
+            // Linked without SetParent: nothing in the copy wakes before its fields are copied.
+            foreach (var child in st.children.ToList())
+            {
+                var t = CopyTree(child.gameObject, map).transform;
+                t.parentField = ct;
+                ct.children.Add(t);
+            }
             return copy;
         }
 
@@ -606,11 +612,18 @@ namespace UnityEngine
             {
                 var t = g.transform;
                 for (var i = parts.Length - 1; i >= 0; i--, t = t.parentField)
-                    if (t == null || t.gameObject.name != parts[i]) return false;
+                    if (t == null || t.gameObject.name != parts[i] && (!parts[i].EndsWith("]") || Indexed(t) != parts[i])) return false;
                 return true;
             }).ToList();
             var active = all.Where(g => g.activeInHierarchy).ToList();
             return active.Count > 0 ? active : all;
+        }
+
+        // "Name[k]": the k-th (from 0) of the children of one parent that share that name; null when unshared.
+        static string Indexed(Transform t)
+        {
+            var same = t.parentField?.children.Where(c => c.gameObject.name == t.gameObject.name).ToList();
+            return same == null || same.Count < 2 ? null : t.gameObject.name + "[" + same.IndexOf(t) + "]";
         }
 
         static GameObject Resolve(string path)
@@ -730,7 +743,7 @@ namespace UnityEngine
         static void Print(GameObject go, int depth, StringBuilder sb)
         {
             if (!go.activeInHierarchy) return;
-            sb.Append(' ', depth * 2).Append(go.name);
+            sb.Append(' ', depth * 2).Append(Indexed(go.transform) ?? go.name);
             var shown = go.components.Skip(1).Where(c => !(c is Behaviour b) || b.enabled).ToList();
             if (shown.Count > 0) sb.Append(" [").Append(string.Join(", ", shown.Select(c => c.GetType().Name))).Append(']');
             foreach (var c in shown)
@@ -743,6 +756,7 @@ namespace UnityEngine
                     case SpriteRenderer r when r.sprite != null: sb.Append(" sprite=").Append(r.sprite.name); break;
                     case Animator a when a.ints.Count > 0: sb.Append(' ').Append(string.Join(" ", a.ints.Select(p => p.Key + "=" + p.Value))); break;
                     case Button b when !b.interactable: sb.Append(" (not interactable)"); break;
+                    case Spine.Unity.SkeletonAnimation s when s.AnimationState.Current != null: sb.Append(" anim=").Append(s.AnimationState.Current); break;
                 }
             }
             sb.Append('\n');
