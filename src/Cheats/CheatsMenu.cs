@@ -108,7 +108,9 @@ namespace ValviNia.Cheats
             // The active scene can arrive both from Construct and from the event, so a second
             // Block is not created.
             if (_shown.ContainsKey(scene.name)) return;
-            Block block = _instantiator.InstantiatePrefabForComponent<Block>(_blocksPrefabs[scene.name], _root);
+            // The block's items are injected from the loaded scene's own container.
+            var container = scene.GetRootGameObjects().Select(root => root.GetComponent<SceneContext>()).First(context => context != null).Container;
+            Block block = container.InstantiatePrefabForComponent<Block>(_blocksPrefabs[scene.name], _root);
             // Slides in only for the first Block.
             if (_shown.Count == 0) Show();
             _shown.Add(scene.name, block);

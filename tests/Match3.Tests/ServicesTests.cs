@@ -12,6 +12,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using ValviNia;
 using ValviNia.Analytics.Tracker;
+using ValviNia.Game;
+using ValviNia.Game.Items.Model;
 using ValviNia.Languages;
 using ValviNia.UI.Windows;
 using ValviNia.UI.Windows.Rate;
@@ -142,6 +144,49 @@ namespace Match3.Tests
             Assert.StartsWith("open url: mailto:android.support@mail.example?subject=", url);
             Assert.Contains("Id: " + SystemInfo.deviceUniqueIdentifier + "\nVersion: 1.0-1\nDevice: " + SystemInfo.deviceModel + "\n",
                 Uri.UnescapeDataString(url));
+        }
+
+        [Fact]
+        public void CheatBlocksSetValuesClearDataPaintTilesCollapseAndWin()
+        {
+            Game.Start("Cheats");
+            Host.Type("Coins", "1234");
+            Host.Tap("Coins/Apply");
+            Assert.Contains("\"1234\"", Host.Screen("Menu/CoinsButton"));
+            Host.Type("Level", "3");
+            Host.Tap("Level/Apply");
+            Host.Wait(6);
+            Assert.Contains("levelText [TextMeshProUGUI] \"3\"", Host.Screen("Menu/ProgressCounter"));
+
+            Host.Tap("Clear");
+            Host.Wait(2);
+            Host.Tap("ClearCloud");
+            Game.Restart("Cheats");
+            Assert.Contains("\"500\"", Host.Screen("Menu/CoinsButton"));
+            Assert.Contains("levelText [TextMeshProUGUI] \"1\"", Host.Screen("Menu/ProgressCounter"));
+
+            Host.Tap("PlayClassic");
+            Host.Wait(4);
+            Host.Type("Moves", "3");
+            Host.Tap("Moves/Apply");
+            Assert.Contains("Amount [TextMeshProUGUI] \"3\"", Host.Screen("MovesTime"));
+
+            var multiplier = GameParameters.Multiplier;
+            Host.Tap("Win");
+            Host.Wait(5);
+            Assert.Equal(multiplier + 1, GameParameters.Multiplier);
+            Host.Tap("Collapse");
+            Host.Wait(3);
+            Assert.DoesNotContain("\"0\"", Host.Screen("Scores"));
+
+            var tile = Regex.Match(Host.Screen("Items"), @"(TileView\(Clone\)\[\d+\]) .* SuperType=0 Color=[1-5]").Groups[1].Value;
+            Host.Tap("Red");
+            Assert.Contains("sprite=Red", Host.Screen("Status"));
+            Host.Tap(tile);
+            Assert.Contains("Color=" + (int) ItemColor.Red, Host.Screen(tile));
+            Host.Tap("Cross");
+            Host.Tap(tile);
+            Assert.Contains("SuperType=" + (int) SuperType.Cross, Host.Screen(tile));
         }
 
         static string Printed(Action action)
