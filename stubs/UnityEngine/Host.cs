@@ -162,11 +162,9 @@ namespace UnityEngine
         }
 
         // Awake, OnEnable and OnDisable as the objects' active and enabled states now say.
-        static bool s_Copying;
-
         internal static void Sync(GameObject go)
         {
-            if (s_PendingAwake != null || s_Copying) return;
+            if (s_PendingAwake != null) return;
             foreach (var g in Tree(go))
                 foreach (var b in g.components.OfType<Behaviour>().ToList())
                     SyncOne(b);
@@ -174,7 +172,7 @@ namespace UnityEngine
 
         internal static void SyncOne(Behaviour b)
         {
-            if (s_PendingAwake != null || s_Copying || b.destroyed) return;
+            if (s_PendingAwake != null || b.destroyed) return;
             var go = b.gameObject;
             if (go.activeInHierarchy && !b.awoken)
             {
@@ -254,12 +252,9 @@ namespace UnityEngine
             FillPending();
             var source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
-            // Nothing in the copy wakes before its fields are copied.
-            s_Copying = true;
             var copy = CopyTree(source, map);
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 CopyFields(pair.Key, pair.Value, map);
-            s_Copying = false;
             copy.name = source.name + "(Clone)";
             copy.transform.localPos = source.transform.position;
             copy.transform.localRot = source.transform.rotation;
