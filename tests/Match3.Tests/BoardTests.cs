@@ -3,6 +3,7 @@ using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using ValviNia.Game;
 using ValviNia.Game.Combinations;
+using ValviNia.Game.Counters;
 using ValviNia.Game.Destructions;
 using ValviNia.Game.Field;
 using ValviNia.Game.Items.Model;
@@ -75,6 +76,23 @@ namespace Match3.Tests
             Host.Tap(Tile(i1, j1));
             Host.Tap(Tile(i2, j2));
             Host.Wait(3);
+        }
+
+        // What the game prints (audio lines) while the action runs.
+        static string Printed(System.Action action)
+        {
+            var console = System.Console.Out;
+            var printed = new System.IO.StringWriter();
+            System.Console.SetOut(printed);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Console.SetOut(console);
+            }
+            return printed.ToString();
         }
 
         static SuperType Super(int i, int j) => ((ISuperable)Field[i, j].Item).SuperType;
@@ -193,6 +211,78 @@ namespace Match3.Tests
                 var container = combinator.FindCombinationsAfterSwap(Field[3, 3].Item, Field[4, 3].Item);
                 Assert.Equal(cleared, Cleared(maker.DivideIntoGroups(container)));
             }
+        }
+    
+        [Fact]
+        public void AnIdleBoardHintsAndBlinksAndABoardWithNoMoveShuffles()
+        {
+            Play("PlayClassic");
+            var hint = Container.Resolve<MovesFinder>().Find();
+            var views = Container.Resolve<Field.View>();
+            var hinted = views[Field[hint[0].I, hint[0].J].Item].transform;
+            var rest = hinted.localPosition;
+            Host.Wait(2);
+            Assert.Equal(rest, hinted.localPosition);
+            Host.Wait(2.5f);
+            Assert.NotEqual(rest, hinted.localPosition);
+            // A blink restarts one tile's animation.
+            Assert.Contains(Field.GetAllItems(), item => views[item].GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).normalizedTime < 3);
+
+            // A run at the top of the move-less base: when the new tiles leave no move, the board
+            // shuffles (column 0, which the run does not reach, changes).
+            var shuffled = false;
+            for (var c = 6; c > 1 && !shuffled; c--)
+                foreach (var x in "RBGPOY".Where(x => x != Base[0][c] && !shuffled))
+                {
+                    Paint((c, 1, x), (c, 2, x), (c - 1, 0, x));
+                    if (Field.HasCombinations()) continue;
+                    Swap(c - 1, 0, c, 0);
+                    shuffled = Enumerable.Range(0, 8).Any(j => Color(0, j) != (ItemColor)"RBGPOY".IndexOf(Base[j][0]));
+                    Assert.NotNull(Container.Resolve<MovesFinder>().Find());
+                }
+            Assert.True(shuffled);
+        }
+    
+        [Fact]
+        public void ClearingEveryPlateBringsANewBoardAndARisingMultiplier()
+        {
+            Play("PlayClassic");
+            var move = Container.Resolve<MovesFinder>().Find();
+            Swap(move[0].I, move[0].J, move[1].I, move[1].J);
+            Assert.Equal("34", Text("MovesTime/Amount"));
+
+            // Two super pieces swapped clear all 56 plates.
+            Paint();
+            Special(0, 0, SuperType.SuperLong);
+            Special(1, 0, SuperType.SuperLong);
+            Swap(0, 0, 1, 0);
+            Host.Wait(4);
+            Assert.All(Field.GetAllCells(), cell => Assert.True(cell.Item != null && cell.Bottom != null));
+            Assert.Equal(1, GameParameters.Multiplier);
+            Assert.Equal("34", Text("MovesTime/Amount"));
+
+            // Specials left on the board go off before the next board (the cheats' win button).
+            Paint();
+            Special(3, 3, SuperType.VLong);
+            Assert.Contains("audio: VerticalExplode", Printed(() =>
+            {
+                Container.Resolve<IWinDetector>().Win();
+                Host.Wait(5);
+            }));
+            Assert.Equal(2, GameParameters.Multiplier);
+            Assert.Equal("33", Text("MovesTime/Amount"));
+
+            // TimeTrial: 2 s for each plate and 5 s for the new board.
+            Play("PlayTimeTrial");
+            var clock = Container.Resolve<TimeCounter>();
+            Paint();
+            Special(0, 0, SuperType.SuperLong);
+            Special(1, 0, SuperType.SuperLong);
+            Swap(0, 0, 1, 0);
+            Host.Wait(4);
+            Assert.All(Field.GetAllCells(), cell => Assert.NotNull(cell.Bottom));
+            Assert.Equal(1, GameParameters.Multiplier);
+            Assert.Equal(60 + 56 * 2 + 5 - clock.TotalTime, clock.Amount);
         }
     }
 }
