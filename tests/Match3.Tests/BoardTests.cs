@@ -7,6 +7,7 @@ using ValviNia.Game.Counters;
 using ValviNia.Game.Destructions;
 using ValviNia.Game.Field;
 using ValviNia.Game.Items.Model;
+using ValviNia.Game.Signals;
 using ValviNia.Rooms;
 using Xunit;
 using Zenject;
@@ -39,17 +40,20 @@ namespace Match3.Tests
 
         static ItemColor Color(int i, int j) => ((IColorable)Field[i, j].Item).Color;
 
-        static string Text(string path) => ((TMPro.TMP_Text)Host.Find(path).GetComponent<TMPro.TextMeshProUGUI>()).text;
+        static string Text(string path) => Host.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
 
         static bool Sent(string id) => Enumerable.Range(0, CachedPlayerPrefs.GetInt("lastEventIndex") + 1)
             .Any(i => CachedPlayerPrefs.GetString("event_" + i).Contains("\"event_id\":\"" + id + "\""));
 
-
         // The base has no run and no scoring swap; a map changes colours only (as the tile cheats do).
         static readonly string[] Base = { "RBGPOYR", "GPOYRBG", "OYRBGPO", "RBGPOYR", "GPOYRBG", "OYRBGPO", "RBGPOYR", "GPOYRBG" };
 
+        // The tutorial's SEED: the tiles that fall in after a match come the same way each run.
+        static void Seed() => ValviNia.Random.InitState(352927578);
+
         static void Paint(params (int i, int j, char c)[] changes)
         {
+            Seed();
             for (var j = 0; j < 8; j++)
                 for (var i = 0; i < 7; i++)
                     Set(i, j, (ItemColor)"RBGPOY".IndexOf(Base[j][i]));
@@ -95,23 +99,15 @@ namespace Match3.Tests
             return printed.ToString();
         }
 
+        // Runs frames until done, for at most that many seconds.
+        static bool Until(System.Func<bool> done, float seconds = 20)
+        {
+            for (var t = 0f; t < seconds && !done(); t += 1f / 30) Host.Frame();
+            return done();
+        }
+
         static SuperType Super(int i, int j) => ((ISuperable)Field[i, j].Item).SuperType;
         static bool Plate(int i, int j) => Field[i, j].Bottom != null;
-
-        static string Board()
-        {
-            var sb = new System.Text.StringBuilder();
-            for (var j = 0; j < 8; j++)
-            {
-                for (var i = 0; i < 7; i++)
-                {
-                    var it = Field[i, j].Item;
-                    sb.Append(it == null ? "." : "RBGPOY"[(int)((IColorable)it).Color].ToString() + (int)((ISuperable)it).SuperType).Append(Plate(i, j) ? "_ " : "  ");
-                }
-                sb.Append('\n');
-            }
-            return sb.ToString();
-        }
 
         [Fact]
         public void EachModeStartsOnAFullBoardWithNoReadyMatch()
@@ -142,6 +138,7 @@ namespace Match3.Tests
             Assert.Equal("35", Text("MovesTime/Amount"));
 
             var move = Container.Resolve<MovesFinder>().Find();
+            Seed();
             Host.Tap(Tile(move[0].I, move[0].J));
             Host.Tap(Tile(move[1].I, move[1].J));
             Host.Wait(0.4f);
@@ -153,7 +150,7 @@ namespace Match3.Tests
             Assert.All(Field.GetAllCells(), cell => Assert.NotNull(cell.Item));
             Assert.False(Field.HasCombinations());
         }
-    
+
         [Fact]
         public void AFourRunLeavesALinePieceThatClearsItsRow()
         {
@@ -212,7 +209,7 @@ namespace Match3.Tests
                 Assert.Equal(cleared, Cleared(maker.DivideIntoGroups(container)));
             }
         }
-    
+
         [Fact]
         public void AnIdleBoardHintsAndBlinksAndABoardWithNoMoveShuffles()
         {
@@ -242,7 +239,7 @@ namespace Match3.Tests
                 }
             Assert.True(shuffled);
         }
-    
+
         [Fact]
         public void ClearingEveryPlateBringsANewBoardAndARisingMultiplier()
         {
@@ -256,8 +253,7 @@ namespace Match3.Tests
             Special(0, 0, SuperType.SuperLong);
             Special(1, 0, SuperType.SuperLong);
             Swap(0, 0, 1, 0);
-            Host.Wait(4);
-            Assert.All(Field.GetAllCells(), cell => Assert.True(cell.Item != null && cell.Bottom != null));
+            Assert.True(Until(() => Field.GetAllCells().All(cell => cell.Item != null && cell.Bottom != null)));
             Assert.Equal(1, GameParameters.Multiplier);
             Assert.Equal("34", Text("MovesTime/Amount"));
 
@@ -267,7 +263,7 @@ namespace Match3.Tests
             Assert.Contains("audio: VerticalExplode", Printed(() =>
             {
                 Container.Resolve<IWinDetector>().Win();
-                Host.Wait(5);
+                Until(() => GameParameters.Multiplier == 2 && Field.GetAllCells().All(cell => cell.Bottom != null));
             }));
             Assert.Equal(2, GameParameters.Multiplier);
             Assert.Equal("33", Text("MovesTime/Amount"));
@@ -279,10 +275,48 @@ namespace Match3.Tests
             Special(0, 0, SuperType.SuperLong);
             Special(1, 0, SuperType.SuperLong);
             Swap(0, 0, 1, 0);
-            Host.Wait(4);
-            Assert.All(Field.GetAllCells(), cell => Assert.NotNull(cell.Bottom));
+            Assert.True(Until(() => Field.GetAllCells().All(cell => cell.Bottom != null)));
             Assert.Equal(1, GameParameters.Multiplier);
             Assert.Equal(60 + 56 * 2 + 5 - clock.TotalTime, clock.Amount);
+        }
+
+        [Fact]
+        public void ACascadeOfFourWavesShowsPraise()
+        {
+            Play("PlayClassic");
+            // The swap makes a run in row 3; each run's falls line up the next one: column 1,
+            // a cross in row 5 and column 1, then column 2.
+            Paint((0, 3, 'Y'), (1, 3, 'Y'), (2, 2, 'Y'), (2, 3, 'O'), (1, 4, 'R'), (1, 5, 'R'), (1, 2, 'R'),
+                (1, 1, 'B'), (2, 5, 'B'), (3, 5, 'B'), (2, 4, 'P'), (2, 6, 'P'), (2, 7, 'P'));
+            var waves = 0;
+            Container.Resolve<CombinationsFound>().Listen(container => waves++);
+
+            Host.Tap(Tile(2, 2));
+            Host.Tap(Tile(2, 3));
+
+            Assert.True(waves >= 4);
+            Assert.True(Until(() => Host.Screen("Approval").Contains("\"Good!\""), 5));
+        }
+
+        [Fact]
+        public void PlaySoundsPrintAsAudioLines()
+        {
+            Play("PlayClassic");
+            var printed = Printed(() =>
+            {
+                Paint((0, 7, 'B'), (1, 7, 'B'), (2, 6, 'B'));
+                Host.Drag(Tile(0, 0), Tile(1, 0));
+                Host.Wait(2);
+                Swap(2, 6, 2, 7);
+                Paint((0, 7, 'B'), (1, 7, 'B'), (3, 7, 'B'), (2, 6, 'B'));
+                Swap(2, 6, 2, 7);
+                Paint((2, 7, 'B'), (2, 5, 'B'), (3, 6, 'B'));
+                Special(2, 7, SuperType.HLong);
+                Swap(3, 6, 2, 6);
+            });
+
+            foreach (var sound in new[] { "ItemClick", "SwapFail", "SwapSuccess", "MoveToCenter4", "Match1", "HorizontalExplode", "ItemFall" })
+                Assert.Contains("audio: " + sound + "\n", printed.Replace("\r", ""));
         }
     }
 }
