@@ -37,22 +37,24 @@ namespace ValviNia.Counters
 
             var then = _dataHolder.Data.Timer;
 
-            // Positive only when the stored timer lies in the future.
-            var dif = then - DateTime.UtcNow;
+            // The time passed since the stored timer.
+            var dif = DateTime.UtcNow - then;
 
-            if (dif.TotalMinutes >= Constants.SECONDS_FOR_LIFE)
+            if (dif.TotalSeconds >= Constants.SECONDS_FOR_LIFE)
             {
                 var livesNum = 0;
 
-                // Counts one life per 1800 units of the difference, rounding up, and moves the
-                // timer forward by that many periods.
-                for (var i = 0; i < dif.TotalMinutes; i += Constants.SECONDS_FOR_LIFE)
+                // Counts one life per full period passed, and moves the timer forward by that many
+                // periods.
+                for (var i = Constants.SECONDS_FOR_LIFE; i <= dif.TotalSeconds; i += Constants.SECONDS_FOR_LIFE)
                 {
                     livesNum += 1;
                     then = then.AddSeconds(Constants.SECONDS_FOR_LIFE);
                 }
 
-                _dataHolder.Data.Lives += livesNum;
+                _dataHolder.Data.Lives = Math.Min(Constants.MAX_LIVES, _dataHolder.Data.Lives + livesNum);
+                _dataHolder.Data.Timer = then;
+                _dataHolder.Write();
             }
 
             dif = then.AddSeconds(Constants.SECONDS_FOR_LIFE) - DateTime.UtcNow;
