@@ -94,5 +94,40 @@ namespace Match3.Tests
             Assert.Contains("progress [TextMeshProUGUI] \"40.00%\"", list);
             Assert.Equal(AchievementsManager.Achievements.Count, list.Split('\n').Count(l => l.Contains("AchievementItem(Clone)")));
         }
+
+        [Fact]
+        public void GameServicesSignInAndOpenTheirScreensAndTheLeaderboardShowsTheReportedScore()
+        {
+            Menu();
+            var output = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            Host.Tap("GameServicesButton");
+            Host.Wait(2);
+            Assert.Contains("\"You are signed in\"", Host.Screen("GameCenterWindow(Clone)"));
+            Host.Tap("GameCenterWindow(Clone)/achievementButton");
+            Host.Tap("GameCenterWindow(Clone)/leaderboardsButton");
+            Assert.Contains("GPGS achievements unlocked", printed.ToString());
+            Assert.Contains("GPGS leaderboard", printed.ToString());
+            Console.SetOut(output);
+            Host.Tap("GameCenterWindow(Clone)/closeButton");
+
+            // A classic game left at once reports its score.
+            Host.Tap("PlayClassic");
+            Host.Wait(4);
+            Host.Key("Escape");
+            Host.Wait(2);
+            Host.Tap("LevelExitWindow(Clone)/acceptButton");
+            Host.Wait(3);
+            Host.Tap("FinishLevelWindow(Clone)/closeButton");
+            Host.Wait(5);
+            Assert.Equal("LEADERBOARD_ID_CLASSIC\tlocal\t0\n", File.ReadAllText(Path.Combine(Game.Folder, "gpgs-scores")));
+
+            Host.Tap("LeaderboardsButton");
+            Host.Wait(2);
+            var board = Host.Screen("LeaderboardsWindow(Clone)");
+            Assert.Contains("title [TextMeshProUGUI] \"Classic\"", board);
+            Assert.Contains("OwnRow(Clone) [LeaderboardItem]\n      name [TextMeshProUGUI] \"Player\"\n      score [TextMeshProUGUI] \"0\"", board);
+        }
     }
 }
