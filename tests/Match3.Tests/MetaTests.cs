@@ -9,6 +9,8 @@ using ValviNia.Data;
 using ValviNia.Rooms;
 using ValviNia.Tutorials;
 using ValviNia.UI.Wheel;
+using ValviNia.UI.Windows;
+using ValviNia.UI.Windows.Rate;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -99,17 +101,16 @@ namespace Match3.Tests
         public void GameServicesSignInAndOpenTheirScreensAndTheLeaderboardShowsTheReportedScore()
         {
             Menu();
-            var output = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(printed);
             Host.Tap("GameServicesButton");
             Host.Wait(2);
             Assert.Contains("\"You are signed in\"", Host.Screen("GameCenterWindow(Clone)"));
-            Host.Tap("GameCenterWindow(Clone)/achievementButton");
-            Host.Tap("GameCenterWindow(Clone)/leaderboardsButton");
-            Assert.Contains("GPGS achievements unlocked", printed.ToString());
-            Assert.Contains("GPGS leaderboard", printed.ToString());
-            Console.SetOut(output);
+            var printed = Printed(() =>
+            {
+                Host.Tap("GameCenterWindow(Clone)/achievementButton");
+                Host.Tap("GameCenterWindow(Clone)/leaderboardsButton");
+            });
+            Assert.Contains("GPGS achievements unlocked", printed);
+            Assert.Contains("GPGS leaderboard", printed);
             Host.Tap("GameCenterWindow(Clone)/closeButton");
 
             // A classic game left at once reports its score.
@@ -128,6 +129,51 @@ namespace Match3.Tests
             var board = Host.Screen("LeaderboardsWindow(Clone)");
             Assert.Contains("title [TextMeshProUGUI] \"Classic\"", board);
             Assert.Contains("OwnRow(Clone) [LeaderboardItem]\n      name [TextMeshProUGUI] \"Player\"\n      score [TextMeshProUGUI] \"0\"", board);
+        }
+
+        [Fact]
+        public void FromLevelFiveTheRateWindowOpensOnceAndStarsPickMailOrStore()
+        {
+            Menu();
+            Holder<ProgressData>().Data.Points = Levels.LevelToPoints(5) + 1;
+            Host.Wait(15);
+            var printed = Printed(() =>
+            {
+                Host.Tap("PlayClassic");
+                Host.Wait(4);
+                Host.Key("Escape");
+                Host.Wait(2);
+                Host.Tap("LevelExitWindow(Clone)/acceptButton");
+                Host.Wait(3);
+                Host.Tap("FinishLevelWindow(Clone)/closeButton");
+                Host.Wait(3);
+                Host.Tap("Star3");
+                Host.Tap("RateWindow(Clone)/accept");
+                Host.Wait(3);
+            });
+            Assert.Contains("open url: mailto:android.support@mail.example?subject=Game%20rating", printed);
+
+            RateWindow.Helper.ShowWindow();
+            Assert.DoesNotContain("RateWindow", Host.Screen("Windows"));
+
+            WindowsManager.Open<RateWindow>();
+            Host.Wait(1);
+            printed = Printed(() =>
+            {
+                Host.Tap("Star5");
+                Host.Tap("RateWindow(Clone)/accept");
+            });
+            Assert.Contains("open url: market://details?id=", printed);
+        }
+
+        static string Printed(Action act)
+        {
+            var output = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try { act(); }
+            finally { Console.SetOut(output); }
+            return printed.ToString();
         }
     }
 }
