@@ -175,5 +175,41 @@ namespace Match3.Tests
             finally { Console.SetOut(output); }
             return printed.ToString();
         }
+
+        [Fact]
+        public void LanguageAndMusicButtonsSwitchAndAreKeptAcrossARestart()
+        {
+            Menu();
+            Host.Tap("GameServicesButton");
+            Host.Tap("SettingsWindow/button");
+            Host.Wait(1);
+            Assert.Contains("\"You are signed in\"", Host.Screen("GameCenterWindow(Clone)"));
+            Assert.Equal(1f, MusicSource().volume);
+
+            Host.Tap("LangButton");
+            Host.Tap("MusicButton");
+            Host.Wait(1);
+            Assert.Contains("\"Вы вошли в игру\"", Host.Screen("GameCenterWindow(Clone)"));
+            Assert.Contains("sprite=LangRu", Host.Screen("LangButton"));
+            Assert.Contains("cross", Host.Screen("MusicButton"));
+            Assert.Equal(0f, MusicSource().volume);
+
+            Game.Restart();
+            Host.Tap("GameServicesButton");
+            Host.Tap("SettingsWindow/button");
+            Host.Wait(1);
+            Assert.Contains("\"Вы вошли в игру\"", Host.Screen("GameCenterWindow(Clone)"));
+            Assert.Contains("cross", Host.Screen("MusicButton"));
+            Assert.Equal(0f, MusicSource().volume);
+
+            Host.Tap("LangButton");
+            Host.Tap("MusicButton");
+            Host.Wait(1);
+            Assert.Contains("\"You are signed in\"", Host.Screen("GameCenterWindow(Clone)"));
+            Assert.DoesNotContain("cross", Host.Screen("MusicButton"));
+            Assert.Equal(1f, MusicSource().volume);
+        }
+
+        static AudioSource MusicSource() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "MainTheme");
     }
 }
