@@ -189,6 +189,25 @@ namespace Match3.Tests
             Assert.Contains("SuperType=" + (int) SuperType.Cross, Host.Screen(tile));
         }
 
+        [Fact]
+        public void MutedMusicStaysSilentAcrossARestartWhileSoundsPlay()
+        {
+            Game.Start();
+            Assert.Equal(1, MainTheme().volume);
+            Host.Tap("SettingsWindow/button");
+            Host.Wait(1);
+            Host.Tap("MusicButton");
+            Host.Wait(1);
+            Assert.Equal(0, MainTheme().volume);
+
+            Game.Restart();
+            Host.Wait(5);
+            Assert.Equal(0, MainTheme().volume);
+            Assert.Contains("audio: PlayButton", Printed(() => Host.Tap("PlayClassic")));
+        }
+
+        static AudioSource MainTheme() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(source => source.clip != null && source.clip.name == "MainTheme");
+
         static string Printed(Action action)
         {
             var console = Console.Out;
