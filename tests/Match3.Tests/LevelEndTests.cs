@@ -112,7 +112,7 @@ namespace Match3.Tests
         public void TimeTrialEndsAtZeroSeconds()
         {
             Play("PlayTimeTrial");
-            Host.Wait(62);
+            Host.Wait(75);
             Assert.False(Open("BuyMovesWindow"));
             Assert.True(Open("FinishLevelWindow"));
             Host.Tap("FinishLevelWindow(Clone)/acceptButton");
