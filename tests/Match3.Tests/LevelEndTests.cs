@@ -26,6 +26,8 @@ namespace Match3.Tests
 
         static CryptedDataHolder<ProgressData> Progress => ProjectContext.Instance.Container.Resolve<CryptedDataHolder<ProgressData>>();
 
+        static BoostersData Boosters => ProjectContext.Instance.Container.Resolve<CryptedDataHolder<BoostersData>>().Data;
+
         static bool Sent(string id) => Enumerable.Range(0, CachedPlayerPrefs.GetInt("lastEventIndex") + 1)
             .Any(i => CachedPlayerPrefs.GetString("event_" + i).Contains("\"event_id\":\"" + id + "\""));
 
@@ -33,7 +35,7 @@ namespace Match3.Tests
 
         static bool Open(string window) => Host.Find("Windows/" + window + "(Clone)") != null;
 
-        // A new player as the game leads one: the daily card, the tutorial's greeting, the play
+        // A player as the game leads a new one: the daily card, the tutorial's greeting, the play
         // button, the FAQ; the first swap ends the tutorial.
         static void Play(string button, int level = 1)
         {
@@ -119,7 +121,7 @@ namespace Match3.Tests
             Host.Wait(5);
             Assert.Equal("Menu", RoomManager.Current);
         }
-    
+
         [Fact]
         public void LeavingALevelFromLevelFiveAsksForARatingAndCostsALife()
         {
@@ -146,6 +148,7 @@ namespace Match3.Tests
             Play("PlayClassic");
             var points = Progress.Data.Points;
             var score = (int)Container.Resolve<ValviNia.Game.Counters.ScoresCounter>().Amount;
+            Assert.True(score > 0);
             Host.Key("Escape");
             Host.Tap("LevelExitWindow(Clone)/acceptButton");
             Host.Wait(1);
@@ -158,8 +161,6 @@ namespace Match3.Tests
             Assert.Equal(score, (int)Progress.Data.ClassicTopScore);
             Assert.Equal(0, Progress.Data.TimeTrialTopScore);
         }
-    
-        static BoostersData Boosters => ProjectContext.Instance.Container.Resolve<CryptedDataHolder<BoostersData>>().Data;
 
         [Fact]
         public void EachBoosterActsSpendsAChargeAndReportsIt()
@@ -190,7 +191,7 @@ namespace Match3.Tests
             Assert.Equal(turners - 1, Boosters.Turner);
             Host.Wait(4);
 
-            // Blender: the same tiles, shuffled.
+            // Blender: a new layout.
             var before = field.GetAllCells().Select(Color).ToList();
             var blenders = Boosters.Blender;
             Host.Tap("BlenderBooster");
