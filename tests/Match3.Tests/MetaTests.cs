@@ -9,6 +9,8 @@ using ValviNia.Data;
 using ValviNia.Rooms;
 using ValviNia.Tutorials;
 using ValviNia.UI.Wheel;
+using ValviNia.UI.Windows;
+using ValviNia.UI.Windows.Rate;
 using UnityEngine;
 using Xunit;
 using Zenject;
@@ -94,5 +96,120 @@ namespace Match3.Tests
             Assert.Contains("progress [TextMeshProUGUI] \"40.00%\"", list);
             Assert.Equal(AchievementsManager.Achievements.Count, list.Split('\n').Count(l => l.Contains("AchievementItem(Clone)")));
         }
+
+        [Fact]
+        public void GameServicesSignInAndOpenTheirScreensAndTheLeaderboardShowsTheReportedScore()
+        {
+            Menu();
+            Host.Tap("GameServicesButton");
+            Host.Wait(2);
+            Assert.Contains("\"You are signed in\"", Host.Screen("GameCenterWindow(Clone)"));
+            var printed = Printed(() =>
+            {
+                Host.Tap("GameCenterWindow(Clone)/achievementButton");
+                Host.Tap("GameCenterWindow(Clone)/leaderboardsButton");
+            });
+            Assert.Contains("GPGS achievements unlocked", printed);
+            Assert.Contains("GPGS leaderboard", printed);
+            Host.Tap("GameCenterWindow(Clone)/closeButton");
+
+            // A classic game left at once reports its score.
+            Host.Tap("PlayClassic");
+            Host.Wait(4);
+            Host.Key("Escape");
+            Host.Wait(2);
+            Host.Tap("LevelExitWindow(Clone)/acceptButton");
+            Host.Wait(3);
+            Host.Tap("FinishLevelWindow(Clone)/closeButton");
+            Host.Wait(5);
+            Assert.Equal("LEADERBOARD_ID_CLASSIC\tlocal\t0\n", File.ReadAllText(Path.Combine(Game.Folder, "gpgs-scores")));
+
+            Host.Tap("LeaderboardsButton");
+            Host.Wait(2);
+            var board = Host.Screen("LeaderboardsWindow(Clone)");
+            Assert.Contains("title [TextMeshProUGUI] \"Classic\"", board);
+            Assert.Contains("OwnRow(Clone) [LeaderboardItem]\n      name [TextMeshProUGUI] \"Player\"\n      score [TextMeshProUGUI] \"0\"", board);
+        }
+
+        [Fact]
+        public void FromLevelFiveTheRateWindowOpensOnceAndStarsPickMailOrStore()
+        {
+            Menu();
+            Holder<ProgressData>().Data.Points = Levels.LevelToPoints(5) + 1;
+            Host.Wait(15);
+            var printed = Printed(() =>
+            {
+                Host.Tap("PlayClassic");
+                Host.Wait(4);
+                Host.Key("Escape");
+                Host.Wait(2);
+                Host.Tap("LevelExitWindow(Clone)/acceptButton");
+                Host.Wait(3);
+                Host.Tap("FinishLevelWindow(Clone)/closeButton");
+                Host.Wait(3);
+                Host.Tap("Star3");
+                Host.Tap("RateWindow(Clone)/accept");
+                Host.Wait(3);
+            });
+            Assert.Contains("open url: mailto:android.support@mail.example?subject=Game%20rating", printed);
+
+            RateWindow.Helper.ShowWindow();
+            Assert.DoesNotContain("RateWindow", Host.Screen("Windows"));
+
+            WindowsManager.Open<RateWindow>();
+            Host.Wait(1);
+            printed = Printed(() =>
+            {
+                Host.Tap("Star5");
+                Host.Tap("RateWindow(Clone)/accept");
+            });
+            Assert.Contains("open url: market://details?id=", printed);
+        }
+
+        static string Printed(Action act)
+        {
+            var output = Console.Out;
+            var printed = new StringWriter();
+            Console.SetOut(printed);
+            try { act(); }
+            finally { Console.SetOut(output); }
+            return printed.ToString();
+        }
+
+        [Fact]
+        public void LanguageAndMusicButtonsSwitchAndAreKeptAcrossARestart()
+        {
+            Menu();
+            Host.Tap("GameServicesButton");
+            Host.Tap("SettingsWindow/button");
+            Host.Wait(1);
+            Assert.Contains("\"You are signed in\"", Host.Screen("GameCenterWindow(Clone)"));
+            Assert.Equal(1f, MusicSource().volume);
+
+            Host.Tap("LangButton");
+            Host.Tap("MusicButton");
+            Host.Wait(1);
+            Assert.Contains("\"Вы вошли в игру\"", Host.Screen("GameCenterWindow(Clone)"));
+            Assert.Contains("sprite=LangRu", Host.Screen("LangButton"));
+            Assert.Contains("cross", Host.Screen("MusicButton"));
+            Assert.Equal(0f, MusicSource().volume);
+
+            Game.Restart();
+            Host.Tap("GameServicesButton");
+            Host.Tap("SettingsWindow/button");
+            Host.Wait(1);
+            Assert.Contains("\"Вы вошли в игру\"", Host.Screen("GameCenterWindow(Clone)"));
+            Assert.Contains("cross", Host.Screen("MusicButton"));
+            Assert.Equal(0f, MusicSource().volume);
+
+            Host.Tap("LangButton");
+            Host.Tap("MusicButton");
+            Host.Wait(1);
+            Assert.Contains("\"You are signed in\"", Host.Screen("GameCenterWindow(Clone)"));
+            Assert.DoesNotContain("cross", Host.Screen("MusicButton"));
+            Assert.Equal(1f, MusicSource().volume);
+        }
+
+        static AudioSource MusicSource() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "MainTheme");
     }
 }
