@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Mitaro.Obscuring;
 using TMPro;
@@ -16,7 +15,6 @@ using ValviNia.Counters;
 using ValviNia.Data;
 using ValviNia.IAPs;
 using ValviNia.Rooms;
-using ValviNia.UI.Windows;
 using Match3.Player;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -24,16 +22,8 @@ using Zenject;
 
 namespace Match3.Tests
 {
-    public class MenuTests : IDisposable
+    public class MenuTests
     {
-        // The popup queue is static: a popup still showing when a test ends would hold up the next test's.
-        public void Dispose()
-        {
-            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
-            typeof(PopupQueue).GetField("_showing", flags).SetValue(null, false);
-            ((Queue<Popup>)typeof(PopupQueue).GetField("_queue", flags).GetValue(null)).Clear();
-        }
-
         static CryptedDataHolder<T> Holder<T>() where T : class, ICryptedPrefsData, new() =>
             ProjectContext.Instance.Container.Resolve<CryptedDataHolder<T>>();
 
@@ -89,9 +79,9 @@ namespace Match3.Tests
         public void LeavingALevelSpendsALifeThatComesBackOnTimeAlsoAcrossARestart()
         {
             StartInMenu();
-            // The first leave unlocks NewRecord (a score of 0), whose reward is a life.
+            // The first leave also unlocks NewRecord (a score of 0), whose reward is a life.
             PlayAndLeave();
-            Assert.Equal("5", Text("Menu/LivesCounter"));
+            Assert.Equal(5, Resource.Get(Resource.Type.Lives));
             PlayAndLeave();
 
             Assert.Equal("Menu", RoomManager.Current);
@@ -202,56 +192,56 @@ namespace Match3.Tests
             Game.Restart();
             Assert.Null(Host.Find("DailyWindow(Clone)"));
         }
+    }
 
-        // Takes the tracker's posts in place of the analytics server, from the moment it is made, and keeps
-        // each event id sent.
-        sealed class Analytics : IDisposable
+    // Takes the tracker's posts in place of the analytics server, from the moment it is made, and keeps
+    // each event id sent.
+    internal sealed class Analytics : IDisposable
+    {
+        readonly HttpListener _listener = new HttpListener();
+        readonly List<string> _bodies = new List<string>();
+
+        public Analytics()
         {
-            readonly HttpListener _listener = new HttpListener();
-            readonly List<string> _bodies = new List<string>();
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
+            free.Stop();
+            _listener.Prefixes.Add(url);
+            _listener.Start();
+            EventTracker.Instance.Configuration.SingleUrl = url + "in";
+            EventTracker.Instance.Configuration.PacketUrl = url + "packet";
+            Receive();
+        }
 
-            public Analytics()
+        async void Receive()
+        {
+            try
             {
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                var url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
-                free.Stop();
-                _listener.Prefixes.Add(url);
-                _listener.Start();
-                EventTracker.Instance.Configuration.SingleUrl = url + "in";
-                EventTracker.Instance.Configuration.PacketUrl = url + "packet";
-                Receive();
-            }
-
-            async void Receive()
-            {
-                try
+                while (true)
                 {
-                    while (true)
+                    var context = await _listener.GetContextAsync();
+                    using (var reader = new StreamReader(context.Request.InputStream))
                     {
-                        var context = await _listener.GetContextAsync();
-                        using (var reader = new StreamReader(context.Request.InputStream))
-                        {
-                            var body = WebUtility.UrlDecode(reader.ReadToEnd());
-                            lock (_bodies) _bodies.Add(body);
-                        }
-                        context.Response.StatusCode = 200;
-                        context.Response.Close();
+                        var body = WebUtility.UrlDecode(reader.ReadToEnd());
+                        lock (_bodies) _bodies.Add(body);
                     }
+                    context.Response.StatusCode = 200;
+                    context.Response.Close();
                 }
-                catch (Exception) { }
             }
+            catch (Exception) { }
+        }
 
-            public bool Sent(string id)
-            {
-                var pattern = new Regex("event_id(=|\":\")" + Regex.Escape(id) + "[&\"]");
-                lock (_bodies) return _bodies.Any(pattern.IsMatch);
-            }
+        public bool Sent(string id)
+        {
+            var pattern = new Regex("event_id(=|\":\")" + Regex.Escape(id) + "[&\"]");
+            lock (_bodies) return _bodies.Any(pattern.IsMatch);
+        }
 
-            public void Dispose()
-            {
-                _listener.Close();
-            }
+        public void Dispose()
+        {
+            _listener.Close();
         }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using ValviNia.Rooms;
 using ValviNia.Signals;
 using UnityEngine;
@@ -14,11 +16,25 @@ namespace Match3.Tests
             Game.Launch();
             var loaded = false;
             ProjectContext.Instance.Container.Resolve<AppLoaded>().Listen(() => loaded = true);
+            using var analytics = new Analytics();
+            var console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
 
-            Host.Wait(15);
+            try
+            {
+                Host.Wait(15);
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
 
             Assert.True(loaded);
             Assert.Equal("Menu", RoomManager.Current);
+            Assert.False(Host.Find("ProjectContext/Preloader").activeSelf);
+            Assert.Contains("audio: MainTheme", output.ToString());
+            Assert.True(analytics.Sent("1.2"));
         }
     }
 }
