@@ -162,11 +162,9 @@ namespace UnityEngine
         }
 
         // Awake, OnEnable and OnDisable as the objects' active and enabled states now say.
-        static bool s_Copying;
-
         internal static void Sync(GameObject go)
         {
-            if (s_PendingAwake != null || s_Copying) return;
+            if (s_PendingAwake != null) return;
             foreach (var g in Tree(go))
                 foreach (var b in g.components.OfType<Behaviour>().ToList())
                     SyncOne(b);
@@ -174,7 +172,7 @@ namespace UnityEngine
 
         internal static void SyncOne(Behaviour b)
         {
-            if (s_PendingAwake != null || s_Copying || b.destroyed) return;
+            if (s_PendingAwake != null || b.destroyed) return;
             var go = b.gameObject;
             if (go.activeInHierarchy && !b.awoken)
             {
@@ -254,12 +252,9 @@ namespace UnityEngine
             FillPending();
             var source = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>();
-            // Nothing in the copy wakes before its fields are copied.
-            s_Copying = true;
             var copy = CopyTree(source, map);
             foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 CopyFields(pair.Key, pair.Value, map);
-            s_Copying = false;
             copy.name = source.name + "(Clone)";
             copy.transform.localPos = source.transform.position;
             copy.transform.localRot = source.transform.rotation;
@@ -679,6 +674,14 @@ namespace UnityEngine
             Frame();
         }
 
+        // The text of the input field at PATH (or in its children), as if typed.
+        public static void Type(string path, string text)
+        {
+            var field = Resolve(path)?.GetComponentInChildren<TMPro.TMP_InputField>() ?? throw new ArgumentException("nothing to type in at " + path);
+            field.text = text;
+            Frame();
+        }
+
         // Pointer down on the first, held while it enters the second, released.
         public static void Drag(string from, string to)
         {
@@ -743,6 +746,7 @@ namespace UnityEngine
                 switch (c)
                 {
                     case TMPro.TMP_Text t: sb.Append(" \"").Append(t.text?.Replace("\n", "\\n")).Append('"'); break;
+                    case TMPro.TMP_InputField f: sb.Append(" \"").Append(f.text).Append('"'); break;
                     case Image i when i.sprite != null: sb.Append(" sprite=").Append(i.sprite.name); break;
                     case SpriteRenderer r when r.sprite != null: sb.Append(" sprite=").Append(r.sprite.name); break;
                     case Animator a when a.ints.Count > 0: sb.Append(' ').Append(string.Join(" ", a.ints.Select(p => p.Key + "=" + p.Value))); break;
@@ -764,6 +768,7 @@ namespace UnityEngine
                 switch (words[0])
                 {
                     case "tap" when words.Length > 1: Tap(string.Join(" ", words.Skip(1))); return "";
+                    case "type" when words.Length > 2: Type(words[1], string.Join(" ", words.Skip(2))); return "";
                     case "drag" when words.Length == 3: Drag(words[1], words[2]); return "";
                     case "key" when words.Length == 2: Key(words[1]); return "";
                     case "wait" when words.Length == 2:
@@ -779,7 +784,7 @@ namespace UnityEngine
             {
                 return e.Message;
             }
-            return "commands: tap PATH, drag PATH PATH, key NAME, wait SECONDS, screen [PATH], pause, resume, quit";
+            return "commands: tap PATH, type PATH TEXT, drag PATH PATH, key NAME, wait SECONDS, screen [PATH], pause, resume, quit";
         }
     }
 }

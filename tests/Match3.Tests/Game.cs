@@ -5,6 +5,7 @@ using Match3.Player;
 using Mitaro.Obscuring;
 using ValviNia.UI.Windows;
 using UnityEngine;
+using ValviNia.Analytics.Tracker;
 using UnityEngine.SceneManagement;
 
 namespace Match3.Tests
@@ -15,7 +16,7 @@ namespace Match3.Tests
     {
         public static string Folder { get; private set; }
 
-        // A new player: an empty data folder and an empty save table.
+        // A new player: an empty data folder, an empty save table and no stored analytics events.
         public static void Start(string scene = null)
         {
             Launch(scene);
@@ -28,6 +29,7 @@ namespace Match3.Tests
             Folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Host.Reset(Folder);
             CryptedPrefs.DeleteAll();
+            CachedPlayerPrefs.DeleteAll();
             Load(scene);
         }
 
