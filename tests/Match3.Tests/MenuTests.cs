@@ -174,20 +174,30 @@ namespace Match3.Tests
         public void DailyWindowOpensOnTheDaysFirstVisitAndPaysAPickAndOneMoreForAVideo()
         {
             Game.Start();
-            // The Welcome achievement's reward comes first.
-            Host.Wait(6);
             var progress = Holder<ProgressData>().Data;
-            float Paid() => progress.Points / 200f + new[] { Resource.Type.Lives, Resource.Type.Blender, Resource.Type.Spin }.Sum(Resource.Get);
-            var before = Paid();
+            var types = new Dictionary<string, Resource.Type> { ["Life"] = Resource.Type.Lives, ["Blender"] = Resource.Type.Blender, ["FreeSpin"] = Resource.Type.Spin };
+            var points = progress.Points;
+            var before = types.Values.ToDictionary(t => t, Resource.Get);
 
-            Host.Tap("DailyWindow(Clone)/Card1");
+            // A pick turns its card to the reward's face.
+            string Pick(string card)
+            {
+                Host.Tap("DailyWindow(Clone)/" + card);
+                Host.Wait(0.1f);
+                return Host.Screen($"DailyWindow(Clone)/{card}/Rewards").Split('\n')[1].Trim().Split(' ')[0];
+            }
+            var first = Pick("Card1");
             Host.Wait(3);
             Host.Tap("DailyForVideoWindow(Clone)/button");
             Host.Wait(3);
-            Host.Tap("DailyWindow(Clone)/Card2");
+            var second = Pick("Card2");
             Host.Wait(5);
 
-            Assert.Equal(before + 2, Paid());
+            var faces = new[] { first, second };
+            Assert.Equal(points + 200 * faces.Count(f => f == "Points"), progress.Points);
+            // Achievements may pay lives too.
+            foreach (var face in faces.Where(types.ContainsKey))
+                Assert.True(Resource.Get(types[face]) >= before[types[face]] + faces.Count(f => f == face), face);
             Assert.Null(Host.Find("DailyWindow(Clone)"));
             Game.Restart();
             Assert.Null(Host.Find("DailyWindow(Clone)"));
