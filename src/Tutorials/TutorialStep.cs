@@ -71,8 +71,7 @@ namespace ValviNia.Tutorials
     }
 
     /// <summary>
-    /// Only fires the pass and stops counting as active; it does not hide the view or dispose, and
-    /// that makes SecondStep appear.
+    /// Fires the pass without hiding the view, and SecondStep shows in it next.
     /// </summary>
     public class FirstStep : TutorialStep
     {
@@ -103,7 +102,7 @@ namespace ValviNia.Tutorials
         protected override void OnViewClick ()
         {
             Passed.Fire(GetType());
-            Active = false;
+            Dispose();
         }
 
         protected override void ShowView (bool updateGranny = true)

@@ -6,6 +6,9 @@ using ValviNia;
 using ValviNia.Achievements;
 using ValviNia.Counters;
 using ValviNia.Data;
+using ValviNia.Game;
+using ValviNia.Game.Field;
+using ValviNia.Game.Items.Model;
 using ValviNia.Rooms;
 using ValviNia.Tutorials;
 using ValviNia.UI.Wheel;
@@ -211,5 +214,92 @@ namespace Match3.Tests
         }
 
         static AudioSource MusicSource() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(s => s.clip != null && s.clip.name == "MainTheme");
+
+        [Fact]
+        public void ANewPlayerGetsTheFiveTutorialStepsInOrderEachPassedOnceAndSaved()
+        {
+            Game.Launch();
+            Holder<DailyData>().Data.LastShowTime = DateTime.Now;
+            Holder<DailyData>().Write();
+            Host.Wait(15);
+            var passed = Holder<TutorialsData>().Data.StepsPassed;
+            Assert.Contains("\"Hello! Welcome to the candy world!\"", Host.Screen("Tutorial"));
+
+            Host.Tap("StepView(Clone)/button");
+            Host.Wait(1);
+            Assert.Contains("\"Tap Play to start a game\"", Host.Screen("Tutorial"));
+
+            Host.Tap("PlayClassic");
+            Host.Wait(4);
+            Assert.Contains("FaqWindow(Clone)", Host.Screen("Windows"));
+            // The tutorial board: the same fixed seed for every new player.
+            Assert.Equal("PRGOYPG", string.Concat(Enumerable.Range(0, 7).Select(i => "RBGPOY"[(int)Color(i, 0)])));
+
+            Host.Tap("FaqWindow(Clone)/closeButton");
+            Host.Wait(2);
+            Assert.Contains("\"Swap two candies to make a row of three\"", Host.Screen("Tutorial"));
+            var (a, b) = ScoringSwap();
+            Host.Tap(Tile(a));
+            Host.Tap(Tile(b));
+            Host.Wait(3);
+            Assert.DoesNotContain("Swap two candies", Host.Screen("Tutorial"));
+
+            Host.Key("Escape");
+            Host.Wait(2);
+            Host.Tap("LevelExitWindow(Clone)/acceptButton");
+            Host.Wait(3);
+            Host.Tap("FinishLevelWindow(Clone)/closeButton");
+            Host.Wait(6);
+            Assert.Contains("\"Well done! Play more to reach new levels\"", Host.Screen("Tutorial"));
+            Host.Tap("StepView(Clone)/button");
+            Host.Wait(1);
+            Assert.Equal(new[] { typeof(FirstStep), typeof(SecondStep), typeof(ThirdStep), typeof(ForthStep), typeof(FifthStep) }, passed);
+            Assert.False(Tutorial.Any);
+
+            Game.Restart();
+            Assert.Equal(5, Holder<TutorialsData>().Data.StepsPassed.Count);
+            Assert.DoesNotContain("StepView", Host.Screen("Tutorial"));
+        }
+
+        static DiContainer GameContainer => UnityEngine.Object.FindObjectOfType<GameInstaller>().GetComponent<SceneContext>().Container;
+
+        static ItemColor Color((int i, int j) at) => ((IColorable)GameContainer.Resolve<Field>()[at.i, at.j].Item).Color;
+        static ItemColor Color(int i, int j) => Color((i, j));
+
+        static string Tile((int i, int j) at)
+        {
+            var view = GameContainer.Resolve<Field.View>()[GameContainer.Resolve<Field>()[at.i, at.j].Item].transform;
+            return "Items/" + view.name + "[" + view.parent.Cast<Transform>().Where(t => t.name == view.name).ToList().IndexOf(view) + "]";
+        }
+
+        // The first swap of two neighbours that lines up three of a colour on the 7 x 8 board.
+        static ((int, int), (int, int)) ScoringSwap()
+        {
+            var grid = new ItemColor[7, 8];
+            for (var i = 0; i < 7; i++)
+                for (var j = 0; j < 8; j++)
+                    grid[i, j] = Color(i, j);
+            bool Run(int i, int j)
+            {
+                int Count(int di, int dj)
+                {
+                    var n = 0;
+                    for (int x = i + di, y = j + dj; x >= 0 && x < 7 && y >= 0 && y < 8 && grid[x, y] == grid[i, j]; x += di, y += dj) n++;
+                    return n;
+                }
+                return Count(1, 0) + Count(-1, 0) >= 2 || Count(0, 1) + Count(0, -1) >= 2;
+            }
+            for (var i = 0; i < 7; i++)
+                for (var j = 0; j < 8; j++)
+                    foreach (var (x, y) in new[] { (i + 1, j), (i, j + 1) })
+                    {
+                        if (x >= 7 || y >= 8) continue;
+                        (grid[i, j], grid[x, y]) = (grid[x, y], grid[i, j]);
+                        var run = Run(i, j) || Run(x, y);
+                        (grid[i, j], grid[x, y]) = (grid[x, y], grid[i, j]);
+                        if (run) return ((i, j), (x, y));
+                    }
+            throw new InvalidOperationException("no scoring swap");
+        }
     }
 }
