@@ -1,9 +1,12 @@
 using System.IO;
+using System.Reflection;
 using Match3.Player;
 using Mitaro.Obscuring;
 using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using UnityEngine.SceneManagement;
+using ValviNia.Rooms;
+using ValviNia.UI.Windows;
 
 namespace Match3.Tests
 {
@@ -41,6 +44,10 @@ namespace Match3.Tests
 
         static void Load(string scene)
         {
+            // A new process: the game's statics that an earlier run left behind start as at first run.
+            RoomManager.LeftMenu = false;
+            typeof(PopupQueue).GetField("_showing", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            typeof(PopupQueue).GetField("_queue", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Collections.Generic.Queue<Popup>());
             Scenes.Register();
             if (scene == null) SceneManager.LoadScene(0);
             else SceneManager.LoadScene(scene);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using ValviNia;
 using ValviNia.Counters;
 using ValviNia.Data;
@@ -11,7 +10,6 @@ using ValviNia.Game.Field;
 using ValviNia.Game.Items.Model;
 using ValviNia.Game.Signals;
 using ValviNia.Rooms;
-using ValviNia.UI.Windows;
 using ValviNia.Analytics.Tracker;
 using UnityEngine;
 using Xunit;
@@ -39,9 +37,6 @@ namespace Match3.Tests
         // button, the FAQ; the first swap ends the tutorial.
         static void Play(string button, int level = 1)
         {
-            // A new process: statics an earlier test left behind start as the game's first run has them.
-            RoomManager.LeftMenu = false;
-            typeof(PopupQueue).GetField("_showing", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Game.Start();
             if (level > 1)
             {
