@@ -7,6 +7,7 @@ using ValviNia.UI.Windows;
 using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using UnityEngine.SceneManagement;
+using ValviNia.Rooms;
 
 namespace Match3.Tests
 {
@@ -44,8 +45,9 @@ namespace Match3.Tests
 
         static void Load(string scene)
         {
-            // Static in the game: a popup still showing in the last world would hold up this one's.
+            // A new process: the game's statics that an earlier run left behind start as at first run.
             const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            RoomManager.LeftMenu = false;
             typeof(PopupQueue).GetField("_showing", flags).SetValue(null, false);
             ((Queue<Popup>)typeof(PopupQueue).GetField("_queue", flags).GetValue(null)).Clear();
             Scenes.Register();
