@@ -1,6 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Match3.Player;
 using Mitaro.Obscuring;
+using ValviNia.UI.Windows;
 using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using UnityEngine.SceneManagement;
@@ -41,6 +44,10 @@ namespace Match3.Tests
 
         static void Load(string scene)
         {
+            // Static in the game: a popup still showing in the last world would hold up this one's.
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(PopupQueue).GetField("_showing", flags).SetValue(null, false);
+            ((Queue<Popup>)typeof(PopupQueue).GetField("_queue", flags).GetValue(null)).Clear();
             Scenes.Register();
             if (scene == null) SceneManager.LoadScene(0);
             else SceneManager.LoadScene(scene);
