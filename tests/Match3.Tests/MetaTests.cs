@@ -301,5 +301,38 @@ namespace Match3.Tests
                     }
             throw new InvalidOperationException("no scoring swap");
         }
+
+        [Fact]
+        public void MenuGrannyHidesWhileAWindowIsOpenAndAmbientItemsPlayWhenTapped()
+        {
+            Menu();
+            var granny = Host.Find("MenuGranny").transform;
+            Host.Tap("ShopButton");
+            Host.Wait(10);
+            Assert.Equal(-10f, granny.localPosition.y, 3);
+
+            // Eight seconds after the window closes she comes up and plays an idle.
+            Host.Tap("ShopWindow(Clone)/closeButton");
+            Host.Wait(8.7f);
+            Assert.Equal(10f, granny.localPosition.y, 3);
+            Assert.Contains("anim=RouletteIdle", Host.Screen("MenuGranny"));
+
+            var printed = Printed(() =>
+            {
+                Host.Tap("Lamp");
+                Host.Frame();
+            });
+            Assert.Contains("audio: Lamp", printed);
+            Assert.Contains("anim=animation", Host.Screen("Lamp"));
+        }
+
+        [Fact]
+        public void BackKeyInTheMenuQuits()
+        {
+            Menu();
+            Host.Key("Escape");
+            Host.Wait(1);
+            Assert.True(Host.Quitting);
+        }
     }
 }
