@@ -1,12 +1,13 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Match3.Player;
 using Mitaro.Obscuring;
+using ValviNia.UI.Windows;
 using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using UnityEngine.SceneManagement;
 using ValviNia.Rooms;
-using ValviNia.UI.Windows;
 
 namespace Match3.Tests
 {
@@ -44,10 +45,12 @@ namespace Match3.Tests
 
         static void Load(string scene)
         {
-            // A new process: the game's statics that an earlier run left behind start as at first run.
+            // Static in the game: a level left in the last world would bring up the rate window in the menu,
+            // a popup still showing there would hold up this one's.
             RoomManager.LeftMenu = false;
-            typeof(PopupQueue).GetField("_showing", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            typeof(PopupQueue).GetField("_queue", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new System.Collections.Generic.Queue<Popup>());
+            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(PopupQueue).GetField("_showing", flags).SetValue(null, false);
+            ((Queue<Popup>)typeof(PopupQueue).GetField("_queue", flags).GetValue(null)).Clear();
             Scenes.Register();
             if (scene == null) SceneManager.LoadScene(0);
             else SceneManager.LoadScene(scene);

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using Mitaro.Obscuring;
 using TMPro;
@@ -16,7 +15,6 @@ using ValviNia.Counters;
 using ValviNia.Data;
 using ValviNia.IAPs;
 using ValviNia.Rooms;
-using ValviNia.UI.Windows;
 using Match3.Player;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -24,16 +22,8 @@ using Zenject;
 
 namespace Match3.Tests
 {
-    public class MenuTests : IDisposable
+    public class MenuTests
     {
-        // The popup queue is static: a popup still showing when a test ends would hold up the next test's.
-        public void Dispose()
-        {
-            const BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Static;
-            typeof(PopupQueue).GetField("_showing", flags).SetValue(null, false);
-            ((Queue<Popup>)typeof(PopupQueue).GetField("_queue", flags).GetValue(null)).Clear();
-        }
-
         static CryptedDataHolder<T> Holder<T>() where T : class, ICryptedPrefsData, new() =>
             ProjectContext.Instance.Container.Resolve<CryptedDataHolder<T>>();
 
@@ -89,9 +79,9 @@ namespace Match3.Tests
         public void LeavingALevelSpendsALifeThatComesBackOnTimeAlsoAcrossARestart()
         {
             StartInMenu();
-            // The first leave unlocks NewRecord (a score of 0), whose reward is a life.
+            // The first leave also unlocks NewRecord (a score of 0), whose reward is a life.
             PlayAndLeave();
-            Assert.Equal("5", Text("Menu/LivesCounter"));
+            Assert.Equal(5, Resource.Get(Resource.Type.Lives));
             PlayAndLeave();
 
             Assert.Equal("Menu", RoomManager.Current);
@@ -184,74 +174,84 @@ namespace Match3.Tests
         public void DailyWindowOpensOnTheDaysFirstVisitAndPaysAPickAndOneMoreForAVideo()
         {
             Game.Start();
-            // The Welcome achievement's reward comes first.
-            Host.Wait(6);
             var progress = Holder<ProgressData>().Data;
-            float Paid() => progress.Points / 200f + new[] { Resource.Type.Lives, Resource.Type.Blender, Resource.Type.Spin }.Sum(Resource.Get);
-            var before = Paid();
+            var types = new Dictionary<string, Resource.Type> { ["Life"] = Resource.Type.Lives, ["Blender"] = Resource.Type.Blender, ["FreeSpin"] = Resource.Type.Spin };
+            var points = progress.Points;
+            var before = types.Values.ToDictionary(t => t, Resource.Get);
 
-            Host.Tap("DailyWindow(Clone)/Card1");
+            // A pick turns its card to the reward's face.
+            string Pick(string card)
+            {
+                Host.Tap("DailyWindow(Clone)/" + card);
+                Host.Wait(0.1f);
+                return Host.Screen($"DailyWindow(Clone)/{card}/Rewards").Split('\n')[1].Trim().Split(' ')[0];
+            }
+            var first = Pick("Card1");
             Host.Wait(3);
             Host.Tap("DailyForVideoWindow(Clone)/button");
             Host.Wait(3);
-            Host.Tap("DailyWindow(Clone)/Card2");
+            var second = Pick("Card2");
             Host.Wait(5);
 
-            Assert.Equal(before + 2, Paid());
+            var faces = new[] { first, second };
+            Assert.Equal(points + 200 * faces.Count(f => f == "Points"), progress.Points);
+            // Achievements may pay lives too.
+            foreach (var face in faces.Where(types.ContainsKey))
+                Assert.True(Resource.Get(types[face]) >= before[types[face]] + faces.Count(f => f == face), face);
             Assert.Null(Host.Find("DailyWindow(Clone)"));
             Game.Restart();
             Assert.Null(Host.Find("DailyWindow(Clone)"));
         }
+    }
 
-        // Takes the tracker's posts in place of the analytics server, from the moment it is made, and keeps
-        // each event id sent.
-        sealed class Analytics : IDisposable
+    // Takes the tracker's posts in place of the analytics server, from the moment it is made, and keeps
+    // each event id sent.
+    internal sealed class Analytics : IDisposable
+    {
+        readonly HttpListener _listener = new HttpListener();
+        readonly List<string> _bodies = new List<string>();
+
+        public Analytics()
         {
-            readonly HttpListener _listener = new HttpListener();
-            readonly List<string> _bodies = new List<string>();
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
+            free.Stop();
+            _listener.Prefixes.Add(url);
+            _listener.Start();
+            EventTracker.Instance.Configuration.SingleUrl = url + "in";
+            EventTracker.Instance.Configuration.PacketUrl = url + "packet";
+            Receive();
+        }
 
-            public Analytics()
+        async void Receive()
+        {
+            try
             {
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                var url = $"http://127.0.0.1:{((IPEndPoint)free.LocalEndpoint).Port}/";
-                free.Stop();
-                _listener.Prefixes.Add(url);
-                _listener.Start();
-                EventTracker.Instance.Configuration.SingleUrl = url + "in";
-                EventTracker.Instance.Configuration.PacketUrl = url + "packet";
-                Receive();
-            }
-
-            async void Receive()
-            {
-                try
+                while (true)
                 {
-                    while (true)
+                    var context = await _listener.GetContextAsync();
+                    using (var reader = new StreamReader(context.Request.InputStream))
                     {
-                        var context = await _listener.GetContextAsync();
-                        using (var reader = new StreamReader(context.Request.InputStream))
-                        {
-                            var body = WebUtility.UrlDecode(reader.ReadToEnd());
-                            lock (_bodies) _bodies.Add(body);
-                        }
-                        context.Response.StatusCode = 200;
-                        context.Response.Close();
+                        var body = WebUtility.UrlDecode(reader.ReadToEnd());
+                        lock (_bodies) _bodies.Add(body);
                     }
+                    context.Response.StatusCode = 200;
+                    context.Response.Close();
                 }
-                catch (Exception) { }
             }
+            catch (Exception) { }
+        }
 
-            public bool Sent(string id)
-            {
-                var pattern = new Regex("event_id(=|\":\")" + Regex.Escape(id) + "[&\"]");
-                lock (_bodies) return _bodies.Any(pattern.IsMatch);
-            }
+        public bool Sent(string id)
+        {
+            var pattern = new Regex("event_id(=|\":\")" + Regex.Escape(id) + "[&\"]");
+            lock (_bodies) return _bodies.Any(pattern.IsMatch);
+        }
 
-            public void Dispose()
-            {
-                _listener.Close();
-            }
+        public void Dispose()
+        {
+            _listener.Close();
         }
     }
 }
