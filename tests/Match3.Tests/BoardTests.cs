@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using ValviNia.Game;
@@ -9,6 +11,7 @@ using ValviNia.Game.Field;
 using ValviNia.Game.Items.Model;
 using ValviNia.Game.Signals;
 using ValviNia.Rooms;
+using ValviNia.SoundFX;
 using Xunit;
 using Zenject;
 
@@ -23,6 +26,9 @@ namespace Match3.Tests
 
         static void Play(string button)
         {
+            // A new process would start with no sound held back for its 0.2 s; the tests' restart
+            // keeps the static list while it drops the tweens that empty it.
+            typeof(Sounds).GetField("_currentlyPlaying", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<Track.Name>());
             Game.Start();
             // Sent events stay in the tracker's storage: nothing answers at this address.
             var configuration = EventTracker.Instance.Configuration;
@@ -48,12 +54,12 @@ namespace Match3.Tests
         // The base has no run and no scoring swap; a map changes colours only (as the tile cheats do).
         static readonly string[] Base = { "RBGPOYR", "GPOYRBG", "OYRBGPO", "RBGPOYR", "GPOYRBG", "OYRBGPO", "RBGPOYR", "GPOYRBG" };
 
-        // The tutorial's SEED: the tiles that fall in after a match come the same way each run.
+        // The tutorial's SEED, set just before the tap that swaps: the whole cascade runs in that
+        // tap, so the tiles that fall in come the same way each run.
         static void Seed() => ValviNia.Random.InitState(352927578);
 
         static void Paint(params (int i, int j, char c)[] changes)
         {
-            Seed();
             for (var j = 0; j < 8; j++)
                 for (var i = 0; i < 7; i++)
                     Set(i, j, (ItemColor)"RBGPOY".IndexOf(Base[j][i]));
@@ -78,6 +84,7 @@ namespace Match3.Tests
         static void Swap(int i1, int j1, int i2, int j2)
         {
             Host.Tap(Tile(i1, j1));
+            Seed();
             Host.Tap(Tile(i2, j2));
             Host.Wait(3);
         }
@@ -138,8 +145,8 @@ namespace Match3.Tests
             Assert.Equal("35", Text("MovesTime/Amount"));
 
             var move = Container.Resolve<MovesFinder>().Find();
-            Seed();
             Host.Tap(Tile(move[0].I, move[0].J));
+            Seed();
             Host.Tap(Tile(move[1].I, move[1].J));
             Host.Wait(0.4f);
             Assert.Contains("ScoresText", Host.Screen("GameField"));
@@ -292,9 +299,10 @@ namespace Match3.Tests
             Container.Resolve<CombinationsFound>().Listen(container => waves++);
 
             Host.Tap(Tile(2, 2));
+            Seed();
             Host.Tap(Tile(2, 3));
 
-            Assert.True(waves >= 4);
+            Assert.True(waves >= 4, "waves: " + waves);
             Assert.True(Until(() => Host.Screen("Approval").Contains("\"Good!\""), 5));
         }
 
