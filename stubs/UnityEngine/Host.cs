@@ -85,6 +85,7 @@ namespace UnityEngine
             Time.time = 0;
             Quitting = false;
             DataFolder = dataFolder;
+            System.IO.Directory.CreateDirectory(dataFolder);
             PlayerPrefs.Reset();
             Resources.prefabs.Clear();
             Resources.cache.Clear();

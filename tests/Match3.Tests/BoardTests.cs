@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using ValviNia.Game;
@@ -26,9 +25,6 @@ namespace Match3.Tests
 
         static void Play(string button)
         {
-            // A new process would start with no sound held back for its 0.2 s; the tests' restart
-            // keeps the static list while it drops the tweens that empty it.
-            typeof(Sounds).GetField("_currentlyPlaying", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new List<Track.Name>());
             Game.Start();
             // Sent events stay in the tracker's storage: nothing answers at this address.
             var configuration = EventTracker.Instance.Configuration;

@@ -8,6 +8,7 @@ using UnityEngine;
 using ValviNia.Analytics.Tracker;
 using UnityEngine.SceneManagement;
 using ValviNia.Rooms;
+using ValviNia.SoundFX;
 
 namespace Match3.Tests
 {
@@ -50,6 +51,8 @@ namespace Match3.Tests
             RoomManager.LeftMenu = false;
             typeof(PopupQueue).GetField("_showing", flags).SetValue(null, false);
             ((Queue<Popup>)typeof(PopupQueue).GetField("_queue", flags).GetValue(null)).Clear();
+            // No sound held back for its 0.2 s: the restart drops the tweens that empty this list.
+            typeof(Sounds).GetField("_currentlyPlaying", flags).SetValue(null, new List<Track.Name>());
             Scenes.Register();
             if (scene == null) SceneManager.LoadScene(0);
             else SceneManager.LoadScene(scene);
