@@ -143,9 +143,9 @@ namespace Match3.Tests
             var printed = Printed(() =>
             {
                 Host.Tap("PlayClassic");
-                Host.Wait(4);
+                Host.Wait(6);
                 Host.Key("Escape");
-                Host.Wait(2);
+                Host.Wait(3);
                 Host.Tap("LevelExitWindow(Clone)/acceptButton");
                 Host.Wait(3);
                 Host.Tap("FinishLevelWindow(Clone)/closeButton");
