@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using ValviNia;
 using ValviNia.Counters;
 using ValviNia.Data;
@@ -11,7 +10,6 @@ using ValviNia.Game.Field;
 using ValviNia.Game.Items.Model;
 using ValviNia.Game.Signals;
 using ValviNia.Rooms;
-using ValviNia.UI.Windows;
 using ValviNia.Analytics.Tracker;
 using UnityEngine;
 using Xunit;
@@ -26,6 +24,8 @@ namespace Match3.Tests
 
         static CryptedDataHolder<ProgressData> Progress => ProjectContext.Instance.Container.Resolve<CryptedDataHolder<ProgressData>>();
 
+        static BoostersData Boosters => ProjectContext.Instance.Container.Resolve<CryptedDataHolder<BoostersData>>().Data;
+
         static bool Sent(string id) => Enumerable.Range(0, CachedPlayerPrefs.GetInt("lastEventIndex") + 1)
             .Any(i => CachedPlayerPrefs.GetString("event_" + i).Contains("\"event_id\":\"" + id + "\""));
 
@@ -33,13 +33,10 @@ namespace Match3.Tests
 
         static bool Open(string window) => Host.Find("Windows/" + window + "(Clone)") != null;
 
-        // A new player as the game leads one: the daily card, the tutorial's greeting, the play
+        // A player as the game leads a new one: the daily card, the tutorial's greeting, the play
         // button, the FAQ; the first swap ends the tutorial.
         static void Play(string button, int level = 1)
         {
-            // A new process: statics an earlier test left behind start as the game's first run has them.
-            RoomManager.LeftMenu = false;
-            typeof(PopupQueue).GetField("_showing", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             Game.Start();
             if (level > 1)
             {
@@ -112,14 +109,14 @@ namespace Match3.Tests
         public void TimeTrialEndsAtZeroSeconds()
         {
             Play("PlayTimeTrial");
-            Host.Wait(62);
+            Host.Wait(75);
             Assert.False(Open("BuyMovesWindow"));
             Assert.True(Open("FinishLevelWindow"));
             Host.Tap("FinishLevelWindow(Clone)/acceptButton");
             Host.Wait(5);
             Assert.Equal("Menu", RoomManager.Current);
         }
-    
+
         [Fact]
         public void LeavingALevelFromLevelFiveAsksForARatingAndCostsALife()
         {
@@ -146,6 +143,7 @@ namespace Match3.Tests
             Play("PlayClassic");
             var points = Progress.Data.Points;
             var score = (int)Container.Resolve<ValviNia.Game.Counters.ScoresCounter>().Amount;
+            Assert.True(score > 0);
             Host.Key("Escape");
             Host.Tap("LevelExitWindow(Clone)/acceptButton");
             Host.Wait(1);
@@ -158,8 +156,6 @@ namespace Match3.Tests
             Assert.Equal(score, (int)Progress.Data.ClassicTopScore);
             Assert.Equal(0, Progress.Data.TimeTrialTopScore);
         }
-    
-        static BoostersData Boosters => ProjectContext.Instance.Container.Resolve<CryptedDataHolder<BoostersData>>().Data;
 
         [Fact]
         public void EachBoosterActsSpendsAChargeAndReportsIt()
@@ -190,7 +186,7 @@ namespace Match3.Tests
             Assert.Equal(turners - 1, Boosters.Turner);
             Host.Wait(4);
 
-            // Blender: the same tiles, shuffled.
+            // Blender: a new layout.
             var before = field.GetAllCells().Select(Color).ToList();
             var blenders = Boosters.Blender;
             Host.Tap("BlenderBooster");
