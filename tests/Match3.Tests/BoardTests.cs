@@ -20,7 +20,7 @@ namespace Match3.Tests
     // tutorial's fixed SEED board.
     public class BoardTests
     {
-        static DiContainer Container => Object.FindObjectOfType<GameInstaller>().GetComponent<SceneContext>().Container;
+        static DiContainer Container => Game.Level;
         static Field Field => Container.Resolve<Field>();
 
         static void Play(string button)
@@ -42,7 +42,6 @@ namespace Match3.Tests
 
         static ItemColor Color(int i, int j) => ((IColorable)Field[i, j].Item).Color;
 
-        static string Text(string path) => Host.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
 
         static bool Sent(string id) => Enumerable.Range(0, CachedPlayerPrefs.GetInt("lastEventIndex") + 1)
             .Any(i => CachedPlayerPrefs.GetString("event_" + i).Contains("\"event_id\":\"" + id + "\""));
@@ -86,22 +85,6 @@ namespace Match3.Tests
         }
 
         // What the game prints (audio lines) while the action runs.
-        static string Printed(System.Action action)
-        {
-            var console = System.Console.Out;
-            var printed = new System.IO.StringWriter();
-            System.Console.SetOut(printed);
-            try
-            {
-                action();
-            }
-            finally
-            {
-                System.Console.SetOut(console);
-            }
-            return printed.ToString();
-        }
-
         // Runs frames until done, for at most that many seconds.
         static bool Until(System.Func<bool> done, float seconds = 20)
         {
@@ -123,7 +106,7 @@ namespace Match3.Tests
                 Assert.All(Field.GetAllCells(), cell => Assert.True(cell.Item != null && cell.Bottom != null));
                 Assert.Equal(56, Host.Screen("Items").Split('\n').Count(l => l.Contains("TileView(Clone)[")));
                 Assert.False(Field.HasCombinations());
-                Assert.Equal(counter, Text("MovesTime/Amount"));
+                Assert.Equal(counter, Game.Text("MovesTime/Amount"));
                 Assert.True(Sent("2.1") && Sent("2.2"));
             }
         }
@@ -138,7 +121,7 @@ namespace Match3.Tests
             Host.Drag(Tile(0, 0), Tile(1, 0));
             Host.Wait(2);
             Assert.Equal(ItemColor.Purple, Color(0, 0));
-            Assert.Equal("35", Text("MovesTime/Amount"));
+            Assert.Equal("35", Game.Text("MovesTime/Amount"));
 
             var move = Container.Resolve<MovesFinder>().Find();
             Host.Tap(Tile(move[0].I, move[0].J));
@@ -148,8 +131,8 @@ namespace Match3.Tests
             Assert.Contains("ScoresText", Host.Screen("GameField"));
             Host.Wait(3);
 
-            Assert.Equal("34", Text("MovesTime/Amount"));
-            Assert.Equal("60", Text("Scores/AmountText"));
+            Assert.Equal("34", Game.Text("MovesTime/Amount"));
+            Assert.Equal("60", Game.Text("Scores/AmountText"));
             Assert.All(Field.GetAllCells(), cell => Assert.NotNull(cell.Item));
             Assert.False(Field.HasCombinations());
         }
@@ -249,7 +232,7 @@ namespace Match3.Tests
             Play("PlayClassic");
             var move = Container.Resolve<MovesFinder>().Find();
             Swap(move[0].I, move[0].J, move[1].I, move[1].J);
-            Assert.Equal("34", Text("MovesTime/Amount"));
+            Assert.Equal("34", Game.Text("MovesTime/Amount"));
 
             // Two super pieces swapped clear all 56 plates.
             Paint();
@@ -258,18 +241,18 @@ namespace Match3.Tests
             Swap(0, 0, 1, 0);
             Assert.True(Until(() => Field.GetAllCells().All(cell => cell.Item != null && cell.Bottom != null)));
             Assert.Equal(1, GameParameters.Multiplier);
-            Assert.Equal("34", Text("MovesTime/Amount"));
+            Assert.Equal("34", Game.Text("MovesTime/Amount"));
 
             // Specials left on the board go off before the next board (the cheats' win button).
             Paint();
             Special(3, 3, SuperType.VLong);
-            Assert.Contains("audio: VerticalExplode", Printed(() =>
+            Assert.Contains("audio: VerticalExplode", Game.Printed(() =>
             {
                 Container.Resolve<IWinDetector>().Win();
                 Until(() => GameParameters.Multiplier == 2 && Field.GetAllCells().All(cell => cell.Bottom != null));
             }));
             Assert.Equal(2, GameParameters.Multiplier);
-            Assert.Equal("33", Text("MovesTime/Amount"));
+            Assert.Equal("33", Game.Text("MovesTime/Amount"));
 
             // TimeTrial: 2 s for each plate and 5 s for the new board.
             Play("PlayTimeTrial");
@@ -306,7 +289,7 @@ namespace Match3.Tests
         public void PlaySoundsPrintAsAudioLines()
         {
             Play("PlayClassic");
-            var printed = Printed(() =>
+            var printed = Game.Printed(() =>
             {
                 Paint((0, 7, 'B'), (1, 7, 'B'), (2, 6, 'B'));
                 Host.Drag(Tile(0, 0), Tile(1, 0));

@@ -5,6 +5,9 @@ using Match3.Player;
 using Mitaro.Obscuring;
 using ValviNia.UI.Windows;
 using UnityEngine;
+using TMPro;
+using ValviNia.Game;
+using Zenject;
 using ValviNia.Analytics.Tracker;
 using UnityEngine.SceneManagement;
 using ValviNia.Rooms;
@@ -57,6 +60,23 @@ namespace Match3.Tests
             if (scene == null) SceneManager.LoadScene(0);
             else SceneManager.LoadScene(scene);
             Host.Frame();
+        }
+
+        // The container of the level's scene ("Game").
+        public static DiContainer Level => Object.FindObjectOfType<GameInstaller>().GetComponent<SceneContext>().Container;
+
+        // The text shown at PATH or in its children.
+        public static string Text(string path) => Host.Find(path).GetComponentInChildren<TextMeshProUGUI>().text;
+
+        // What the game prints while the action runs.
+        public static string Printed(System.Action action)
+        {
+            var console = System.Console.Out;
+            var printed = new StringWriter();
+            System.Console.SetOut(printed);
+            try { action(); }
+            finally { System.Console.SetOut(console); }
+            return printed.ToString().Replace("\r", "");
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Match3.Tests
     // How a level ends: out of moves or time, leaving it, and the finish window.
     public class LevelEndTests
     {
-        static DiContainer Container => Object.FindObjectOfType<GameInstaller>().GetComponent<SceneContext>().Container;
+        static DiContainer Container => Game.Level;
 
         static CryptedDataHolder<ProgressData> Progress => ProjectContext.Instance.Container.Resolve<CryptedDataHolder<ProgressData>>();
 
@@ -29,7 +29,6 @@ namespace Match3.Tests
         static bool Sent(string id) => Enumerable.Range(0, CachedPlayerPrefs.GetInt("lastEventIndex") + 1)
             .Any(i => CachedPlayerPrefs.GetString("event_" + i).Contains("\"event_id\":\"" + id + "\""));
 
-        static string Text(string path) => Host.Find(path).GetComponent<TMPro.TextMeshProUGUI>().text;
 
         static bool Open(string window) => Host.Find("Windows/" + window + "(Clone)") != null;
 
@@ -93,7 +92,7 @@ namespace Match3.Tests
             Host.Tap("BuyMovesWindow(Clone)/buyButton");
             Host.Wait(1);
             Assert.False(Open("BuyMovesWindow"));
-            Assert.Equal("15", Text("MovesTime/Amount"));
+            Assert.Equal("15", Game.Text("MovesTime/Amount"));
             Assert.Equal(500 - 250, Resource.Get(Resource.Type.Coins));
 
             LastMove();
@@ -147,8 +146,8 @@ namespace Match3.Tests
             Host.Key("Escape");
             Host.Tap("LevelExitWindow(Clone)/acceptButton");
             Host.Wait(1);
-            Assert.Equal(score.ToString(), Text("FinishLevelWindow(Clone)/currentScore"));
-            Assert.Equal("0", Text("FinishLevelWindow(Clone)/topScore"));
+            Assert.Equal(score.ToString(), Game.Text("FinishLevelWindow(Clone)/currentScore"));
+            Assert.Equal("0", Game.Text("FinishLevelWindow(Clone)/topScore"));
             Host.Tap("FinishLevelWindow(Clone)/acceptButton");
             Host.Wait(5);
 
@@ -200,7 +199,7 @@ namespace Match3.Tests
             Play("PlayClassic", 2);
             Host.Tap("PinBooster");
             Host.Wait(0.5f);
-            Assert.Equal("Opens at level 4", Text("Popup(Clone)/Message"));
+            Assert.Equal("Opens at level 4", Game.Text("Popup(Clone)/Message"));
             Assert.False(Open("ShopWindow"));
 
             Boosters.Turner = 0;

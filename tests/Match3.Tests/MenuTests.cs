@@ -27,7 +27,6 @@ namespace Match3.Tests
         static CryptedDataHolder<T> Holder<T>() where T : class, ICryptedPrefsData, new() =>
             ProjectContext.Instance.Container.Resolve<CryptedDataHolder<T>>();
 
-        static string Text(string path) => Host.Find(path).GetComponentInChildren<TextMeshProUGUI>().text;
 
         // A new player in the menu with the daily window closed unpicked.
         static void StartInMenu()
@@ -50,17 +49,17 @@ namespace Match3.Tests
             progress.Data.Points += points;
             progress.Write();
             Host.Wait(3);
-            var shown = int.Parse(Text("ProgressCounter/levelText"));
+            var shown = int.Parse(Game.Text("ProgressCounter/levelText"));
             Host.Wait(40);
 
             Assert.InRange(shown, 2, 14);
             Assert.Equal(15, Levels.PointsToLevel(points));
             Assert.Equal(15, (int)progress.Data.Level);
-            Assert.Equal("15", Text("ProgressCounter/levelText"));
+            Assert.Equal("15", Game.Text("ProgressCounter/levelText"));
             Assert.False(boosters.TurnerLocked || boosters.PinLocked || boosters.BlenderLocked || Holder<WheelData>().Data.Locked);
             // Three Turners at 3, Pins at 5 and Blenders at 13.
             Assert.Equal(before.Select(n => n + 3), new[] { boosters.Turner, boosters.Pin, boosters.Blender });
-            Assert.Equal("You got a reward!", Text("Windows/RewardPopup(Clone)/Message"));
+            Assert.Equal("You got a reward!", Game.Text("Windows/RewardPopup(Clone)/Message"));
         }
 
         static void PlayAndLeave()
@@ -85,17 +84,17 @@ namespace Match3.Tests
             PlayAndLeave();
 
             Assert.Equal("Menu", RoomManager.Current);
-            Assert.Equal("4", Text("Menu/LivesCounter"));
-            Assert.Matches("^(29:[0-5][0-9]|30:00)$", Text("Menu/LivesCooldown"));
+            Assert.Equal("4", Game.Text("Menu/LivesCounter"));
+            Assert.Matches("^(29:[0-5][0-9]|30:00)$", Game.Text("Menu/LivesCooldown"));
 
             var lives = Holder<LivesData>();
             lives.Data.Timer = lives.Data.Timer.AddSeconds(-60);
             Host.Wait(0.1f);
-            Assert.StartsWith("28:", Text("Menu/LivesCooldown"));
+            Assert.StartsWith("28:", Game.Text("Menu/LivesCooldown"));
             lives.Data.Timer = lives.Data.Timer.AddSeconds(60 - Constants.SECONDS_FOR_LIFE);
             Host.Wait(1);
-            Assert.Equal("5", Text("Menu/LivesCounter"));
-            Assert.Equal("FULL", Text("Menu/LivesCooldown"));
+            Assert.Equal("5", Game.Text("Menu/LivesCounter"));
+            Assert.Equal("FULL", Game.Text("Menu/LivesCooldown"));
 
             // A restart after three periods and a half away with three lives missing: the timer is moved
             // back once the saved data is read, before the menu's counters run.
@@ -115,7 +114,7 @@ namespace Match3.Tests
         public void CoinsButtonShowsTheBalanceThatBuyingSpendsAndTooFewAsksForCoins()
         {
             StartInMenu();
-            Assert.Equal("500", Text("Menu/CoinsButton"));
+            Assert.Equal("500", Game.Text("Menu/CoinsButton"));
 
             Host.Tap("Menu/CoinsButton");
             Host.Wait(1);
@@ -123,12 +122,12 @@ namespace Match3.Tests
             Host.Tap("BoostersTab");
             Host.Tap("Pin");
             Host.Wait(1);
-            Assert.Equal("300", Text("Menu/CoinsButton"));
+            Assert.Equal("300", Game.Text("Menu/CoinsButton"));
 
             Host.Tap("LivesTab");
             Host.Tap("Life50");
             Host.Wait(1);
-            Assert.Equal("300", Text("Menu/CoinsButton"));
+            Assert.Equal("300", Game.Text("Menu/CoinsButton"));
             Assert.Contains("\"Not enough coins\"", Host.Screen("Windows"));
             var shops = Host.Find("Windows").GetComponentsInChildren<ValviNia.UI.Windows.Shop.ShopWindow>();
             Assert.Equal(2, shops.Length);
@@ -162,7 +161,7 @@ namespace Match3.Tests
             Host.Wait(5);
             shop.Buy(PurchaseItem.Moves15);
             Host.Wait(0.1f);
-            Assert.Equal("50", Text("MovesTime/Amount"));
+            Assert.Equal("50", Game.Text("MovesTime/Amount"));
             Assert.Equal(0, Resource.Get(Resource.Type.Coins));
 
             Host.Wait(2);

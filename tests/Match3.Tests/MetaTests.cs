@@ -107,7 +107,7 @@ namespace Match3.Tests
             Host.Tap("GameServicesButton");
             Host.Wait(2);
             Assert.Contains("\"You are signed in\"", Host.Screen("GameCenterWindow(Clone)"));
-            var printed = Printed(() =>
+            var printed = Game.Printed(() =>
             {
                 Host.Tap("GameCenterWindow(Clone)/achievementButton");
                 Host.Tap("GameCenterWindow(Clone)/leaderboardsButton");
@@ -140,7 +140,7 @@ namespace Match3.Tests
             Menu();
             Holder<ProgressData>().Data.Points = Levels.LevelToPoints(5) + 1;
             Host.Wait(15);
-            var printed = Printed(() =>
+            var printed = Game.Printed(() =>
             {
                 Host.Tap("PlayClassic");
                 Host.Wait(6);
@@ -161,22 +161,12 @@ namespace Match3.Tests
 
             WindowsManager.Open<RateWindow>();
             Host.Wait(1);
-            printed = Printed(() =>
+            printed = Game.Printed(() =>
             {
                 Host.Tap("Star5");
                 Host.Tap("RateWindow(Clone)/accept");
             });
             Assert.Contains("open url: market://details?id=", printed);
-        }
-
-        static string Printed(Action act)
-        {
-            var output = Console.Out;
-            var printed = new StringWriter();
-            Console.SetOut(printed);
-            try { act(); }
-            finally { Console.SetOut(output); }
-            return printed.ToString();
         }
 
         [Fact]
@@ -261,7 +251,7 @@ namespace Match3.Tests
             Assert.DoesNotContain("StepView", Host.Screen("Tutorial"));
         }
 
-        static DiContainer GameContainer => UnityEngine.Object.FindObjectOfType<GameInstaller>().GetComponent<SceneContext>().Container;
+        static DiContainer GameContainer => Game.Level;
 
         static ItemColor Color((int i, int j) at) => ((IColorable)GameContainer.Resolve<Field>()[at.i, at.j].Item).Color;
         static ItemColor Color(int i, int j) => Color((i, j));
@@ -317,7 +307,7 @@ namespace Match3.Tests
             Assert.Equal(10f, granny.localPosition.y, 3);
             Assert.Contains("anim=RouletteIdle", Host.Screen("MenuGranny"));
 
-            var printed = Printed(() =>
+            var printed = Game.Printed(() =>
             {
                 Host.Tap("Lamp");
                 Host.Frame();

@@ -117,7 +117,7 @@ namespace Match3.Tests
             Resource.AddModel(Resource.Type.Lives, -2);
 
             var now = DateTime.Now;
-            var printed = Printed(Host.Pause);
+            var printed = Game.Printed(Host.Pause);
             var reminders = Regex.Matches(printed, @"time:(.*)\ntitle:ValviNia\nmessage:(.*)\n")
                 .Select(m => (after: DateTime.Parse(m.Groups[1].Value) - now, text: m.Groups[2].Value)).ToList();
 
@@ -128,7 +128,7 @@ namespace Match3.Tests
             Assert.All(lives, r => Assert.InRange(r.after.TotalSeconds, 3590, 3601));
             Assert.Equal(Daytime(now) ? new[] { 2, 5, 7, 10, 14, 17, 21 } : new int[0],
                 reminders.Except(lives).Select(r => (int) Math.Round(r.after.TotalDays)));
-            Assert.Contains("CancelAllNotifications", Printed(Host.Resume));
+            Assert.Contains("CancelAllNotifications", Game.Printed(Host.Resume));
         }
 
         [Fact]
@@ -139,7 +139,7 @@ namespace Match3.Tests
             Host.Wait(1);
             Host.Tap("Star2");
 
-            var url = Printed(() => Host.Tap("accept")).Trim();
+            var url = Game.Printed(() => Host.Tap("accept")).Trim();
 
             Assert.StartsWith("open url: mailto:android.support@mail.example?subject=", url);
             Assert.Contains("Id: " + SystemInfo.deviceUniqueIdentifier + "\nVersion: 1.0-1\nDevice: " + SystemInfo.deviceModel + "\n",
@@ -203,20 +203,10 @@ namespace Match3.Tests
             Game.Restart();
             Host.Wait(5);
             Assert.Equal(0, MainTheme().volume);
-            Assert.Contains("audio: PlayButton", Printed(() => Host.Tap("PlayClassic")));
+            Assert.Contains("audio: PlayButton", Game.Printed(() => Host.Tap("PlayClassic")));
         }
 
         static AudioSource MainTheme() => UnityEngine.Object.FindObjectsOfType<AudioSource>().Single(source => source.clip != null && source.clip.name == "MainTheme");
-
-        static string Printed(Action action)
-        {
-            var console = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try { action(); }
-            finally { Console.SetOut(console); }
-            return output.ToString().Replace("\r", "");
-        }
 
         static string ServerLog()
         {
