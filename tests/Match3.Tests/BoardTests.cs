@@ -49,9 +49,14 @@ namespace Match3.Tests
         // The base has no run and no scoring swap; a map changes colours only (as the tile cheats do).
         static readonly string[] Base = { "RBGPOYR", "GPOYRBG", "OYRBGPO", "RBGPOYR", "GPOYRBG", "OYRBGPO", "RBGPOYR", "GPOYRBG" };
 
-        // The tutorial's SEED, set just before the tap that swaps: the whole cascade runs in that
-        // tap, so the tiles that fall in come the same way each run.
-        static void Seed() => ValviNia.Random.InitState(352927578);
+        // The tutorial's SEED, set just before the tap that swaps, in both generators the board
+        // draws from: Unity's colours the tiles that fall in, the game's own shuffles a board left
+        // with no move. The cascade then runs the same way each run.
+        static void Seed()
+        {
+            UnityEngine.Random.InitState(352927578);
+            ValviNia.Random.InitState(352927578);
+        }
 
         static void Paint(params (int i, int j, char c)[] changes)
         {
@@ -269,25 +274,19 @@ namespace Match3.Tests
         [Fact]
         public void ACascadeOfFourWavesShowsPraise()
         {
-            // The tiles that fall in may spoil the painted cascade; a new level paints it again.
+            Play("PlayClassic");
+            // The swap makes a run in row 3; each run's falls line up the next one: column 1,
+            // a cross in row 5 and column 1, then column 2.
+            Paint((0, 3, 'Y'), (1, 3, 'Y'), (2, 2, 'Y'), (2, 3, 'O'), (1, 4, 'R'), (1, 5, 'R'), (1, 2, 'R'),
+                (1, 1, 'B'), (2, 5, 'B'), (3, 5, 'B'), (2, 4, 'P'), (2, 6, 'P'), (2, 7, 'P'));
             var waves = 0;
-            for (var attempt = 0; attempt < 3 && waves < 4; attempt++)
-            {
-                Play("PlayClassic");
-                // The swap makes a run in row 3; each run's falls line up the next one: column 1,
-                // a cross in row 5 and column 1, then column 2.
-                Paint((0, 3, 'Y'), (1, 3, 'Y'), (2, 2, 'Y'), (2, 3, 'O'), (1, 4, 'R'), (1, 5, 'R'), (1, 2, 'R'),
-                    (1, 1, 'B'), (2, 5, 'B'), (3, 5, 'B'), (2, 4, 'P'), (2, 6, 'P'), (2, 7, 'P'));
-                waves = 0;
-                Container.Resolve<CombinationsFound>().Listen(container => waves++);
+            Container.Resolve<CombinationsFound>().Listen(container => waves++);
 
-                Host.Tap(Tile(2, 2));
-                Seed();
-                Host.Tap(Tile(2, 3));
-                Until(() => waves >= 4, 5);
-            }
+            Host.Tap(Tile(2, 2));
+            Seed();
+            Host.Tap(Tile(2, 3));
 
-            Assert.True(waves >= 4, "waves: " + waves);
+            Assert.True(Until(() => waves >= 4, 5), "waves: " + waves);
             Assert.True(Until(() => Host.Screen("Approval").Contains("\"Good!\""), 5));
         }
 

@@ -35,7 +35,7 @@ namespace ValviNia.Game.Field
 			[Inject(Id = ItemType.Plate)] ItemView.Pool plateViewsPool, Field.View view, [Inject(Id = "SEED")] int seed)
 		{
 			// -1 is the default; a fixed seed repeats the board.
-			if (seed != -1) Random.InitState(seed);
+			if (seed != -1) UnityEngine.Random.InitState(seed);
 			_tilesPool = tilesPool;
 			_move = move;
 			_tileViewsPool = tileViewsPool;
@@ -189,7 +189,7 @@ namespace ValviNia.Game.Field
 				{
 					var colorable = _model[i, j].Item as IColorable;
 					// Items that do not implement IColorable keep their colour.
-					colorable?.SetColor((ItemColor) Random.Range(0, 6));
+					colorable?.SetColor((ItemColor) UnityEngine.Random.Range(0, 6));
 				}
 			} while (_model.HasCombinations());
 
