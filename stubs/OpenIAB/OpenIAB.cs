@@ -1,5 +1,6 @@
-// Stands in for the OpenIAB billing SDK (OnePF): billing is supported, the inventory holds the skus asked for
-// at 0.99 USD with nothing owned, and every purchase fails as unpaid unless a test sets OpenIAB.Paid.
+// Stands in for the OpenIAB billing SDK (OnePF): billing is supported, the inventory holds no price details
+// (there is no store to know them from) and nothing owned, and every purchase fails as unpaid unless a test
+// sets OpenIAB.Paid.
 // Results arrive on the next frame, as the SDK's callbacks do.
 using System;
 using System.Collections.Generic;
@@ -29,10 +30,7 @@ namespace OnePF
 
         public static void queryInventory(string[] skus)
         {
-            var inventory = new Inventory();
-            foreach (var sku in skus)
-                inventory.Details[sku] = new SkuDetails {PriceValue = "0.99", CurrencyCode = "USD"};
-            OpenIABEventManager.QueryInventorySucceeded(inventory);
+            OpenIABEventManager.QueryInventorySucceeded(new Inventory());
         }
 
         public static void purchaseProduct(string sku, string developerPayload = "")
@@ -101,9 +99,7 @@ namespace OnePF
 
     public class Inventory
     {
-        internal readonly Dictionary<string, SkuDetails> Details = new Dictionary<string, SkuDetails>();
-
-        public SkuDetails GetSkuDetails(string sku) => Details.TryGetValue(sku, out var details) ? details : null;
+        public SkuDetails GetSkuDetails(string sku) => null;
 
         public List<string> GetAllOwnedSkus() => new List<string>();
 

@@ -119,6 +119,8 @@ namespace Match3.Tests
             Host.Tap("Menu/CoinsButton");
             Host.Wait(1);
             Assert.NotNull(Host.Find("ShopWindow(Clone)/CoinsPage"));
+            // The store gives no prices here: each pack shows its configured one.
+            Assert.Equal("14.99", Game.Text("CoinsPage/Coins10000/price"));
             Host.Tap("BoostersTab");
             Host.Tap("Pin");
             Host.Wait(1);
