@@ -6,7 +6,7 @@ namespace ValviNia.Data
 {
 	/// <summary>
 	/// With Config.SyncGoogle, loads the cloud save at start; once it is loaded, every data holder
-	/// reads its values again from the restored table.
+	/// reads its values again from the restored table, or writes its own where the table has none.
 	/// </summary>
 	public class Synchronizer : IInitializable
 	{
@@ -31,7 +31,19 @@ namespace ValviNia.Data
 		private void OnCloudLoadDone()
 		{
 			CryptedPrefs.CloudLoadDone -= OnCloudLoadDone;
-			_holders.ForEach(holder => holder.Read());
+			_holders.ForEach(holder =>
+			{
+				// A table saved after a Clear may lack a holder's entry: as on a first start, the
+				// holder keeps its data and writes it.
+				try
+				{
+					holder.Read();
+				}
+				catch (KeyNotFoundException)
+				{
+					holder.Write();
+				}
+			});
 		}
 
 		#endregion

@@ -158,12 +158,14 @@ namespace Match3.Tests
             Host.Wait(6);
             Assert.Contains("levelText [TextMeshProUGUI] \"3\"", Host.Screen("Menu/ProgressCounter"));
 
+            // The cloud copy keeps only what is written after the Clear: the data it lacks starts anew.
             Host.Tap("Clear");
             Host.Wait(2);
-            Host.Tap("ClearCloud");
-            Game.Restart("Cheats");
+            Assert.DoesNotContain("exception", Game.Printed(() => Game.Restart("Cheats")));
             Assert.Contains("\"500\"", Host.Screen("Menu/CoinsButton"));
             Assert.Contains("levelText [TextMeshProUGUI] \"1\"", Host.Screen("Menu/ProgressCounter"));
+            Host.Tap("ClearCloud");
+            Assert.False(File.Exists(Path.Combine(Game.Folder, "gpgs-save-save")));
 
             Host.Tap("PlayClassic");
             Host.Wait(4);
