@@ -185,6 +185,9 @@ namespace ValviNia.Tutorials
             
             if (!_firstWasPassed) _stepPassed.Unlisten(OnStepPassed);
             else _appLoaded.Unlisten(OnAppLoaded);
+
+            foreach (var button in GameObject.FindObjectsOfType<Menu.PlayButton>())
+                button.GetComponentInChildren<UnityEngine.UI.Button>().onClick.RemoveListener(OnViewClick);
         }
 
         protected override void ShowView (bool updateGranny = true)
@@ -197,8 +200,7 @@ namespace ValviNia.Tutorials
             foreach (var button in buttons)
             {
                 var theButton = button.GetComponentInChildren<UnityEngine.UI.Button>();
-                // Any play button also completes this step. These listeners are never removed, so
-                // later presses fire the pass again.
+                // Any play button also completes this step; Dispose removes these listeners.
                 theButton.onClick.AddListener(OnViewClick);
             }
         }

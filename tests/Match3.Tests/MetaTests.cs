@@ -241,10 +241,18 @@ namespace Match3.Tests
             Host.Tap("FinishLevelWindow(Clone)/closeButton");
             Host.Wait(6);
             Assert.Contains("\"Well done! Play more to reach new levels\"", Host.Screen("Tutorial"));
+            // Play, tapped while this step shows, passes no earlier step again: the step stays until
+            // its button is tapped, and then the back key works in the level.
+            Host.Tap("PlayClassic");
+            Host.Wait(4);
+            Assert.Contains("\"Well done! Play more to reach new levels\"", Host.Screen("Tutorial"));
             Host.Tap("StepView(Clone)/button");
             Host.Wait(1);
             Assert.Equal(new[] { typeof(FirstStep), typeof(SecondStep), typeof(ThirdStep), typeof(ForthStep), typeof(FifthStep) }, passed);
             Assert.False(Tutorial.Any);
+            Host.Key("Escape");
+            Host.Wait(2);
+            Assert.Contains("LevelExitWindow(Clone)", Host.Screen("Windows"));
 
             Game.Restart();
             Assert.Equal(5, Holder<TutorialsData>().Data.StepsPassed.Count);
