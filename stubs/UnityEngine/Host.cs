@@ -635,8 +635,21 @@ namespace UnityEngine
             {
                 var handlers = t.gameObject.components.OfType<T>().Where(h => h is Behaviour b && b.enabledState).ToList();
                 if (handlers.Count == 0) continue;
-                foreach (var h in handlers) handler(h);
+                foreach (var h in handlers) Handle(() => handler(h));
                 return;
+            }
+        }
+
+        // A handler's exception is logged and the input goes on, as Unity's event system does.
+        static void Handle(Action handler)
+        {
+            try
+            {
+                handler();
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
             }
         }
 
@@ -660,7 +673,7 @@ namespace UnityEngine
             }
             var button = go.GetComponent<Button>();
             var data = new PointerEventData(EventSystem.current);
-            if (button != null && button.enabledState && button.interactable) button.onClick.Invoke();
+            if (button != null && button.enabledState && button.interactable) Handle(button.onClick.Invoke);
             else
             {
                 Input.mouseHeld = true;
