@@ -216,9 +216,12 @@ namespace Match3.Tests
             return File.Exists(log) ? File.ReadAllText(log) : "";
         }
 
-        // The analytics server stand-in on 127.0.0.1:80, logging into the game's data folder.
+        // The analytics server stand-in on 127.0.0.1:80, logging into the game's data folder; the
+        // code's analytics hosts point here, as start.sh sets them.
         static Process StartServer()
         {
+            if (!File.ReadAllText("/etc/hosts").Contains("analytics.example"))
+                File.AppendAllText("/etc/hosts", "127.0.0.1 analytics.example tracker.example\n");
             var root = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "Match3.sln"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
             var start = new ProcessStartInfo("dotnet", Path.Combine(root, "stubs/AnalyticsServer/bin/Debug/net10.0/AnalyticsServer.dll")) { RedirectStandardOutput = true };
