@@ -24,7 +24,6 @@ namespace UnityEngine
         {
             public string name;
             public int buildIndex = -1;
-            public bool loaded = true;
         }
 
         static readonly List<GameObject> s_Objects = new List<GameObject>();
@@ -528,7 +527,6 @@ namespace UnityEngine
         static void Unload(SceneData scene)
         {
             foreach (var go in SceneObjects().Where(g => g.sceneData == scene && g.transform.parent == null)) DestroyNow(go);
-            scene.loaded = false;
             s_Loaded.Remove(scene);
             if (ActiveScene == scene && s_Loaded.Count > 0) ActiveScene = s_Loaded[0];
             SceneManager.RaiseUnloaded(new Scene(scene));

@@ -16,8 +16,6 @@ namespace UnityEngine.SceneManagement
 
         public string name => m_Data?.name;
         public int buildIndex => m_Data?.buildIndex ?? -1;
-        public bool isLoaded => m_Data != null && m_Data.loaded;
-        public bool IsValid() => m_Data != null;
         public GameObject[] GetRootGameObjects()
         {
             var data = m_Data;
