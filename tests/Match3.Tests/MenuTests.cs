@@ -247,7 +247,8 @@ namespace Match3.Tests
         public bool Sent(string id)
         {
             var pattern = new Regex("event_id(=|\":\")" + Regex.Escape(id) + "[&\"]");
-            lock (_bodies) return _bodies.Any(pattern.IsMatch);
+            // The tracker posts on the thread pool, so the request may still be on its way.
+            return System.Threading.SpinWait.SpinUntil(() => { lock (_bodies) return _bodies.Any(pattern.IsMatch); }, 10000);
         }
 
         public void Dispose()
