@@ -147,16 +147,16 @@ namespace ValviNia
                 AchievementsManager.Unlock(Achievement.Kind.Comeback);
             }
 
-            // Only the day of month is compared, so a last entry on the same day number in another
-            // month also counts as yesterday.
-            if (_miscData.Data.LastEnter.Day != DateTime.Today.AddDays(-1).Day)
+            // A last entry before yesterday breaks the streak, one yesterday extends it, and a
+            // later entry today leaves it as it is.
+            if (_miscData.Data.LastEnter.Date < DateTime.Today.AddDays(-1))
             {
                 AchievementsManager.Reset(Achievement.Kind.WeekInCandyWorld);
                 AchievementsManager.Reset(Achievement.Kind.NonStopForAMonth);
                 AchievementsManager.Reset(Achievement.Kind.SixMonthsInCandyWorld);
                 AchievementsManager.Reset(Achievement.Kind.AYearAmongCandies);
             }
-            else
+            else if (_miscData.Data.LastEnter.Date == DateTime.Today.AddDays(-1))
             {
                 AchievementsManager.Increment(Achievement.Kind.WeekInCandyWorld, 1);
                 AchievementsManager.Increment(Achievement.Kind.NonStopForAMonth, 1);

@@ -98,6 +98,17 @@ namespace Match3.Tests
             Assert.Contains("title [TextMeshProUGUI] \"First steps\"", list);
             Assert.Contains("progress [TextMeshProUGUI] \"40.00%\"", list);
             Assert.Equal(AchievementsManager.Achievements.Count, list.Split('\n').Count(l => l.Contains("AchievementItem(Clone)")));
+
+            // Days in a row: a start the day after the last one counts a day, another start that
+            // day keeps it.
+            Holder<MiscData>().Data.LastEnter = DateTime.Now.AddDays(-1);
+            Holder<MiscData>().Write();
+            foreach (var _ in new[] { 1, 2 })
+            {
+                Host.Wait(2.1f);
+                Game.Restart();
+                Assert.Equal(1, ((IncrementalAchievement)AchievementsManager.GetAchievement(Achievement.Kind.WeekInCandyWorld)).Current);
+            }
         }
 
         [Fact]
