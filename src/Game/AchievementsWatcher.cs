@@ -266,15 +266,13 @@ namespace ValviNia.Game
                     AchievementsManager.Increment(Achievement.Kind.UnderTheSea, 1);
                     break;
                 case ItemColor.Green:
-                    // Colors map to achievement kinds as written here; the names do not match the
-                    // colors.
-                    AchievementsManager.Increment(Achievement.Kind.OrangeSky, 1);
+                    AchievementsManager.Increment(Achievement.Kind.StPatricksDay, 1);
                     break;
                 case ItemColor.Orange:
-                    AchievementsManager.Increment(Achievement.Kind.YellowCandyRoad, 1);
+                    AchievementsManager.Increment(Achievement.Kind.OrangeSky, 1);
                     break;
                 case ItemColor.Yellow:
-                    AchievementsManager.Increment(Achievement.Kind.StPatricksDay, 1);
+                    AchievementsManager.Increment(Achievement.Kind.YellowCandyRoad, 1);
                     break;
                 case ItemColor.Purple:
                     AchievementsManager.Increment(Achievement.Kind.PurpleMagic, 1);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using ValviNia.Achievements;
 using ValviNia.Analytics.Tracker;
 using ValviNia.Game;
 using ValviNia.Game.Combinations;
@@ -288,6 +289,20 @@ namespace Match3.Tests
 
             Assert.True(Until(() => waves >= 4, 5), "waves: " + waves);
             Assert.True(Until(() => Host.Screen("Approval").Contains("\"Good!\""), 5));
+        }
+
+        [Fact]
+        public void ClearedCandiesCountForTheAchievementOfTheirColour()
+        {
+            Play("PlayClassic");
+            var cleared = new Dictionary<ItemColor, int>();
+            Container.Resolve<ItemChanged>().Listen(item => { if (item is Tile tile) cleared[tile.Color] = cleared.GetValueOrDefault(tile.Color) + 1; });
+            Paint((0, 7, 'G'), (1, 7, 'G'), (2, 6, 'G'));
+            Swap(2, 6, 2, 7);
+
+            Assert.True(cleared[ItemColor.Green] >= 3);
+            foreach (var (color, kind) in new[] { (ItemColor.Green, Achievement.Kind.StPatricksDay), (ItemColor.Orange, Achievement.Kind.OrangeSky), (ItemColor.Yellow, Achievement.Kind.YellowCandyRoad) })
+                Assert.Equal(cleared.GetValueOrDefault(color), ((IncrementalAchievement)AchievementsManager.GetAchievement(kind)).Current);
         }
 
         [Fact]
