@@ -183,6 +183,14 @@ namespace Match3.Tests
                 Assert.Equal(type, maker.DivideIntoGroups(combinator.FindSimpleCombinations()).Single().TargetSuperType);
             }
 
+            // Two crosses apart take their own five cells each; two rows on one column are one
+            // cross that clears all seven cells but its centre.
+            Paint((0, 0, 'B'), (2, 0, 'B'), (0, 1, 'B'), (0, 2, 'B'), (4, 5, 'Y'), (5, 5, 'Y'), (6, 5, 'Y'), (6, 6, 'Y'), (6, 7, 'Y'));
+            Assert.Equal(new[] { 4, 4 }, combinator.FindSimpleCombinations().Combinations[CombinationType.Cross].Select(c => c.Cells.Count));
+            Paint((0, 0, 'Y'), (1, 0, 'Y'), (2, 0, 'Y'), (1, 1, 'Y'), (1, 2, 'Y'), (0, 2, 'Y'), (2, 2, 'Y'));
+            var cross = maker.DivideIntoGroups(combinator.FindSimpleCombinations()).Single();
+            Assert.Equal((SuperType.Cross, 6), (cross.TargetSuperType, Cleared(new[] { cross })));
+
             // (3,3) and its neighbour (4,3), an orange tile; the base has ten orange tiles.
             foreach (var (first, second, cleared) in new[]
             {

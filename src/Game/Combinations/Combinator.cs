@@ -367,11 +367,19 @@ namespace ValviNia.Game.Combinations
                 }
                 bool isCross = false;
                 ValviNia.Game.Items.Model.Cell center = null;
+                toRemove.Clear();
                 foreach (ValviNia.Game.Items.Model.Cell cell in combination)
                 {
                     List<List<ValviNia.Game.Items.Model.Cell>> intersections = verticalLists.Where(list => list.Contains(cell)).ToList();
                     foreach (List<ValviNia.Game.Items.Model.Cell> intersection in intersections)
                     {
+                        // A run of 5 or more in either direction takes priority over a cross, so
+                        // the crossing vertical run is left to be scored on its own.
+                        if (combination.Count >= 5 || intersections.Any(list => list.Count >= 5))
+                        {
+                            break;
+                        }
+                        // Other horizontal runs on this vertical run join the cross.
                         foreach (ValviNia.Game.Items.Model.Cell c in intersection)
                         {
                             IEnumerable<List<ValviNia.Game.Items.Model.Cell>> intersectedCombinations = horizontalLists.Where(list => list.Contains(c));
@@ -380,14 +388,9 @@ namespace ValviNia.Game.Combinations
                                 if (!checkedCombos.Contains(intersectedCombination))
                                 {
                                     checkedCombos.Add(intersectedCombination);
+                                    toRemove.Add(intersectedCombination);
                                 }
                             }
-                        }
-                        // A run of 5 or more in either direction takes priority over a cross, so
-                        // the crossing vertical run is left to be scored on its own.
-                        if (combination.Count >= 5 || intersections.Any(list => list.Count >= 5))
-                        {
-                            break;
                         }
                         isCross = true;
                         center = cell;
@@ -399,7 +402,7 @@ namespace ValviNia.Game.Combinations
                     }
                 }
                 // Vertical runs used in a cross are removed here so the vertical pass at the end
-                // does not score them again. toRemove builds up across iterations.
+                // does not score them again. toRemove holds the runs of this cross only.
                 verticalLists.RemoveAll(combination1 => toRemove.Contains(combination1));
                 if (isCross)
                 {
