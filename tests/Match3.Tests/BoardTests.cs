@@ -286,8 +286,9 @@ namespace Match3.Tests
             Play("PlayClassic");
             // The swap makes a run in row 3; each run's falls line up the next one: column 1,
             // a cross in row 5 and column 1, then column 2.
-            Paint((0, 3, 'Y'), (1, 3, 'Y'), (2, 2, 'Y'), (2, 3, 'O'), (1, 4, 'R'), (1, 5, 'R'), (1, 2, 'R'),
-                (1, 1, 'B'), (2, 5, 'B'), (3, 5, 'B'), (2, 4, 'P'), (2, 6, 'P'), (2, 7, 'P'));
+            var board = new[] { (0, 3, 'Y'), (1, 3, 'Y'), (2, 2, 'Y'), (2, 3, 'O'), (1, 4, 'R'), (1, 5, 'R'), (1, 2, 'R'),
+                (1, 1, 'B'), (2, 5, 'B'), (3, 5, 'B'), (2, 4, 'P'), (2, 6, 'P'), (2, 7, 'P') };
+            Paint(board);
             var waves = 0;
             Container.Resolve<CombinationsFound>().Listen(container => waves++);
 
@@ -297,6 +298,16 @@ namespace Match3.Tests
 
             Assert.True(Until(() => waves >= 4, 5), "waves: " + waves);
             Assert.True(Until(() => Host.Screen("Approval").Contains("\"Good!\""), 5));
+
+            // The same cascade again: the pooled text the first praise faded out shows its outline.
+            Host.Wait(3);
+            Paint(board);
+            Host.Tap(Tile(2, 2));
+            Seed();
+            Host.Tap(Tile(2, 3));
+            Assert.True(Until(() => Host.Screen("Approval").Contains("\"Good!\""), 5));
+            Host.Wait(0.6f);
+            Assert.Equal(255, Host.Find("Approval").GetComponentsInChildren<TMPro.TextMeshProUGUI>().Single().outlineColor.a);
         }
 
         [Fact]

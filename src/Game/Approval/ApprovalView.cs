@@ -40,9 +40,9 @@ namespace ValviNia.Game.Approval
             private void Reset(TextMeshProUGUI item)
             {
                 var c = item.outlineColor;
-                // Rebuilds the outline color from its own channels so a tweened outline is written
-                // back and reset.
-                item.outlineColor = new Color32(c.r, c.g, c.b, c.a);
+                // Rebuilds the outline color from its own channels, opaque again, so an outline
+                // the last animation faded out shows on the next one.
+                item.outlineColor = new Color32(c.r, c.g, c.b, 255);
                 item.SetAlpha(1f);
                 // Starts at zero scale and tilted -19 degrees, as the animation begins from this
                 // pose.
