@@ -57,15 +57,15 @@ namespace ValviNia.Game.Approval
 
             _damageStreak++;
 
-            for (int j = 0; j < _queue.Count; j++) {
+            for (int j = _queue.Count - 1; j >= 0; j--) {
                 var item = _queue[j];
 
                 if (item.Key != _damageStreak) continue;
 
                 _view.Show(item.Value);
 
-                // Removing inside the forward loop shifts the next entry to index j, so that entry
-                // is skipped this pass.
+                // The loop walks back, so removing an entry shifts none of those still to be
+                // checked, and entries with the same wave number all show.
                 _queue.Remove(item);
 
                 // The damage counter only restarts once every queued praise has been shown.
