@@ -21,12 +21,15 @@ namespace ValviNia.Game.GUI
 		[Inject] private ViewDamaged _viewDamaged;
 		private float _prevValue;
 		private float _originalSize;
+		private Material _originalMaterial;
 
 		protected override void UpdateText()
 		{
 			base.UpdateText();
-			// Caches the size after each text update so the 1.2x bump always returns to it.
+			// Caches the size and material after each text update so the 1.2x bump and the
+			// outline always return to them, even when two bumps overlap.
 			_originalSize = AmountText.fontSize;
+			_originalMaterial = AmountText.fontMaterial;
 		}
 
 		/// <summary>
@@ -56,13 +59,12 @@ namespace ValviNia.Game.GUI
 		private void OnCloneReach(TextMeshProUGUI clone, float score)
 		{
 			_pool.Despawn(clone);
-			var originalMaterial = AmountText.fontMaterial;
 			AmountText.fontMaterial = _outlinedMaterial;
 			AmountText.DoFontSize((int) (_originalSize * 1.2f), 0.2f).OnComplete(() =>
 			{
 				AmountText.text = score.ToString(CultureInfo.InvariantCulture);
 				AmountText.DoFontSize(_originalSize, 0.2f)
-					.OnComplete(() => { AmountText.fontMaterial = originalMaterial; });
+					.OnComplete(() => { AmountText.fontMaterial = _originalMaterial; });
 			});
 		}
 
