@@ -260,17 +260,15 @@ namespace ValviNia.Game.Field
                 if (AreCoordsCorrect(i, j - s))
                 {
                     var verticalNearby = this[i, j - s].Item as IColorable;
-                    // An empty or colourless cell ends the search in both directions at once,
-                    // because break leaves the shared loop.
-                    if (verticalNearby == null) break;
-                    if (first.Color == verticalNearby.Color) countVerticalNearby++;
+                    // An empty or colourless cell is not counted, so its direction cannot reach
+                    // three, while the other direction goes on.
+                    if (verticalNearby != null && first.Color == verticalNearby.Color) countVerticalNearby++;
                 }
 
                 if (AreCoordsCorrect(i - s, j))
                 {
                     var horizontalNearby = this[i - s, j].Item as IColorable;
-                    if (horizontalNearby == null) break;
-                    if (first.Color == horizontalNearby.Color) countHorizontalNearby++;
+                    if (horizontalNearby != null && first.Color == horizontalNearby.Color) countHorizontalNearby++;
                 }
 
                 // Both counts include the cell itself at s = 0, so three means two more matching
