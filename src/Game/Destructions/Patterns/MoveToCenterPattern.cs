@@ -20,7 +20,8 @@ namespace ValviNia.Game.Destructions.Patterns
 
         private DestroyGroup _group;
         /// <summary>
-        /// Moves are added and never cleared, so reusing an instance also moves earlier items.
+        /// Moves of the current run; Run empties it first, so a reused instance moves only its
+        /// new group.
         /// </summary>
         private List<Move> _moves = new List<Move>();
 
@@ -38,6 +39,7 @@ namespace ValviNia.Game.Destructions.Patterns
                                       : Track.Name.MoveToCenter4);
 
             _group = group;
+            _moves.Clear();
 
             // Merge point is the changed cell, or the first node's cell when nothing changes.
             Coords position = group.CachedChangedCell == null

@@ -19,7 +19,8 @@ namespace ValviNia.Game.Destructions.Patterns
         private DestroyGroup _group;
         private int _visualized;
         /// <summary>
-        /// Callback and counter are fields, so an instance serves one run at a time.
+        /// Callback and counter are fields, set afresh by Run, so an instance serves one run at a
+        /// time.
         /// </summary>
         private event Action Callback;
 
@@ -34,6 +35,7 @@ namespace ValviNia.Game.Destructions.Patterns
         {
             Callback = callback;
             _group = group;
+            _visualized = 0;
             // The first column starts with no delay.
             StartVisualizeCoroutine(7, 0);
         }
