@@ -134,12 +134,14 @@ namespace ValviNia.Game.Field
         private void OnExitRoom(Action callback)
         {
             _gameOver.Fire();
-            // The handler is added and never removed, so it runs on every later visualization
-            // completion as well.
-            _operator.OnVisualizationComplete += () =>
+            // The handler removes itself, so it runs once, when the clear has been shown.
+            Action onComplete = null;
+            onComplete = () =>
             {
+                _operator.OnVisualizationComplete -= onComplete;
                 if (callback != null) callback();
             };
+            _operator.OnVisualizationComplete += onComplete;
             ClearField();
         }
 
