@@ -76,7 +76,7 @@ namespace ValviNia.Game.GUI
 				.Join(clone.DOFade(0, 1f))
 				.AppendCallback(() =>
 				{
-					Destroy(clone);
+					Destroy(clone.gameObject);
 					// Set only after the animation ends, so leaving the scene earlier replays the
 					// unlock next time.
 					Booster.WasUnlocked = true;	
