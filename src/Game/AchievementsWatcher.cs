@@ -96,6 +96,9 @@ namespace ValviNia.Game
             AchievementsManager.Reset(Achievement.Kind.GreenCombo);
             AchievementsManager.Reset(Achievement.Kind.PurpleCombo);
             AchievementsManager.Reset(Achievement.Kind.OrangeCombo);
+            // Hits still waiting for a full batch are reported too.
+            AchievementsManager.Increment(Achievement.Kind.CandyHunter, _cachedDamagedItems);
+            AchievementsManager.Increment(Achievement.Kind.CandyMillionaire, _cachedDamagedItems);
             // Without the kill the infinite loop keeps running after dispose.
             _sequence.Kill();
         }
@@ -176,8 +179,7 @@ namespace ValviNia.Game
             AchievementsManager.Increment(Achievement.Kind.WellDone, item.Cost + GameParameters.Multiplier);
             AchievementsManager.Increment(Achievement.Kind.GoodShow, item.Cost + GameParameters.Multiplier);
 
-            // Reports in batches of 10, so up to 9 hits can be pending and are never flushed by
-            // Dispose.
+            // Reports in batches of 10; up to 9 hits can be pending until Dispose reports them.
             if (++_cachedDamagedItems >= 10)
             {
                 AchievementsManager.Increment(Achievement.Kind.CandyHunter, _cachedDamagedItems);
