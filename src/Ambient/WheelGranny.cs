@@ -46,9 +46,9 @@ namespace ValviNia.Ambient
 
         protected override void OnTrackComplete(TrackEntry trackEntry)
         {
-            // Ends of the looping idle are ignored, otherwise each loop would schedule another
-            // periodic.
-            if (trackEntry.animation.Name == IDLE)
+            // Ends of the looping idle and roll are ignored, otherwise each loop would schedule
+            // another periodic, and the roll would give way to the idle mid-spin.
+            if (trackEntry.animation.Name == IDLE || trackEntry.animation.Name == ROLL)
             {
                 return;
             }

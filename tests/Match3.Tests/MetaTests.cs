@@ -57,7 +57,10 @@ namespace Match3.Tests
             Host.Tap("RollButton");
             Host.Frame();
             Assert.Contains("anim=RouletteRoll", Host.Screen("WheelGranny"));
-            Host.Wait(3.1f);
+            // The roll loops on past its first second while the wheel spins.
+            Host.Wait(1.5f);
+            Assert.Contains("anim=RouletteRoll", Host.Screen("WheelGranny"));
+            Host.Wait(1.6f);
             var won = reward != Wheel.Reward.Empty1 && reward != Wheel.Reward.Empty2;
             Assert.Contains(won ? "anim=RouletteWin" : "anim=RouletteLose", Host.Screen("WheelGranny"));
             Assert.Equal(0, Resource.Get(Resource.Type.Spin));
