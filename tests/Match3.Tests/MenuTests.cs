@@ -45,6 +45,13 @@ namespace Match3.Tests
             var before = new[] { boosters.Turner, boosters.Pin, boosters.Blender };
             var points = Levels.LevelToPoints(15) + 1;
 
+            // Points that come while the bar still moves carry it on to them.
+            progress.Data.Points += 100;
+            Host.Wait(0.3f);
+            progress.Data.Points += 100;
+            Host.Wait(2);
+            Assert.Equal(200f / Levels.LevelToPoints(2), Host.Find("ProgressCounter/progress/fill").transform.localScale.x, 3);
+
             // What FinishLevelWindow's accept does with a finished level's score.
             progress.Data.Points += points;
             progress.Write();

@@ -148,7 +148,9 @@ namespace ValviNia.Counters.Views
 				if (!levelUp)
 				{
 					_updating = false;
-					_viewsStable.Fire();
+					// Points changed while the bar moved: it runs on from here to them.
+					if (_counter.Data.Points != target) UpdateProgress(target);
+					else _viewsStable.Fire();
 					return;
 				}
 
