@@ -102,9 +102,9 @@ namespace ValviNia.Counters.Views
 				return;
 			}
 
-			// Inclusive range: shows a popup for every level from the displayed one up to the
-			// reached one, the displayed level included.
-			for (int i = _currentLevel; i <= level; ++i)
+			// Shows a popup for every level above the displayed one up to the reached one; the
+			// displayed level's popup was already shown.
+			for (int i = _currentLevel + 1; i <= level; ++i)
 			{
 				ShowPopup(i);
 			}
