@@ -34,7 +34,8 @@ namespace ValviNia.UI
         {
             // Loops forever: reset the gradient offset to 0.5, wait, slide it to -2 over 1.5 s,
             // then restart with a 1 s pause. Only the first pass after Start or OnEnable starts
-            // without delay.
+            // without delay. A new pass replaces the running one, so only one ever plays.
+            _sequense?.Kill();
             _sequense = DOTween.Sequence()
                 .AppendCallback(() => { OffsetX = 0.5f; })
                 .AppendInterval(delay)

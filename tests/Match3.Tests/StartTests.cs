@@ -35,6 +35,12 @@ namespace Match3.Tests
             Assert.False(Host.Find("ProjectContext/Preloader").activeSelf);
             Assert.Contains("audio: MainTheme", output.ToString());
             Assert.True(analytics.Sent("1.2"));
+
+            // The loading indicator, hidden once the menu is in, animates no more.
+            var flare = Host.Find("LoadingIndicator/flare").GetComponent<UnityEngine.UI.Image>().material;
+            var offset = flare.GetTextureOffset("_GradientTex");
+            Host.Wait(3);
+            Assert.Equal(offset, flare.GetTextureOffset("_GradientTex"));
         }
     }
 }
