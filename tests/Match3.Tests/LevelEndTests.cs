@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ValviNia;
+using ValviNia.Achievements;
 using ValviNia.Counters;
 using ValviNia.Data;
 using Mitaro.Obscuring;
@@ -148,6 +149,7 @@ namespace Match3.Tests
             Host.Wait(1);
             Assert.Equal(score.ToString(), Game.Text("FinishLevelWindow(Clone)/currentScore"));
             Assert.Equal("0", Game.Text("FinishLevelWindow(Clone)/topScore"));
+            Assert.True(AchievementsManager.IsUnlocked(Achievement.Kind.NewRecord));
             Host.Tap("FinishLevelWindow(Clone)/acceptButton");
             Host.Wait(5);
 

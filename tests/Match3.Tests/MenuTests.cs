@@ -85,9 +85,7 @@ namespace Match3.Tests
         public void LeavingALevelSpendsALifeThatComesBackOnTimeAlsoAcrossARestart()
         {
             StartInMenu();
-            // The first leave also unlocks NewRecord (a score of 0), whose reward is a life.
-            PlayAndLeave();
-            Assert.Equal(5, Resource.Get(Resource.Type.Lives));
+            // A score of 0 is no new record: no NewRecord achievement pays the life back.
             PlayAndLeave();
 
             Assert.Equal("Menu", RoomManager.Current);

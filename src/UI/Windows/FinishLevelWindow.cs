@@ -77,7 +77,7 @@ namespace ValviNia.UI.Windows
 			// The check is strictly greater, so equalling the best is not a new record.
 			_newTopScore = _score > topScore;
 
-			if (_score == 0)
+			if (_newTopScore)
 			{
 				AchievementsManager.Unlock(Achievement.Kind.NewRecord);
 			}
