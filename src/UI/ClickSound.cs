@@ -27,9 +27,7 @@ namespace ValviNia.UI
 
         private void OnDisable ()
         {
-            // Removes every listener on the button, including ones added by other components, not
-            // just OnClick.
-            _button.onClick.RemoveAllListeners();
+            _button.onClick.RemoveListener(OnClick);
         }
 
         private void OnClick ()
