@@ -38,13 +38,13 @@ namespace ValviNia.Cheats
         }
 
         /// <summary>
-        /// Negative values are ignored and fractions are kept. The value is shown in invariant
-        /// culture but parsed in the current one.
+        /// Negative values are ignored and fractions are kept. The value is shown and parsed in
+        /// invariant culture.
         /// </summary>
         private void OnButton()
         {
             float ammount;
-            if (!float.TryParse(_input.text, out ammount)) return;
+            if (!float.TryParse(_input.text, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out ammount)) return;
             if (ammount < 0) return;
             Resource.SetModel(_type, ammount);
         }
