@@ -63,11 +63,13 @@ namespace ValviNia.SoundFX
         private static Tweener SetVolume(float endValue, float duration) => _source.DOFade(endValue, duration);
 
         /// <summary>
-        /// Fades to the new level over 0.1 seconds. The source keeps playing even when muted.
+        /// Fades to the new level over 0.1 seconds, ending a running duck first so it cannot fade
+        /// the music back in. The source keeps playing even when muted.
         /// </summary>
         private static void SettingsOnChanged()
         {
             var playing = _settings.Music;
+            _sequense?.Kill();
             SetVolume(playing ? 1f : 0f, 0.1f);
         }
 
