@@ -39,7 +39,7 @@ namespace ValviNia.UI.Windows
 			VideoAds.Show(success =>
 			{
 				Events.PaidAdFinish("TapJoy", this, success ? "fully viewed" : "failed");
-				Events.PaidAdDailyReward("TapJoy");
+				if (success) Events.PaidAdDailyReward("TapJoy");
 
 				Close(success);
 			});
