@@ -132,6 +132,7 @@ namespace ValviNia.UI.Windows.Leaderboards
                     PlayGamesPlatform.Instance.LoadUsers(newData.Scores.Select(score => score.userID).ToArray(), profiles =>
                     {
                         IndicateLoading(false);
+                        _separator.SetActive(true);
                         // Items are paired with scores by index, which assumes LoadUsers returns
                         // profiles in the same order as the ids it was given.
                         top5.ForEach((x, i) => NewUserItem(x, data.Scores[i]).transform.SetParent(_topContent, false));
