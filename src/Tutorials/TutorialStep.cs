@@ -390,6 +390,9 @@ namespace ValviNia.Tutorials
             if (room != "Menu") return;
             
             if (!_data.StepsPassed.Contains(typeof(ForthStep))) return;
+
+            // Still showing since an earlier return to the menu.
+            if (Active) return;
             
             // Waits 0.2 s before checking, so windows opened as the room changes are already
             // counted.
