@@ -121,6 +121,8 @@ namespace Match3.Tests
         public void LeavingALevelFromLevelFiveAsksForARatingAndCostsALife()
         {
             Play("PlayClassic", 5);
+            // A best this game does not beat, so no NewRecord life comes back.
+            Progress.Data.ClassicTopScore = 100000;
             var lives = Resource.Get(Resource.Type.Lives);
             Host.Key("Escape");
             Assert.True(Open("LevelExitWindow"));
