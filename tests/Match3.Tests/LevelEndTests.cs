@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using ValviNia;
+using ValviNia.Achievements;
 using ValviNia.Counters;
 using ValviNia.Data;
 using Mitaro.Obscuring;
@@ -120,6 +121,8 @@ namespace Match3.Tests
         public void LeavingALevelFromLevelFiveAsksForARatingAndCostsALife()
         {
             Play("PlayClassic", 5);
+            // A best this game does not beat, so no NewRecord life comes back.
+            Progress.Data.ClassicTopScore = 100000;
             var lives = Resource.Get(Resource.Type.Lives);
             Host.Key("Escape");
             Assert.True(Open("LevelExitWindow"));
@@ -148,6 +151,7 @@ namespace Match3.Tests
             Host.Wait(1);
             Assert.Equal(score.ToString(), Game.Text("FinishLevelWindow(Clone)/currentScore"));
             Assert.Equal("0", Game.Text("FinishLevelWindow(Clone)/topScore"));
+            Assert.True(AchievementsManager.IsUnlocked(Achievement.Kind.NewRecord));
             Host.Tap("FinishLevelWindow(Clone)/acceptButton");
             Host.Wait(5);
 
