@@ -93,10 +93,22 @@ namespace Match3.Tests
                 Host.Tap("Send event");
                 Host.Tap("Fail event");
                 Until(() => ServerLog().Contains("/in event=test&number=0&") && storage.Get().Count() == 1);
+                // An event stored while a packet is on its way stays for the next packet.
+                Host.Tap("Send packet");
+                Host.Tap("Fail event");
+                Until(() => ServerLog().Contains("%22number%22%3A%221%22"));
+                Thread.Sleep(300);
+                Host.Frame();
                 Host.Tap("Send packet");
                 Until(() => !storage.Get().Any());
+                // A stored event past a window whose entries were sent one by one goes out too.
+                Host.Tap("Fail event");
+                for (var i = 0; i < 10; i++) Host.Tap("Send event");
+                Host.Tap("Fail event");
+                Until(() => storage.Get().Count() <= 2);
+                Until(() => { Host.Tap("Send packet"); return !storage.Get().Any(); });
                 Host.Tap("EventEmitter on: False");
-                Until(() => storage.Get().Any() || ServerLog().Contains("number=2&"));
+                Until(() => storage.Get().Any() || ServerLog().Contains("number=15&"));
                 Host.Tap("EventEmitter on: True");
                 Thread.Sleep(300);
                 Host.Tap("Delete events");
@@ -107,7 +119,8 @@ namespace Match3.Tests
                 server.Kill();
                 server.WaitForExit();
             }
-            Assert.Contains(ServerLog().Split('\n').Select(WebUtility.UrlDecode), line => line.StartsWith("/packet ") && line.Contains("\"number\":\"1\""));
+            var packets = ServerLog().Split('\n').Select(WebUtility.UrlDecode).Where(line => line.StartsWith("/packet ")).ToList();
+            Assert.All(new[] { 1, 2, 3, 14 }, n => Assert.Contains(packets, line => line.Contains("\"number\":\"" + n + "\"")));
         }
 
         [Fact]

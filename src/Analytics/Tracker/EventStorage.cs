@@ -50,6 +50,12 @@ namespace ValviNia.Analytics.Tracker
         public bool UseMemoryCache;
 
         /// <summary>
+        /// End, exclusive, of the range the last Get() read: the window end, or LastEventIndex when
+        /// that is smaller. Delete() removes up to here.
+        /// </summary>
+        private int _fetchedTo;
+
+        /// <summary>
         /// Добавление события в сторейдж
         /// </summary>
         /// <param name="node">событие</param>
@@ -100,13 +106,12 @@ namespace ValviNia.Analytics.Tracker
         /// </summary>
         public void Delete()
         {
-            // Get() uses the same size and FirstEventIndex, so this removes the window that Get()
-            // read. For example, FirstEventIndex 20 and size 10 cover event_20 through event_29.
-            var maxPackageSize = Configuration != null ? Configuration.MaxPackageSize : 10;
-            
+            // This removes the range that the last Get() read, so an event stored after that read
+            // stays. For example, FirstEventIndex 20, size 10 and event_24 stored last cover
+            // event_20 through event_24.
             int removedNodesCnt = 0;
-            this.Log(string.Format("Delete nodes {0}-{1}", FirstEventIndex, FirstEventIndex + maxPackageSize));
-            for (int i = FirstEventIndex; i < FirstEventIndex + maxPackageSize; i++)
+            this.Log(string.Format("Delete nodes {0}-{1}", FirstEventIndex, _fetchedTo));
+            for (int i = FirstEventIndex; i < _fetchedTo; i++)
             {
                 if (CachedPlayerPrefs.HasKey(MakeEventName(i)))
                 {
@@ -129,9 +134,9 @@ namespace ValviNia.Analytics.Tracker
             }
             else
             {
-                // FirstEventIndex moves by the number of non-empty events removed, not by the
-                // window size.
-                FirstEventIndex = FirstEventIndex + removedNodesCnt;
+                // FirstEventIndex moves past the whole range, also past entries already removed
+                // one by one.
+                FirstEventIndex = _fetchedTo;
                 TotalEventsCount -= removedNodesCnt;
             }
         }
@@ -153,6 +158,7 @@ namespace ValviNia.Analytics.Tracker
         private IEnumerable<JSONNode> Get(int from, int to)
         {
             var buffer = new List<JSONNode>();
+            _fetchedTo = Math.Min(to, LastEventIndex);
             for (int i = from; i < to; i++)
             {
                 var node = CachedPlayerPrefs.GetString(MakeEventName(i));

@@ -34,7 +34,11 @@ namespace ValviNia.Analytics.Tracker
 
             var events = _storage.Get().ToList();
             if (events.Count == 0)
+            {
+                // A window of entries already removed one by one is passed over.
+                _storage.Delete();
                 return;
+            }
 
             _sending = true;
             _webRequest.PostPacket(_aggregator.CreatePackage(events), (error, response) => _onMainThread(() =>

@@ -99,6 +99,8 @@ namespace ValviNia.Analytics.Tracker
 
             if (GUI.Button(new Rect(5, 115, 125, 30), "Delete events"))
             {
+                // Delete removes what Get read, so the current window is read first.
+                EventTracker.Instance.EventStorage.Get();
                 EventTracker.Instance.EventStorage.Delete();
             }
 
