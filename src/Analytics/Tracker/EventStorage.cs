@@ -178,10 +178,11 @@ namespace ValviNia.Analytics.Tracker
                 this.Log(string.Format("Save node {0} to memory", node));
                 lock (TmpCache.Locker)
                 {
-                    // The key is the cache size before the add, and it is returned as the event
-                    // key.
-                    TmpCache.Cache.Add(TmpCache.Cache.Count, node.ToString());
-                    return TmpCache.Cache.Count - 1;
+                    // The key is one past the largest key in the cache, so it stays free after an
+                    // earlier entry is removed, and it is returned as the event key.
+                    var key = TmpCache.Cache.Count == 0 ? 0 : TmpCache.Cache.Keys.Max() + 1;
+                    TmpCache.Cache.Add(key, node.ToString());
+                    return key;
                 }
             }
 
