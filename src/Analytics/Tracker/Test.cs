@@ -181,7 +181,7 @@ namespace ValviNia.Analytics.Tracker
                 var i = 0;
                 foreach (JSONNode arrValue in (JSONArray) request)
                 {
-                    items.Add(ToQueryString(arrValue, string.Format("{0}[{1}]", key, i), prefix));
+                    items.Add(ToQueryString(arrValue, i.ToString(), string.IsNullOrEmpty(prefix) ? key : string.Format("{0}[{1}]", prefix, key)));
                     i++;
                 }
             }
