@@ -94,15 +94,15 @@ namespace Mitaro.Obscuring
 
         public static void SetFloat(string key, float value)
         {
-            // Uses the invariant culture so that the decimal point is the same on every device,
-            // but GetFloat parses with the current culture.
+            // Uses the invariant culture so that the decimal point is the same on every device;
+            // GetFloat parses with it too.
             _playerPrefs[key] = value.ToString(CultureInfo.InvariantCulture);
             Flushed = false;
         }
 
         public static float GetFloat(string key)
         {
-            return float.Parse(_playerPrefs[key]);
+            return float.Parse(_playerPrefs[key], CultureInfo.InvariantCulture);
         }
 
         public static void SetInt(string key, int value)
