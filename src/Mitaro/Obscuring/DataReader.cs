@@ -211,9 +211,9 @@ namespace Mitaro.Obscuring
                 return base.GetType().Assembly.GetTypes().FirstOrDefault(x => x.FullName == type);
             }
 
-            // Other values, such as numbers and bools, are converted to the member type and may
-            // throw if the JSON type does not fit.
-            return Convert.ChangeType(@object, memberType);
+            // Other values, such as numbers and bools, are converted to the member type (the
+            // underlying type of a nullable one) and may throw if the JSON type does not fit.
+            return Convert.ChangeType(@object, Nullable.GetUnderlyingType(memberType) ?? memberType);
         }
 
         #endregion
