@@ -62,9 +62,9 @@ namespace ValviNia.Analytics.Tracker
                 }
                 else
                 {
-                    // HttpWebRequest.Timeout does not apply to Begin/End calls. This registered
-                    // wait aborts the request instead, but it watches only the request-stream
-                    // step.
+                    // HttpWebRequest.Timeout does not apply to Begin/End calls. Registered waits
+                    // abort the request instead: this one on the request-stream step, the one in
+                    // WriteCallback on the response step.
                     var asyncResult = webRequest.BeginGetRequestStream((x) => { WriteCallback(x, data, callback); }, webRequest);
                     ThreadPool.RegisterWaitForSingleObject(asyncResult.AsyncWaitHandle,
                         (state, timedOut) => { TimeoutCallback(state, timedOut, callback); }, webRequest, Configuration.WebRequestTimeout, true);
@@ -104,7 +104,9 @@ namespace ValviNia.Analytics.Tracker
 
                 // The response is requested only after the body has been fully written and the
                 // stream closed.
-                request.BeginGetResponse((x) => { ReadCallback(x, callback); }, request);
+                var asyncResponse = request.BeginGetResponse((x) => { ReadCallback(x, callback); }, request);
+                ThreadPool.RegisterWaitForSingleObject(asyncResponse.AsyncWaitHandle,
+                    (state, timedOut) => { TimeoutCallback(state, timedOut, callback); }, request, Configuration.WebRequestTimeout, true);
             }
             catch (System.Exception ex)
             {
