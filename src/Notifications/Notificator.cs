@@ -70,11 +70,10 @@ namespace ValviNia.Notifications
 			if (_livesCounter.Amount >= 5)
 				return false;
 
-			CheckAndSendNotification(_livesCooldownCounter.GetFullCooldown(), Localization.GetText(LocalizationItem.PushLives));
-			return true;
+			return CheckAndSendNotification(_livesCooldownCounter.GetFullCooldown(), Localization.GetText(LocalizationItem.PushLives));
 		}
 
-		private void CheckAndSendNotification(int span, string text)
+		private bool CheckAndSendNotification(int span, string text)
 		{
 			DateTime dateTime = DateTime.Now.AddSeconds(span);
 			// Only hours 10 to 20 local time pass; a reminder falling outside is dropped, not
@@ -82,7 +81,9 @@ namespace ValviNia.Notifications
 			if (dateTime.Hour > 9 && dateTime.Hour < 21)
 			{
 				_pushes.SendOneShotNotification(span, "ValviNia", text);
+				return true;
 			}
+			return false;
 		}
 	}
 }

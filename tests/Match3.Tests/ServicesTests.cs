@@ -134,12 +134,13 @@ namespace Match3.Tests
             var reminders = Regex.Matches(printed, @"time:(.*)\ntitle:ValviNia\nmessage:(.*)\n")
                 .Select(m => (after: DateTime.Parse(m.Groups[1].Value) - now, text: m.Groups[2].Value)).ToList();
 
-            // Only reminders falling between 10:00 and 20:59 are kept; the comeback ones skip day 1.
+            // Only reminders falling between 10:00 and 20:59 are kept; the comeback ones skip day 1
+            // when the lives one is kept.
             bool Daytime(DateTime time) => time.Hour > 9 && time.Hour < 21;
             var lives = reminders.Where(r => r.text == Localization.GetText(LocalizationItem.PushLives)).ToList();
             Assert.Equal(Daytime(now.AddHours(1)) ? 1 : 0, lives.Count);
             Assert.All(lives, r => Assert.InRange(r.after.TotalSeconds, 3590, 3601));
-            Assert.Equal(Daytime(now) ? new[] { 2, 5, 7, 10, 14, 17, 21 } : new int[0],
+            Assert.Equal(Daytime(now) ? new[] { 1, 2, 5, 7, 10, 14, 17, 21 }.Skip(lives.Count) : new int[0],
                 reminders.Except(lives).Select(r => (int) Math.Round(r.after.TotalDays)));
             Assert.Contains("CancelAllNotifications", Game.Printed(Host.Resume));
         }
