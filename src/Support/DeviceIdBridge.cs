@@ -66,7 +66,7 @@ namespace ValviNia.Support
 
         public void Dispose()
         {
-            _javaObject.Dispose();
+            _javaObject?.Dispose();
         }
 
         /// <summary>
