@@ -93,10 +93,22 @@ namespace Match3.Tests
                 Host.Tap("Send event");
                 Host.Tap("Fail event");
                 Until(() => ServerLog().Contains("/in event=test&number=0&") && storage.Get().Count() == 1);
+                // An event stored while a packet is on its way stays for the next packet.
+                Host.Tap("Send packet");
+                Host.Tap("Fail event");
+                Until(() => ServerLog().Contains("%22number%22%3A%221%22"));
+                Thread.Sleep(300);
+                Host.Frame();
                 Host.Tap("Send packet");
                 Until(() => !storage.Get().Any());
+                // A stored event past a window whose entries were sent one by one goes out too.
+                Host.Tap("Fail event");
+                for (var i = 0; i < 10; i++) Host.Tap("Send event");
+                Host.Tap("Fail event");
+                Until(() => storage.Get().Count() <= 2);
+                Until(() => { Host.Tap("Send packet"); return !storage.Get().Any(); });
                 Host.Tap("EventEmitter on: False");
-                Until(() => storage.Get().Any() || ServerLog().Contains("number=2&"));
+                Until(() => storage.Get().Any() || ServerLog().Contains("number=15&"));
                 Host.Tap("EventEmitter on: True");
                 Thread.Sleep(300);
                 Host.Tap("Delete events");
@@ -107,7 +119,8 @@ namespace Match3.Tests
                 server.Kill();
                 server.WaitForExit();
             }
-            Assert.Contains(ServerLog().Split('\n').Select(WebUtility.UrlDecode), line => line.StartsWith("/packet ") && line.Contains("\"number\":\"1\""));
+            var packets = ServerLog().Split('\n').Select(WebUtility.UrlDecode).Where(line => line.StartsWith("/packet ")).ToList();
+            Assert.All(new[] { 1, 2, 3, 14 }, n => Assert.Contains(packets, line => line.Contains("\"number\":\"" + n + "\"")));
         }
 
         [Fact]
@@ -121,12 +134,13 @@ namespace Match3.Tests
             var reminders = Regex.Matches(printed, @"time:(.*)\ntitle:ValviNia\nmessage:(.*)\n")
                 .Select(m => (after: DateTime.Parse(m.Groups[1].Value) - now, text: m.Groups[2].Value)).ToList();
 
-            // Only reminders falling between 10:00 and 20:59 are kept; the comeback ones skip day 1.
+            // Only reminders falling between 10:00 and 20:59 are kept; the comeback ones skip day 1
+            // when the lives one is kept.
             bool Daytime(DateTime time) => time.Hour > 9 && time.Hour < 21;
             var lives = reminders.Where(r => r.text == Localization.GetText(LocalizationItem.PushLives)).ToList();
             Assert.Equal(Daytime(now.AddHours(1)) ? 1 : 0, lives.Count);
             Assert.All(lives, r => Assert.InRange(r.after.TotalSeconds, 3590, 3601));
-            Assert.Equal(Daytime(now) ? new[] { 2, 5, 7, 10, 14, 17, 21 } : new int[0],
+            Assert.Equal(Daytime(now) ? new[] { 1, 2, 5, 7, 10, 14, 17, 21 }.Skip(lives.Count) : new int[0],
                 reminders.Except(lives).Select(r => (int) Math.Round(r.after.TotalDays)));
             Assert.Contains("CancelAllNotifications", Game.Printed(Host.Resume));
         }

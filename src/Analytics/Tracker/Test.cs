@@ -99,6 +99,8 @@ namespace ValviNia.Analytics.Tracker
 
             if (GUI.Button(new Rect(5, 115, 125, 30), "Delete events"))
             {
+                // Delete removes what Get read, so the current window is read first.
+                EventTracker.Instance.EventStorage.Get();
                 EventTracker.Instance.EventStorage.Delete();
             }
 
@@ -179,7 +181,7 @@ namespace ValviNia.Analytics.Tracker
                 var i = 0;
                 foreach (JSONNode arrValue in (JSONArray) request)
                 {
-                    items.Add(ToQueryString(arrValue, string.Format("{0}[{1}]", key, i), prefix));
+                    items.Add(ToQueryString(arrValue, i.ToString(), string.IsNullOrEmpty(prefix) ? key : string.Format("{0}[{1}]", prefix, key)));
                     i++;
                 }
             }
