@@ -23,7 +23,6 @@ namespace ValviNia
 			Container.Bind<Resource>().AsSingle().NonLazy();
 			Container.Bind<Mail>().AsSingle().NonLazy();
 			Container.BindInterfacesAndSelfTo<DailyBonus>().AsSingle();
-			Container.BindInterfacesAndSelfTo<AchievementsWatcher>().AsSingle();
 			Container.Bind<Data.Data>().FromNewComponentOnNewGameObject().WithGameObjectName("Data").AsSingle().NonLazy();
 			// The level labels the progress counter raises on a level up.
 			Container.BindMemoryPool<TextMeshProUGUI, TextPool>()
@@ -37,6 +36,9 @@ namespace ValviNia
 			Counters.Installer.Install(Container);
 			Tutorials.Installer.Install(Container);
 			Achievements.Installer.Install(Container);
+			// Bound after the manager, so its Initialize reads the stored progress before the
+			// watcher's start checks and changes it.
+			Container.BindInterfacesAndSelfTo<AchievementsWatcher>().AsSingle();
 			IAPs.Installer.Install(Container);
 			Ads.Installer.Install(Container);
 			Notifications.Installer.Install(Container);

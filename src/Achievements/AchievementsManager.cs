@@ -39,10 +39,6 @@ namespace ValviNia.Achievements
             // Disabled achievements never enter the table, so every static call treats their kind
             // as unknown and does nothing.
             _achievements = achievements.Where(x => x.Enabled).ToDictionary(item => item.Type, item => item);
-            // Stored progress is applied over the database defaults here, before any Initialize
-            // runs, so what other services change at their start is not read over; saved entries
-            // for kinds not in the table are skipped.
-            Read(_data.Data.Serialized);
         }
 
         public static List<Achievement> Achievements
@@ -55,6 +51,9 @@ namespace ValviNia.Achievements
 
         public void Initialize()
         {
+            // Stored progress is applied over the database defaults; saved entries for kinds not
+            // in the table are skipped.
+            Read(_data.Data.Serialized);
         }
 
         public void Dispose()
