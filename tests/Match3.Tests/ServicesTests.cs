@@ -97,9 +97,7 @@ namespace Match3.Tests
                 Host.Tap("Send packet");
                 Host.Tap("Fail event");
                 Until(() => ServerLog().Contains("%22number%22%3A%221%22"));
-                Thread.Sleep(300);
-                Host.Frame();
-                Host.Tap("Send packet");
+                Until(() => { Host.Tap("Send packet"); return ServerLog().Contains("%22number%22%3A%222%22"); });
                 Until(() => !storage.Get().Any());
                 // A stored event past a window whose entries were sent one by one goes out too.
                 Host.Tap("Fail event");
