@@ -35,7 +35,7 @@ namespace ValviNia.Game
 			// The timer resets even when the chosen cell is empty, so that tick is skipped without
 			// retrying.
 			_elapsedTime = 0;
-			var cell = _field[Random.Range(0, 7), Random.Range(0, 8)];
+			var cell = _field[Random.Range(0, Constants.FIELD_WIDTH), Random.Range(0, Constants.FIELD_HEIGHT)];
 			if (cell.Item == null)
 				return;
 			var itemView = _view[cell.Item];

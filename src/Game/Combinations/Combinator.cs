@@ -291,7 +291,7 @@ namespace ValviNia.Game.Combinations
         {
             List<List<Cell>> cells = new List<List<Cell>>();
             ItemColor color = ItemColor.None;
-            int iterations = Math.Max(8, 7);
+            int iterations = Math.Max(Constants.FIELD_HEIGHT, Constants.FIELD_WIDTH);
             for (int j = 0; j < iterations; j++)
             {
                 List<Cell> list = new List<Cell>();

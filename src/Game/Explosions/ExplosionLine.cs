@@ -54,7 +54,7 @@ namespace ValviNia.Game.Explosions
             // Cells are 0.9 apart, so column 3 sits at x 2.7; z -1 draws in front of items.
             transform.localPosition = new Vector3(i*0.9f, 0, -1);
 			// Rotated -90 so the line runs down the 8 rows.
-			RotateAndExpand(-90, 0, 8);
+			RotateAndExpand(-90, 0, Constants.FIELD_HEIGHT);
 			gameObject.SetActive(true);
             WaitForTheEnd(callback);
         }
@@ -70,7 +70,7 @@ namespace ValviNia.Game.Explosions
             // Rows go downward: row 2 sits at y -1.8.
             transform.localPosition = new Vector3(0, -j*0.9f, -1);
 			// Spans 7 columns, matching the 7 wave offsets of the horizontal pattern.
-			RotateAndExpand(0, 0, 7);
+			RotateAndExpand(0, 0, Constants.FIELD_WIDTH);
 			gameObject.SetActive(true);
             WaitForTheEnd(callback);
         }

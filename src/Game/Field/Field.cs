@@ -24,12 +24,12 @@ namespace ValviNia.Game.Field
 
         public Cell this[Coords coords]
         {
-            get { return _cells[coords.J * 7 + coords.I]; }
+            get { return _cells[coords.J * Constants.FIELD_WIDTH + coords.I]; }
         }
 
         public Cell this[int i, int j]
         {
-            get { return _cells[j * 7 + i]; }
+            get { return _cells[j * Constants.FIELD_WIDTH + i]; }
         }
 
         public Field(ItemChanged itemChanged)
@@ -40,8 +40,8 @@ namespace ValviNia.Game.Field
             for (int i = 0; i < FIELD_SIZE; i++)
             {
                 // Inverse of the indexer: index 23 gives row 3 and column 23 - 21 = 2.
-                var j = i / 7;
-                _cells[i] = new Cell(i - j * 7, j);
+                var j = i / Constants.FIELD_WIDTH;
+                _cells[i] = new Cell(i - j * Constants.FIELD_WIDTH, j);
             }
         }
 
@@ -50,7 +50,7 @@ namespace ValviNia.Game.Field
         /// </summary>
         public static bool AreCoordsCorrect(int i, int j)
         {
-            return i >= 0 && i < 7 && j >= 0 && j < 8;
+            return i >= 0 && i < Constants.FIELD_WIDTH && j >= 0 && j < Constants.FIELD_HEIGHT;
         }
 
         public void Clear()
@@ -76,9 +76,9 @@ namespace ValviNia.Game.Field
 
         public bool HasCombinations()
         {
-            for (var i = 0; i < 7; i++)
+            for (var i = 0; i < Constants.FIELD_WIDTH; i++)
             {
-                for (var j = 0; j < 8; j++)
+                for (var j = 0; j < Constants.FIELD_HEIGHT; j++)
                 {
                     // Stops at the first cell that ends a run, so the cost depends on where the
                     // first match sits.
@@ -146,7 +146,7 @@ namespace ValviNia.Game.Field
             // from the cell.
             var i = cell.Item.Position.I;
 
-            for (var j = 0; j < 8; j++)
+            for (var j = 0; j < Constants.FIELD_HEIGHT; j++)
             {
                 var found = this[i, j];
                 // The starting cell and empty cells are left out, so the result holds only the
@@ -165,7 +165,7 @@ namespace ValviNia.Game.Field
 
             var j = cell.Item.Position.J;
 
-            for (var i = 0; i < 7; i++)
+            for (var i = 0; i < Constants.FIELD_WIDTH; i++)
             {
                 var found = this[i, j];
                 if (found.Item == null || found == cell) continue;

@@ -126,7 +126,7 @@ namespace ValviNia.Game.Field
 		{
 			var spawnedCoords = new System.Collections.Generic.Dictionary<Coords, Vector3>();
 			var list = new System.Collections.Generic.List<Move>();
-			for (var i = 0; i < 7; i++)
+			for (var i = 0; i < Constants.FIELD_WIDTH; i++)
 			{
 				var spawned = 0;
 				var spawnIdent = -1;
@@ -184,8 +184,8 @@ namespace ValviNia.Game.Field
 		{
 			do
 			{
-				for (var i = 0; i < 7; i++)
-				for (var j = 0; j < 8; j++)
+				for (var i = 0; i < Constants.FIELD_WIDTH; i++)
+				for (var j = 0; j < Constants.FIELD_HEIGHT; j++)
 				{
 					var colorable = _model[i, j].Item as IColorable;
 					// Items that do not implement IColorable keep their colour.
@@ -198,9 +198,9 @@ namespace ValviNia.Game.Field
 
 		private void CreateItems()
 		{
-			for (var i = 0; i < 7; i++)
+			for (var i = 0; i < Constants.FIELD_WIDTH; i++)
 			{
-				for (var j = 0; j < 8; j++)
+				for (var j = 0; j < Constants.FIELD_HEIGHT; j++)
 				{
 					SpawnModel(ItemType.Plate, i, j);
 					SpawnModel(ItemType.Tile, i, j);

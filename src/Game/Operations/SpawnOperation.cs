@@ -40,7 +40,7 @@ namespace ValviNia.Game.Operations
         {
             var index = 0;
             // Indexed by column J, so J must stay below 8. Each column plays one fall sound.
-            var soundPlayedInLine = new bool[8];
+            var soundPlayedInLine = new bool[Constants.FIELD_HEIGHT];
             foreach (var pair in _spawnedItems)
             {
                 var j = pair.Value.Position.J;

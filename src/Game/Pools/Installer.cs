@@ -10,7 +10,7 @@ namespace ValviNia.Game.Pools
         /// <summary>
         /// The board has 56 cells. The tile pools start at 84, which is 56 * 3 / 2.
         /// </summary>
-        private const int FIELD_SIZE = 8 * 7;
+        private const int FIELD_SIZE = Constants.FIELD_HEIGHT * Constants.FIELD_WIDTH;
 
         public override void InstallBindings()
         {

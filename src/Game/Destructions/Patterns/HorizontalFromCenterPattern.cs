@@ -31,7 +31,7 @@ namespace ValviNia.Game.Destructions.Patterns
             int index = group.Nodes[0].CachedCell.Position.I;
             // Offsets stop at 6, so nodes more than 6 columns from the centre are never queued and
             // never visualized.
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < Constants.FIELD_WIDTH; i++)
             {
                 //find nodes with i column
                 var nodes = new List<DestroyNode>();

@@ -28,7 +28,7 @@ namespace ValviNia.Game.Destructions.Patterns
             // The centre is the first node's row; wave i takes rows index - i and index + i.
             int index = group.Nodes[0].CachedCell.Position.J;
             // Offsets stop at 7, so nodes further than 7 rows from the centre are never queued.
-            for (int i = 0; i < 8; i++)
+            for (int i = 0; i < Constants.FIELD_HEIGHT; i++)
             {
                 var nodes = new System.Collections.Generic.List<DestroyNode>();
                 foreach (DestroyNode n in group.Nodes)
