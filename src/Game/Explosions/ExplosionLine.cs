@@ -33,8 +33,8 @@ namespace ValviNia.Game.Explosions
             transform.localRotation = Quaternion.Euler(0, 0, angle);
 
             // Ends sit 0.9 apart either side, one cell pitch.
-            _leftEnd.localPosition = new Vector3(-0.9f, 0, 0);
-            _rightEnd.localPosition = new Vector3(0.9f, 0, 0);
+            _leftEnd.localPosition = new Vector3(-Constants.CELL_SIZE, 0, 0);
+            _rightEnd.localPosition = new Vector3(Constants.CELL_SIZE, 0, 0);
 
             _middle.localScale = Vector3.one;
             _middle.localPosition = Vector3.zero;
@@ -52,7 +52,7 @@ namespace ValviNia.Game.Explosions
         {
             gameObject.SetActive(false);
             // Cells are 0.9 apart, so column 3 sits at x 2.7; z -1 draws in front of items.
-            transform.localPosition = new Vector3(i*0.9f, 0, -1);
+            transform.localPosition = new Vector3(i*Constants.CELL_SIZE, 0, -1);
 			// Rotated -90 so the line runs down the 8 rows.
 			RotateAndExpand(-90, 0, Constants.FIELD_HEIGHT);
 			gameObject.SetActive(true);
@@ -68,7 +68,7 @@ namespace ValviNia.Game.Explosions
         {
             gameObject.SetActive(false);
             // Rows go downward: row 2 sits at y -1.8.
-            transform.localPosition = new Vector3(0, -j*0.9f, -1);
+            transform.localPosition = new Vector3(0, -j*Constants.CELL_SIZE, -1);
 			// Spans 7 columns, matching the 7 wave offsets of the horizontal pattern.
 			RotateAndExpand(0, 0, Constants.FIELD_WIDTH);
 			gameObject.SetActive(true);
@@ -120,11 +120,11 @@ namespace ValviNia.Game.Explosions
 			_middle.localScale = new Vector3(visibleX, 1, 1);
 			// The middle starts 0.45 in, after the left cap: for 6 cells it centres at 6 * 0.9 / 2
 			// + 0.45 = 3.15.
-			_middle.localPosition = new Vector3(visibleX*0.9f/2 + 0.45f, 0, 0);
+			_middle.localPosition = new Vector3(visibleX*Constants.CELL_SIZE/2 + 0.45f, 0, 0);
 
-			_leftEnd.localPosition = new Vector3(-min*0.9f, 0, 0);
+			_leftEnd.localPosition = new Vector3(-min*Constants.CELL_SIZE, 0, 0);
 			// The right cap sits on the last cell: for max 8 that is 7 * 0.9 = 6.3.
-			_rightEnd.localPosition = new Vector3((max-1)*0.9f, 0, 0);
+			_rightEnd.localPosition = new Vector3((max-1)*Constants.CELL_SIZE, 0, 0);
 		}
 
         private void WaitForTheEnd(Action callback)

@@ -155,7 +155,7 @@ namespace ValviNia.Game.Field
 					var key = new Coords(i, k);
 					// Start position above the board for the new item; e.g. with 3 spawned in
 					// column 2, row 0 starts at (1.8, 3) and row 2 at (1.8, 1.2).
-					spawnedCoords[key] = new Vector3(i * 0.9f, spawned - k*0.9f);
+					spawnedCoords[key] = new Vector3(i * Constants.CELL_SIZE, spawned - k*Constants.CELL_SIZE);
 				}
 			}
 
