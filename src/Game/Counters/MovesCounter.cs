@@ -35,7 +35,7 @@ namespace ValviNia.Game.Counters
         /// 35 here is only the value before the first field is generated; OnGenerateComplete
         /// overwrites it.
         /// </summary>
-        private int _movesRemaining = 35;
+        private int _movesRemaining = Constants.START_MOVES;
 
         public MovesCounter(SwapComplete swapComplete, FieldGenerateComplete generateComplete, AddMoves addMoves, SetMoves setMoves)
         {
@@ -76,7 +76,7 @@ namespace ValviNia.Game.Counters
         {
             // Example: with Multiplier 5 a new field gives 30 moves; a Multiplier of 35 or more
             // starts at zero or below.
-            _movesRemaining = 35 - GameParameters.Multiplier;
+            _movesRemaining = Constants.START_MOVES - GameParameters.Multiplier;
             if (OnChange != null) OnChange();
         }
 

@@ -39,7 +39,7 @@ namespace ValviNia.Game.Counters
         /// Not reset on field generation: a new field only adds 5 seconds when Multiplier is above
         /// zero, so leftover time carries over.
         /// </summary>
-        private float _timeRemaining = 60f;
+        private float _timeRemaining = Constants.START_SECONDS;
         private bool _enabled;
         private bool _swapped;
 
