@@ -171,7 +171,7 @@ namespace ValviNia.Game
             }
         }
 
-        private void OnItemChanged(Items.Model.Item item)
+        private void OnItemChanged(Item item)
         {
             // Progress per item is its cost plus the game multiplier, e.g. cost 20 with multiplier
             // 3 adds 23.

@@ -13,9 +13,9 @@ namespace ValviNia.Game.Combinations
     /// </summary>
     public class MovesFinder
     {
-        private readonly ValviNia.Game.Field.Field _field;
+        private readonly Field.Field _field;
 
-        public MovesFinder(ValviNia.Game.Field.Field field)
+        public MovesFinder(Field.Field field)
         {
             _field = field;
         }
@@ -124,7 +124,7 @@ namespace ValviNia.Game.Combinations
 
         private bool IsCorrectSameColorItem(int i, int j, ItemColor color)
         {
-            if (!ValviNia.Game.Field.Field.AreCoordsCorrect(i, j))
+            if (!Field.Field.AreCoordsCorrect(i, j))
             {
                 return false;
             }
@@ -158,13 +158,13 @@ namespace ValviNia.Game.Combinations
             List<Item> items = new List<Item>();
             for (int i = item.Position.I - 1; i <= item.Position.I + 1; i++)
             {
-                if (!ValviNia.Game.Field.Field.AreCoordsCorrect(i, 0))
+                if (!Field.Field.AreCoordsCorrect(i, 0))
                 {
                     continue;
                 }
                 for (int j = item.Position.J - 1; j <= item.Position.J + 1; j++)
                 {
-                    if (!ValviNia.Game.Field.Field.AreCoordsCorrect(i, j))
+                    if (!Field.Field.AreCoordsCorrect(i, j))
                         continue;
                     
                     // Keeps only the four orthogonal neighbours; diagonals are not valid swaps.

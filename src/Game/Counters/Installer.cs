@@ -1,5 +1,6 @@
 using System;
 using ValviNia.Counters;
+using ValviNia.Counters.Views;
 using ValviNia.Game.Boosters;
 using ValviNia.Game.GUI;
 using ValviNia.Menu;
@@ -34,8 +35,8 @@ namespace ValviNia.Game.Counters
             Container.Bind<ICounter>().To<CoinsCounter>().AsSingle().WhenInjectedInto<CoinsButton>();
             // LivesCounter itself receives the cooldown counter through the same ICounter binding
             // as its cooldown view.
-            Container.Bind<ICounter>().To<LivesCooldownCounter>().AsSingle().WhenInjectedInto(typeof(LivesCounter), typeof(ValviNia.Counters.Views.LivesCooldownCounterView));
-            Container.Bind<ICounter>().To<LivesCounter>().AsSingle().WhenInjectedInto<ValviNia.Counters.Views.LivesCounterView>();
+            Container.Bind<ICounter>().To<LivesCooldownCounter>().AsSingle().WhenInjectedInto(typeof(LivesCounter), typeof(LivesCooldownCounterView));
+            Container.Bind<ICounter>().To<LivesCounter>().AsSingle().WhenInjectedInto<LivesCounterView>();
 
             // The loss rule and the moves-or-time view follow the mode; Rebind replaces the
             // ILooseDetector binding that the interface binding of both counters above would

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ValviNia.Game.Destructions;
 using ValviNia.Game.Items.Model;
@@ -124,8 +125,8 @@ namespace ValviNia.Game.Field
 		/// </summary>
 		private void FillField()
 		{
-			var spawnedCoords = new System.Collections.Generic.Dictionary<Coords, Vector3>();
-			var list = new System.Collections.Generic.List<Move>();
+			var spawnedCoords = new Dictionary<Coords, Vector3>();
+			var list = new List<Move>();
 			for (var i = 0; i < Constants.FIELD_WIDTH; i++)
 			{
 				var spawned = 0;

@@ -69,7 +69,7 @@ namespace ValviNia.Game.Destructions.Patterns
                 if (callback != null) callback();
             };
             
-            ValviNia.SoundFX.Sounds.MatchSound.Add(Track);
+            Sounds.MatchSound.Add(Track);
             
             // Waves start 0.02 s apart; each wave's damage lasts 0.3 s, so several waves overlap.
             _monoView.StartCoroutine(VisualizeNextStep(0.02f, finish));

@@ -34,7 +34,7 @@ namespace ValviNia.Game.Destructions.Patterns
 
         public void Run(DestroyGroup group, Action callback = null)
         {
-            ValviNia.SoundFX.Sounds.MatchSound.Add(group.TargetSuperType == SuperType.SuperLong
+            Sounds.MatchSound.Add(group.TargetSuperType == SuperType.SuperLong
                                       ? Track.Name.MoveToCenter5
                                       : Track.Name.MoveToCenter4);
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using ValviNia.Extensions;
 using ValviNia.Game.Items.Model;
 using ValviNia.Game.Items.View;
@@ -16,7 +17,7 @@ namespace ValviNia.Game.Destructions.Patterns
         private readonly MonoView _monoView;
         private readonly Field.Field.View _view;
         private readonly Destroyer _destroyer;
-        private System.Collections.Generic.Queue<DestroyNode> _nodes;
+        private Queue<DestroyNode> _nodes;
 
         public SequentialPattern(Destroyer destroyer, MonoView monoView, Field.Field.View view)
         {

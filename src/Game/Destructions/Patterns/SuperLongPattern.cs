@@ -43,7 +43,7 @@ namespace ValviNia.Game.Destructions.Patterns
             // With a single node the first node's damage carries the callback, since the loop runs
             // no times.
             _destroyer.VisualizeNodeDamage(nodes[0], nodes.Count == 1 ? callback : null, 0.3f);
-            ValviNia.SoundFX.Sounds.MatchSound.Add(Track.Name.SuperlongExplode);
+            Sounds.MatchSound.Add(Track.Name.SuperlongExplode);
             
             for (int i = 1; i < nodes.Count; i++)
             {

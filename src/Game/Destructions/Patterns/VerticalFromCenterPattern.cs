@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using ValviNia.Game.Explosions;
 using ValviNia.Game.Items.Model;
 using ValviNia.Game.Items.View;
 using ValviNia.SoundFX;
+using UnityEngine;
 
 namespace ValviNia.Game.Destructions.Patterns
 {
@@ -30,7 +32,7 @@ namespace ValviNia.Game.Destructions.Patterns
             // Offsets stop at 7, so nodes further than 7 rows from the centre are never queued.
             for (int i = 0; i < Constants.FIELD_HEIGHT; i++)
             {
-                var nodes = new System.Collections.Generic.List<DestroyNode>();
+                var nodes = new List<DestroyNode>();
                 foreach (DestroyNode n in group.Nodes)
                 {
                     // A node with no cached cell is placed by its own group's first cell.
@@ -45,7 +47,7 @@ namespace ValviNia.Game.Destructions.Patterns
 
         protected override void Explode(ItemView item)
         {
-            UnityEngine.Transform parent = item.transform.parent;
+            Transform parent = item.transform.parent;
             ExplosionFlash flash = Flashes.Spawn();
             flash.transform.SetParent(parent);
             flash.Launch(item.Position);
