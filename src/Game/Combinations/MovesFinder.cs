@@ -41,8 +41,7 @@ namespace ValviNia.Game.Combinations
 
         private Item CheckMovesForItem(Item item)
         {
-            Item move = CheckSuperMovesForItem(item) ?? CheckSimpleMovesForItem(item);
-            return move;
+            return CheckSuperMovesForItem(item) ?? CheckSimpleMovesForItem(item);
         }
 
         private Item CheckSimpleMovesForItem(Item item)

@@ -57,7 +57,7 @@ namespace ValviNia.Game.GUI
 				return;
 
 			// Copy of the icon, used for the expanding fade-out once the booster unlocks.
-			var clone = ((Image) Instantiate(_image, _image.transform.parent)).GetComponent<Image>();
+			var clone = Instantiate(_image, _image.transform.parent).GetComponent<Image>();
 			clone.transform.SetScale(1);
 			clone.gameObject.SetActive(false);
 			DOTween.Sequence()

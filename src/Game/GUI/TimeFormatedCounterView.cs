@@ -30,8 +30,7 @@ namespace ValviNia.Game.GUI
 
 		private string FormatAsTime(float value)
 		{
-			DateTime dateTime = DateTime.Today.AddSeconds((double)value);
-			return dateTime.ToString($"mm\\:ss");
+			return DateTime.Today.AddSeconds(value).ToString("mm\\:ss");
 		}
 	}
 }

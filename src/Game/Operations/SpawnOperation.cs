@@ -52,8 +52,7 @@ namespace ValviNia.Game.Operations
                     soundPlayedInLine[j] = true;
                 }
                 
-                var pos = pair.Key;
-                _generator.SpawnView(pair.Value).Appear().SetLocalPosition(pos);
+                _generator.SpawnView(pair.Value).Appear().SetLocalPosition(pair.Key);
             }
 
             // Fires at once without waiting for the Appear animations, then runs the caller's

@@ -63,8 +63,7 @@ namespace ValviNia.Game.Destructions.Patterns
                     continue;
                 ItemView c = _view[n.CachedCell.Item];
                 if (c == null) continue;
-                Move moveAnimation = _move.Create(c.Item, position);
-                _moves.Add(moveAnimation);
+                _moves.Add(_move.Create(c.Item, position));
             }
             
             if (_moves.Count > 0)
