@@ -102,7 +102,7 @@ namespace ValviNia.Game.Boosters
             ItemView cellView = _view[_cells[0].Item];
             cellView.SetLocalPosition(cellView.transform.localPosition - UnityEngine.Vector3.forward * 2);
 
-            _operator.GetFactory<DamageOperation.Factory>().Create(new List<DestroyGroup> {@group}).UpdateModel();
+            _operator.GetFactory<DamageOperation.Factory>().Create(new List<DestroyGroup> {group}).UpdateModel();
         }
 
         public void Initialize()

@@ -121,7 +121,7 @@ namespace ValviNia.Game.Boosters
             // VerticalRoll sets how the destruction is sequenced for this group.
             group.Type = GroupType.VerticalRoll;
 
-            _operator.GetFactory<DamageOperation.Factory>().Create(new List<DestroyGroup> { @group }).UpdateModel();
+            _operator.GetFactory<DamageOperation.Factory>().Create(new List<DestroyGroup> { group }).UpdateModel();
         }
 
         public void Initialize()

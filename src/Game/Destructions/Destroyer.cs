@@ -25,7 +25,7 @@ namespace ValviNia.Game.Destructions
 
         public void VisualizeGroupDamage(DestroyGroup group, Action callback)
         {
-            GetPattern(group.Type).Run(@group, () =>
+            GetPattern(group.Type).Run(group, () =>
             {
                 if (callback != null) callback();
                 var cachedCell = group.CachedChangedCell;
