@@ -206,16 +206,16 @@ namespace ValviNia.Achievements
 
             JSON[] jsonAchievements = new JSON(dataSerialized).ToArray<JSON>("achievements");
 
-            foreach (var jsonAchivement in jsonAchievements)
+            foreach (var jsonAchievement in jsonAchievements)
             {
-                var type = (Achievement.Kind)jsonAchivement.ToInt("type");
+                var type = (Achievement.Kind)jsonAchievement.ToInt("type");
 
                 if (!_achievements.ContainsKey(type))
                 {
                     continue;
                 }
 
-                _achievements[type].Read(jsonAchivement);
+                _achievements[type].Read(jsonAchievement);
             }
         }
 

@@ -11,7 +11,7 @@ namespace ValviNia.Game
 	{
 		private readonly Field.Field.View _view;
 		private readonly Field.Field _field;
-		private Sequence _sequense;
+		private Sequence _sequence;
 
 		public Hint(Field.Field field, Field.Field.View view)
 		{
@@ -37,7 +37,7 @@ namespace ValviNia.Game
 			var item2 = _view[_field[items[1]].Item].transform;
 			// Each item moves 1/15 of the gap toward the other.
 			var delta = (item1.position - item2.position) / 15f;
-			_sequense = DOTween.Sequence()
+			_sequence = DOTween.Sequence()
 				.AppendInterval(delay)
 				.Append(item1.DOMove(item1.position - delta, 0.25f).SetEase(Ease.InOutCubic).SetLoops(int.MaxValue, LoopType.Yoyo))
 				.Join(item2.DOMove(item2.position + delta, 0.25f).SetEase(Ease.InOutCubic).SetLoops(int.MaxValue, LoopType.Yoyo));
@@ -45,12 +45,12 @@ namespace ValviNia.Game
 
 		public void Stop()
 		{
-			if (_sequense == null)
+			if (_sequence == null)
 				return;
 			// Rewinds before killing so the items return to their start positions.
-			_sequense.Goto(0, false);
-			_sequense.Kill(false);
-			_sequense = null;
+			_sequence.Goto(0, false);
+			_sequence.Kill(false);
+			_sequence = null;
 		}
 
 		public void Dispose()

@@ -51,7 +51,7 @@ namespace ValviNia.Game.Approval
         /// Each damage event advances a counter; queued praise shows when the counter reaches its
         /// wave number.
         /// </summary>
-        private void OnViewDamaged(int i)
+        private void OnViewDamaged(int score)
         {
             if (_queue.Count <= 0) return;
 

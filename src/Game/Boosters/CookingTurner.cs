@@ -115,11 +115,11 @@ namespace ValviNia.Game.Boosters
             int x = 6;
             int y = 7;
 
-            const int lenth = 32;
+            const int length = 32;
 
             // Walks an inward spiral from (6, 7), taking at most 32 steps; a step that leaves the
             // board adds no cell, so the path can hold fewer than 32 cells.
-            for (int i = 0; i < lenth; i++)
+            for (int i = 0; i < length; i++)
             {
                 // On leaving the board, step back, rotate the direction a quarter turn and step
                 // forward again, so the walk turns at the edge instead of stopping.

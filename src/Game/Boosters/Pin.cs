@@ -115,7 +115,7 @@ namespace ValviNia.Game.Boosters
             }
             // Takes the first colour reaching the highest count; on a tie the winner depends on
             // dictionary order. If no cell qualified, the dictionary is empty and Max throws.
-            var maxCountColor = colors.FirstOrDefault(pare => pare.Value == colors.Max(pare1 => pare1.Value)).Key;
+            var maxCountColor = colors.FirstOrDefault(pair => pair.Value == colors.Max(other => other.Value)).Key;
 
             DestroyGroup group = _groupMaker.NewGroup(_field.GetSameColor(maxCountColor));
             // VerticalRoll sets how the destruction is sequenced for this group.
