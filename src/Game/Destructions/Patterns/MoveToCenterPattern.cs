@@ -61,9 +61,9 @@ namespace ValviNia.Game.Destructions.Patterns
                 // moved.
                 if (n.CachedCell == null)
                     continue;
-                ItemView c = _view[n.CachedCell.Item];
-                if (c == null) continue;
-                _moves.Add(_move.Create(c.Item, position));
+                ItemView itemView = _view[n.CachedCell.Item];
+                if (itemView == null) continue;
+                _moves.Add(_move.Create(itemView.Item, position));
             }
             
             if (_moves.Count > 0)
