@@ -1,11 +1,12 @@
+using UnityEngine;
 using Zenject;
 
 namespace ValviNia.Cheats
 {
     public class CheatsInstaller : MonoInstaller<CheatsInstaller>
     {
-        [UnityEngine.SerializeField] private Block[] _blocksPrefabs;
-        [UnityEngine.SerializeField] private CheatsMenu _menu;
+        [SerializeField] private Block[] _blocksPrefabs;
+        [SerializeField] private CheatsMenu _menu;
 
         public override void InstallBindings()
         {

@@ -126,7 +126,7 @@ namespace ValviNia.Counters
         /// <summary>
         /// Points needed for levels 2 to 9; beyond that the 1.25 growth formula applies.
         /// </summary>
-        private static readonly System.Collections.Generic.List<int> _hardCoded = new System.Collections.Generic.List<int>
+        private static readonly List<int> _hardCoded = new List<int>
         {
             250,
             560,

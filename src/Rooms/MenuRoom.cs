@@ -1,3 +1,4 @@
+using System;
 using ValviNia.Preloader;
 using ValviNia.Signals;
 using ValviNia.SoundFX;
@@ -19,7 +20,7 @@ namespace ValviNia.Rooms
 
 		private bool _firstLaunch = true;
 		
-		public override void Init(System.Action callback = null)
+		public override void Init(Action callback = null)
 		{
 			// Data is reset on every return to the menu.
 			Data.Data.Reset();
@@ -46,7 +47,7 @@ namespace ValviNia.Rooms
 			});
 		}
 
-		public override void Exit(System.Action<bool> callback)
+		public override void Exit(Action<bool> callback)
 		{
 			base.Exit(accept =>
 			{

@@ -3,6 +3,7 @@ namespace ValviNia.Rooms
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using ValviNia.Analytics;
     using ValviNia.Extensions;
     using ValviNia.Rooms.Signals;
     using ValviNia.Signals;
@@ -93,7 +94,7 @@ namespace ValviNia.Rooms
             _keyPressed.Listen(OnKeyPressed);
             MoveTo(_defaultRoom);
 
-            ValviNia.Analytics.Events.AppStart();
+            Events.AppStart();
         }
 
         public void Dispose()
@@ -192,7 +193,7 @@ namespace ValviNia.Rooms
                 return;
             }
             
-            if (ValviNia.Tutorials.Tutorial.Any)
+            if (Tutorial.Any)
             {
                 return;
             }

@@ -40,13 +40,13 @@ namespace ValviNia.SoundFX
                     }
                     
                     // Depends on the Match1 to Match5 enum names staying in place.
-                    SoundFX.Sounds.Play((Track.Name) Enum.Parse(typeof(Track.Name), "Match" + _count));
+                    Sounds.Play((Track.Name) Enum.Parse(typeof(Track.Name), "Match" + _count));
                     return;
                 }
 
                 foreach (var name in _tracksInternal)
                 {
-                    SoundFX.Sounds.Play(name);
+                    Sounds.Play(name);
                 }
 
                 _tracksInternal.Clear();

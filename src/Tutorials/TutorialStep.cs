@@ -9,6 +9,7 @@ using ValviNia.UI.Windows.Settings;
 using ValviNia.UI.Windows.Shop;
 using DG.Tweening;
 using UnityEngine;
+using UnityEngine.UI;
 using Zenject;
 using ValviNia.Ambient;
 using ValviNia.Data;
@@ -187,7 +188,7 @@ namespace ValviNia.Tutorials
             else _appLoaded.Unlisten(OnAppLoaded);
 
             foreach (var button in GameObject.FindObjectsOfType<Menu.PlayButton>())
-                button.GetComponentInChildren<UnityEngine.UI.Button>().onClick.RemoveListener(OnViewClick);
+                button.GetComponentInChildren<Button>().onClick.RemoveListener(OnViewClick);
         }
 
         protected override void ShowView (bool updateGranny = true)
@@ -199,7 +200,7 @@ namespace ValviNia.Tutorials
             
             foreach (var button in buttons)
             {
-                var theButton = button.GetComponentInChildren<UnityEngine.UI.Button>();
+                var theButton = button.GetComponentInChildren<Button>();
                 // Any play button also completes this step; Dispose removes these listeners.
                 theButton.onClick.AddListener(OnViewClick);
             }

@@ -50,13 +50,13 @@ namespace ValviNia.UI.Windows
 
 		private void OnLeaderboardsClick()
 		{
-			GooglePlayGames.PlayGamesPlatform.Instance.ShowLeaderboardUI(
+			PlayGamesPlatform.Instance.ShowLeaderboardUI(
 				"YOUR_LEADERBOARD_ID", LeaderboardTimeSpan.Weekly, AfterGoogleGUIClose);
 		}
 
 		private void UpdateView()
 		{
-			var auth = GPGS.Services.Auth;
+			var auth = Services.Auth;
 			
 			// The message, login button and shortcut buttons follow the current auth state. Init
 			// and every login result refresh them.
@@ -87,7 +87,7 @@ namespace ValviNia.UI.Windows
 		private void OnAchievementsClick()
 		{
 			Events.AchieveGameServices();
-			GooglePlayGames.PlayGamesPlatform.Instance.ShowAchievementsUI(AfterGoogleGUIClose);
+			PlayGamesPlatform.Instance.ShowAchievementsUI(AfterGoogleGUIClose);
 		}
 
 		private void AfterGoogleGUIClose(UIStatus status)
@@ -104,7 +104,7 @@ namespace ValviNia.UI.Windows
 		private void OnLoginClick()
 		{
 			// The view is refreshed whatever the login result.
-			GPGS.Services.Authenticate(success => UpdateView(), false);
+			Services.Authenticate(success => UpdateView(), false);
 		}
 	}
 }

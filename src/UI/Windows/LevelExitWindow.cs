@@ -22,7 +22,7 @@ namespace ValviNia.UI.Windows
         {
             // The mode decides which optional counter is read. In Classic mode _movesCounter must be
             // bound, and in other modes _timeCounter must be bound.
-            Analytics.Events.ExitLevel((int)_scoresCounter.Amount,GameParameters.Mode == GameMode.Classic ? _movesCounter.MovesTotal : _timeCounter.TotalTime);
+            Events.ExitLevel((int)_scoresCounter.Amount,GameParameters.Mode == GameMode.Classic ? _movesCounter.MovesTotal : _timeCounter.TotalTime);
         }
 
         protected override void OnEnable()

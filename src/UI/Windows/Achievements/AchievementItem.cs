@@ -3,6 +3,8 @@ namespace ValviNia.UI.Windows.Achievements
     using System;
     using ValviNia.Achievements;
     using ValviNia.Extensions;
+    using ValviNia.Languages;
+    using ValviNia.Sprites;
     using TMPro;
     using UnityEngine;
     using UnityEngine.UI;
@@ -106,12 +108,12 @@ namespace ValviNia.UI.Windows.Achievements
         {
 	        // Enum.Parse throws if LocalizationItem has no member named after the kind plus
 	        // "Description". GetName works the same way with "Name".
-	        return Languages.Localization.GetText( ( Languages.LocalizationItem ) Enum.Parse( typeof( Languages.LocalizationItem ), type + "Description" ) );
+	        return Localization.GetText( ( LocalizationItem ) Enum.Parse( typeof( LocalizationItem ), type + "Description" ) );
         }
 
         private string GetName(Achievement.Kind type)
         {
-	        return Languages.Localization.GetText( ( Languages.LocalizationItem ) Enum.Parse( typeof( Languages.LocalizationItem ), type + "Name" ) );
+	        return Localization.GetText( ( LocalizationItem ) Enum.Parse( typeof( LocalizationItem ), type + "Name" ) );
         }
 
         private void SetRewardSprite(Achievement achievement)
@@ -128,7 +130,7 @@ namespace ValviNia.UI.Windows.Achievements
             // Amount text shows only when more than one is rewarded.
             _rewardAmount.gameObject.SetActive(reward.Amount > 1);
             _rewardAmount.text = reward.Amount.ToString();
-            _reward.sprite = Sprites.SpriteCollection.Get<Resource.Type>(reward.Type);
+            _reward.sprite = SpriteCollection.Get<Resource.Type>(reward.Type);
 
             _rewardCheck.SetActive(achievement.Unlocked);
         }

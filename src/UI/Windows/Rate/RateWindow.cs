@@ -2,6 +2,8 @@ using ValviNia.Languages;
 using ValviNia.Rooms;
 using ValviNia.Signals;
 using ValviNia.Support;
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using Mitaro.Obscuring;
 using DG.Tweening;
@@ -21,7 +23,7 @@ namespace ValviNia.UI.Windows.Rate
         /// Decides when the rate prompt appears. Its state is static, so ShowWindow works only
         /// after an instance has been constructed.
         /// </summary>
-        public class Helper : IInitializable, System.IDisposable
+        public class Helper : IInitializable, IDisposable
         {
             private readonly ViewsStable _viewsStable;
             private static Data.ProgressData _progress;
@@ -71,7 +73,7 @@ namespace ValviNia.UI.Windows.Rate
             /// Shows the prompt at most once, and only from level 5 up. When it is skipped, the
             /// callback runs right away.
             /// </summary>
-            public static void ShowWindow (System.Action callback = null)
+            public static void ShowWindow (Action callback = null)
             {
                 if (_misc.Data.RateShown)
                 {
@@ -108,7 +110,7 @@ namespace ValviNia.UI.Windows.Rate
         [SerializeField] private Transform _finger;
         [Inject] private Popup _popup;
 
-        private System.Collections.Generic.List<RateStar> _stars;
+        private List<RateStar> _stars;
         private int _selected;
 
         public override void Init(Parameters parameters = null)

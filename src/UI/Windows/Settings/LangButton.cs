@@ -13,7 +13,7 @@ namespace ValviNia.UI.Windows.Settings
         [SerializeField] private Image _icon;
 
         [Inject] private Button _button;
-        [Inject] private global::ValviNia.Settings _settings;
+        [Inject] private ValviNia.Settings _settings;
 
         private void OnEnable()
         {

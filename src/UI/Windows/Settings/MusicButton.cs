@@ -9,7 +9,7 @@ namespace ValviNia.UI.Windows.Settings
         [SerializeField] private GameObject _cross;
         
         [Inject] private Button _button;
-        [Inject] private global::ValviNia.Settings _settings;
+        [Inject] private ValviNia.Settings _settings;
 
         private void Start()
         {
