@@ -42,7 +42,7 @@ namespace ValviNia.Sprites
             foreach (var key in UsedEnums)
             {
                 // Duplicate IDs within one enum type make ToDictionary throw.
-                _collection[key] = this.Sprites.Where(x => x.EnumType == key).ToDictionary(x => x.ID, x => x.Sprite);
+                _collection[key] = Sprites.Where(x => x.EnumType == key).ToDictionary(x => x.ID, x => x.Sprite);
             }
         }
 

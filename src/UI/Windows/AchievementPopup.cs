@@ -35,12 +35,12 @@ namespace ValviNia.UI.Windows
 
         public AchievementPopup OnComplete(Action callback)
         {
-            this.GetEditableData<Data>().Callback = callback;
+            GetEditableData<Data>().Callback = callback;
             return this;
         }
         public AchievementPopup SetAchievement(Achievement.Kind type)
         {
-            this.GetEditableData<Data>().Achievement = type;
+            GetEditableData<Data>().Achievement = type;
             return this;
         }
 

@@ -35,19 +35,19 @@ namespace ValviNia.UI.Windows
 
         public RewardPopup SetResource(Resource.Type type)
         {
-            this.GetEditableData<Data>().Reward = type;
+            GetEditableData<Data>().Reward = type;
             return this;
         }
 
         public RewardPopup SetAmount(int amount)
         {
-            this.GetEditableData<Data>().Amount = amount;
+            GetEditableData<Data>().Amount = amount;
             return this;
         }
 
         public RewardPopup OnComplete(Action callback)
         {
-            this.GetEditableData<Data>().Callback = callback;
+            GetEditableData<Data>().Callback = callback;
             return this;
         }
 
