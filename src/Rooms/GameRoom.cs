@@ -23,7 +23,7 @@ namespace ValviNia.Rooms
 					// Read before the finish window opens, so that window cannot change whether
 					// the rate window shows.
 					var levelForRate = RateWindow.Helper.LevelHighEnough;
-					WindowsManager.Open<FinishLevelWindow>(new FinishLevelWindow.Parameters {Reason = FinishLevelWindow.Reason.Exit}).OnClose(accept1 =>
+					WindowsManager.Open<FinishLevelWindow>(new FinishLevelWindow.Parameters {Reason = FinishLevelWindow.Reason.Exit}).OnClose(finishAccept =>
 					{
 						if (levelForRate)
 						{

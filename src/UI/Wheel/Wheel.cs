@@ -143,10 +143,10 @@ namespace ValviNia.UI.Wheel
             Resource.AddModel(type, amount);
         }
 
-        private void OnPurchaseEnd(bool b, PurchaseItem purchaseItem, string arg3)
+        private void OnPurchaseEnd(bool success, PurchaseItem purchaseItem, string id)
         {
             // Failed purchases and purchases of other items are ignored.
-            if (!b || purchaseItem != PurchaseItem.Spin) return;
+            if (!success || purchaseItem != PurchaseItem.Spin) return;
 
             RollInternal();
         }

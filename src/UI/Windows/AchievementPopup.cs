@@ -53,13 +53,13 @@ namespace ValviNia.UI.Windows
         protected override void ShowPrep(Popup.Data data)
         {
             base.ShowPrep(data);
-            var a = data as Data;
-            if (a == null)
+            var achievementData = data as Data;
+            if (achievementData == null)
             {
                 return;
             }
-            AfterShowCallback = a.Callback;
-            SetSprite(a.Achievement);
+            AfterShowCallback = achievementData.Callback;
+            SetSprite(achievementData.Achievement);
         }
 
 

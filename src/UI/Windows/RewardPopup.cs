@@ -60,15 +60,15 @@ namespace ValviNia.UI.Windows
         protected override void ShowPrep(Popup.Data data)
         {
             base.ShowPrep(data);
-            var a = data as Data;
-            if (a == null)
+            var rewardData = data as Data;
+            if (rewardData == null)
             {
                 return;
             }
-            _icon.sprite = SpriteCollection.Get(a.Reward);
-            UpdateTexts(a);
+            _icon.sprite = SpriteCollection.Get(rewardData.Reward);
+            UpdateTexts(rewardData);
             FitSizes();
-            AfterShowCallback = a.Callback;
+            AfterShowCallback = rewardData.Callback;
         }
 
         protected override void OnReachDown()

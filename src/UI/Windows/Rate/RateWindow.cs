@@ -128,9 +128,9 @@ namespace ValviNia.UI.Windows.Rate
             base.OnEnable();
             _cancel.onClick.AddListener(OnCloseClick);
             _accept.onClick.AddListener(OnAcceptClick);
-            foreach (var p in _stars)
+            foreach (var star in _stars)
             {
-                p.OnClick += OnStarClick;
+                star.OnClick += OnStarClick;
             }
         }
 
@@ -139,9 +139,9 @@ namespace ValviNia.UI.Windows.Rate
             base.OnDisable();
             _cancel.onClick.RemoveAllListeners();
             _accept.onClick.RemoveAllListeners();
-            foreach (var p in _stars)
+            foreach (var star in _stars)
             {
-                p.OnClick -= OnStarClick;
+                star.OnClick -= OnStarClick;
             }
         }
 
