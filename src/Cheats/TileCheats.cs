@@ -47,7 +47,7 @@ namespace ValviNia.Cheats
             }
             foreach (var color in _colors)
             {
-                color.OnClick += OnColorClock;
+                color.OnClick += OnColorClick;
             }
         }
 
@@ -66,7 +66,7 @@ namespace ValviNia.Cheats
             }
             foreach (var color in _colors)
             {
-                color.OnClick -= OnColorClock;
+                color.OnClick -= OnColorClick;
             }
         }
 
@@ -76,7 +76,7 @@ namespace ValviNia.Cheats
             ChangeMode(false, null, null);
         }
 
-        private void OnColorClock(TileCheatsColor color)
+        private void OnColorClick(TileCheatsColor color)
         {
             // Captures the button, so its Color is read each time the tool is applied.
             ChangeMode(true, color.Sprite, item => ChangeColor(item, color.Color));
