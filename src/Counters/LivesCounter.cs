@@ -55,7 +55,7 @@ namespace ValviNia.Counters
         {
             // The cooldown fires every tick, so at zero this adds a life on each tick until it
             // moves above zero or lives reach 5.
-            if (_cooldown.Amount <= 0 && Amount < 5)
+            if (_cooldown.Amount <= 0 && Amount < Constants.MAX_LIVES)
             {
                 AddLives(1);
             }
