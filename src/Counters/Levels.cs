@@ -96,9 +96,7 @@ namespace ValviNia.Counters
             {
                 if (level < 0 || level >= _rewards.Count) return new KeyValuePair<Reward, int>();
 
-                var value = _rewards[level];
-
-                return value;
+                return _rewards[level];
             }
         }
 
@@ -178,9 +176,7 @@ namespace ValviNia.Counters
                 return _hardCoded[level - 2];
             }
 
-            var exceeds = Mathf.RoundToInt(Mathf.Pow(1.25f, level - 2) * Constants.FIRST_LEVEL_EXP);
-
-            return exceeds;
+            return Mathf.RoundToInt(Mathf.Pow(1.25f, level - 2) * Constants.FIRST_LEVEL_EXP);
         }
 
         private void GiveReward(int level)

@@ -72,9 +72,7 @@ namespace ValviNia.Counters
         {
             var livesTimePassed = (int)(DateTime.UtcNow - _dataHolder.Data.Timer).TotalSeconds;
             var livesCoolDownForReceiving = (Constants.MAX_LIVES - _dataHolder.Data.Lives) * Constants.SECONDS_FOR_LIFE;
-            var lifeReceivingDif = livesCoolDownForReceiving - livesTimePassed;
-
-            return lifeReceivingDif;
+            return livesCoolDownForReceiving - livesTimePassed;
         }
 
         private void FireChangeEvent()
