@@ -1,4 +1,3 @@
-using ValviNia.UI.Windows.Leaderboards;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;
