@@ -96,9 +96,7 @@ namespace ValviNia.Counters
             {
                 if (level < 0 || level >= _rewards.Count) return new KeyValuePair<Reward, int>();
 
-                var value = _rewards[level];
-
-                return value;
+                return _rewards[level];
             }
         }
 
@@ -126,7 +124,7 @@ namespace ValviNia.Counters
         /// <summary>
         /// Points needed for levels 2 to 9; beyond that the 1.25 growth formula applies.
         /// </summary>
-        private static readonly System.Collections.Generic.List<int> _hardCoded = new System.Collections.Generic.List<int>
+        private static readonly List<int> _hardCoded = new List<int>
         {
             250,
             560,
@@ -178,9 +176,7 @@ namespace ValviNia.Counters
                 return _hardCoded[level - 2];
             }
 
-            var exceeds = Mathf.RoundToInt(Mathf.Pow(1.25f, level - 2) * Constants.FIRST_LEVEL_EXP);
-
-            return exceeds;
+            return Mathf.RoundToInt(Mathf.Pow(1.25f, level - 2) * Constants.FIRST_LEVEL_EXP);
         }
 
         private void GiveReward(int level)

@@ -35,12 +35,12 @@ namespace ValviNia.UI.Windows
 
         public AchievementPopup OnComplete(Action callback)
         {
-            this.GetEditableData<Data>().Callback = callback;
+            GetEditableData<Data>().Callback = callback;
             return this;
         }
         public AchievementPopup SetAchievement(Achievement.Kind type)
         {
-            this.GetEditableData<Data>().Achievement = type;
+            GetEditableData<Data>().Achievement = type;
             return this;
         }
 
@@ -53,13 +53,13 @@ namespace ValviNia.UI.Windows
         protected override void ShowPrep(Popup.Data data)
         {
             base.ShowPrep(data);
-            var a = data as Data;
-            if (a == null)
+            var achievementData = data as Data;
+            if (achievementData == null)
             {
                 return;
             }
-            AfterShowCallback = a.Callback;
-            SetSprite(a.Achievement);
+            AfterShowCallback = achievementData.Callback;
+            SetSprite(achievementData.Achievement);
         }
 
 
