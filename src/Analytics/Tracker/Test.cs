@@ -1,6 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
-using ValviNia.Analytics.Tracker;
+using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -24,7 +25,7 @@ namespace ValviNia.Analytics.Tracker
         /// 500 gives about 0.12 s.
         /// </summary>
         private int _frequency = 500;
-        private System.DateTime _date = System.DateTime.UtcNow;
+        private DateTime _date = DateTime.UtcNow;
 
         private void Start()
         {
@@ -47,7 +48,7 @@ namespace ValviNia.Analytics.Tracker
             {
                 // _date is reset only after a send, so the interval is measured from the last
                 // send, not from the last frame.
-                if ((System.DateTime.UtcNow - _date).TotalSeconds > 60.0f / _frequency)
+                if ((DateTime.UtcNow - _date).TotalSeconds > 60.0f / _frequency)
                 {
                     // The int overload of Range excludes the upper bound, so the value is 0..9 and
                     // good and failing events are split evenly.
@@ -61,7 +62,7 @@ namespace ValviNia.Analytics.Tracker
                         SendWithError();
                     }
 
-                    _date = System.DateTime.UtcNow;
+                    _date = DateTime.UtcNow;
                 }
             }
         }
@@ -207,13 +208,13 @@ namespace ValviNia.Analytics.Tracker
     {
         public Configuration Configuration;
 
-        private System.Text.UTF8Encoding _encoding = new System.Text.UTF8Encoding();
+        private UTF8Encoding _encoding = new UTF8Encoding();
 
         /// <summary>
         /// Polls once per second. WebRequestTimeout is in milliseconds and is divided as an
         /// integer, so 2500 gives two checks, and anything under 1000 reports "timeout" at once.
         /// </summary>
-        public System.Collections.IEnumerator Post(string url, string jsonString, System.Action<string> callback)
+        public IEnumerator Post(string url, string jsonString, Action<string> callback)
         {
             var www = new WWW(url, _encoding.GetBytes(jsonString));
 

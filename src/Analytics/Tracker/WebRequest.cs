@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -20,7 +22,7 @@ namespace ValviNia.Analytics.Tracker
         /// <summary>
         /// With no configuration nothing is sent and callback is never called.
         /// </summary>
-        public void PostString(JSONNode jsonObj, System.Action<System.Exception, string> callback)
+        public void PostString(JSONNode jsonObj, Action<Exception, string> callback)
         {
             if (Configuration != null)
             {
@@ -28,7 +30,7 @@ namespace ValviNia.Analytics.Tracker
             }
         }
 
-        public void PostPacket(JSONNode jsonObj, System.Action<System.Exception, string> callback)
+        public void PostPacket(JSONNode jsonObj, Action<Exception, string> callback)
         {
             if (Configuration != null)
             {
@@ -40,7 +42,7 @@ namespace ValviNia.Analytics.Tracker
         /// Exceptions raised while starting the request, or while reading it on the sync path,
         /// reach callback with an empty body.
         /// </summary>
-        private void PostString(string url, string request, System.Action<System.Exception, string> callback)
+        private void PostString(string url, string request, Action<Exception, string> callback)
         {
             try
             {
@@ -70,7 +72,7 @@ namespace ValviNia.Analytics.Tracker
                         (state, timedOut) => { TimeoutCallback(state, timedOut, callback); }, webRequest, Configuration.WebRequestTimeout, true);
                 }
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 callback(ex, string.Empty);
             }
@@ -80,7 +82,7 @@ namespace ValviNia.Analytics.Tracker
         /// Abort makes the pending End call throw, and that exception reaches callback through its
         /// catch.
         /// </summary>
-        static void TimeoutCallback(object state, bool timedOut, System.Action<System.Exception, string> callback)
+        static void TimeoutCallback(object state, bool timedOut, Action<Exception, string> callback)
         {
             if (timedOut)
             {
@@ -92,7 +94,7 @@ namespace ValviNia.Analytics.Tracker
             }
         }
 
-        void WriteCallback(System.IAsyncResult asyncResult, byte[] data, System.Action<System.Exception, string> callback)
+        void WriteCallback(IAsyncResult asyncResult, byte[] data, Action<Exception, string> callback)
         {
             try
             {
@@ -108,13 +110,13 @@ namespace ValviNia.Analytics.Tracker
                 ThreadPool.RegisterWaitForSingleObject(asyncResponse.AsyncWaitHandle,
                     (state, timedOut) => { TimeoutCallback(state, timedOut, callback); }, request, Configuration.WebRequestTimeout, true);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 callback(ex, string.Empty);
             }
         }
 
-        void ReadCallback(System.IAsyncResult asyncResult, System.Action<System.Exception, string> callback)
+        void ReadCallback(IAsyncResult asyncResult, Action<Exception, string> callback)
         {
             try
             {
@@ -122,7 +124,7 @@ namespace ValviNia.Analytics.Tracker
                 var response = request.EndGetResponse(asyncResult);
                 ReadFromStream((HttpWebResponse) response, callback);
             }
-            catch (System.Exception ex)
+            catch (Exception ex)
             {
                 callback(ex, string.Empty);
             }
@@ -132,9 +134,9 @@ namespace ValviNia.Analytics.Tracker
         /// GetResponse throws for error statuses, so this sees only successful responses and passes
         /// back the whole body as text.
         /// </summary>
-        void ReadFromStream(HttpWebResponse response, System.Action<System.Exception, string> callback)
+        void ReadFromStream(HttpWebResponse response, Action<Exception, string> callback)
         {
-            using (var stream = new System.IO.StreamReader(response.GetResponseStream()))
+            using (var stream = new StreamReader(response.GetResponseStream()))
             {
                 var result = stream.ReadToEnd();
                 callback(null, result);
