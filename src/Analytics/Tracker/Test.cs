@@ -110,8 +110,8 @@ namespace ValviNia.Analytics.Tracker
                 MetaAggregator metaAggregator = new MetaAggregator();
                 metaAggregator.Configuration = EventTracker.Instance.Configuration;
                 // Builds a packet from the stored events only to log its JSON. Nothing is sent.
-                JSONNode o = metaAggregator.CreatePackage(EventTracker.Instance.EventStorage.Get());
-                Debug.Log(o.ToString());
+                JSONNode packet = metaAggregator.CreatePackage(EventTracker.Instance.EventStorage.Get());
+                Debug.Log(packet.ToString());
             }
 
             if (GUI.Button(new Rect(5, 185, 125, 30), "Send packet"))
