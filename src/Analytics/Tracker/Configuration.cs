@@ -12,13 +12,13 @@ namespace ValviNia.Analytics.Tracker
         /// </summary>
         public Configuration(string moduleVersion, int sessionDuration, int maxPackageSize, bool autoSessionCounter = true, string packetUrl = "http://tracker.example/packet", string singleUrl = "http://tracker.example/in", bool isDebug = false)
         {
-            this.SessionDuration = sessionDuration;
-            this.MaxPackageSize = maxPackageSize;
-            this.ModuleVersion = moduleVersion;
-            this.IsAutoSessionCounter = autoSessionCounter;
-            this.PacketUrl = packetUrl;
-            this.SingleUrl = singleUrl;
-            this.IsDebug = isDebug;
+            SessionDuration = sessionDuration;
+            MaxPackageSize = maxPackageSize;
+            ModuleVersion = moduleVersion;
+            IsAutoSessionCounter = autoSessionCounter;
+            PacketUrl = packetUrl;
+            SingleUrl = singleUrl;
+            IsDebug = isDebug;
         }
  
         public string SingleUrl;
