@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 using ValviNia.Config;
@@ -6,6 +7,7 @@ using ValviNia.Extensions;
 using ValviNia.Support;
 
 using Mitaro.Obscuring;
+using UnityEngine;
 
 namespace ValviNia.Analytics
 {
@@ -61,7 +63,7 @@ namespace ValviNia.Analytics
             // ID is null or empty.
             @event.IdfvGadid = !string.IsNullOrEmpty(DeviceInfo.DeviceId)
                                    ? DeviceInfo.DeviceId
-                                   : UnityEngine.SystemInfo.deviceUniqueIdentifier;
+                                   : SystemInfo.deviceUniqueIdentifier;
 
             @event.OsName = _operatingSystem;
             @event.OsVersion = _osVersion;
@@ -79,7 +81,7 @@ namespace ValviNia.Analytics
             @event.BalanceItem = (int)Resource.Get(new List<Resource.Type> { Resource.Type.Blender, Resource.Type.Turner, Resource.Type.Pin });
             @event.BalanceAttempts = (int)Resource.Get(Resource.Type.Lives);
 
-            @event.DeviceNetwork = UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable;
+            @event.DeviceNetwork = Application.internetReachability != NetworkReachability.NotReachable;
             @event.Locale = Languages.Localization.CurrentLanguage.ToString();
             // Level and MaxLevel both report the same progress value.
             @event.MaxLevel = _progress.Level;
@@ -103,10 +105,10 @@ namespace ValviNia.Analytics
         {
             _version = _config.BundleVersion + "-" + _config.BundleVersionCode;
             _androidID = DeviceInfo.AndroidId;
-            _deviceManufacturer = UnityEngine.SystemInfo.deviceModel;
-            _deviceLanguage = UnityEngine.Application.systemLanguage.ToString();
-            _screenResolution = string.Format("{0}x{1}", UnityEngine.Screen.width, UnityEngine.Screen.height);
-            _operatingSystem = UnityEngine.SystemInfo.operatingSystem;
+            _deviceManufacturer = SystemInfo.deviceModel;
+            _deviceLanguage = Application.systemLanguage.ToString();
+            _screenResolution = string.Format("{0}x{1}", Screen.width, Screen.height);
+            _operatingSystem = SystemInfo.operatingSystem;
             _osVersion = DeviceInfo.OsVersion;
             _installTime = GetInstallTime();
             _root = DeviceInfo.Root ? "rooted" : "N/A";
@@ -118,9 +120,9 @@ namespace ValviNia.Analytics
         /// </summary>
         private static double GetInstallTime()
         {
-            System.DateTime lastUpdated;
+            DateTime lastUpdated;
 
-            return !System.DateTime.TryParse(_misc.InstallTime, out lastUpdated) 
+            return !DateTime.TryParse(_misc.InstallTime, out lastUpdated) 
                        ? 0 : lastUpdated.ToUnixTimeStamp();
         }
         #endregion
