@@ -72,14 +72,14 @@ namespace ValviNia
             _windowOpen.Listen(OnWindowOpen);
             _roomChanged.Listen(OnRoomChanged);
 
-            Achievements.AchievementsManager.AchievementUnlocked += OnNewAchievement;
+            AchievementsManager.AchievementUnlocked += OnNewAchievement;
 
             // Subscribes before checking Auth, so a login that happens later also starts a sync.
             GPGS.Services.Login += ServicesOnLogin;
 
             if (GPGS.Services.Auth)
             {
-                SyncWithGoogle(0, Achievements.AchievementsManager.Achievements.Where(item => item.Unlocked).ToList());
+                SyncWithGoogle(0, AchievementsManager.Achievements.Where(item => item.Unlocked).ToList());
             }
 
             HandleAchievementsProgress();
@@ -90,7 +90,7 @@ namespace ValviNia
             _windowOpen.Unlisten(OnWindowOpen);
             _roomChanged.Unlisten(OnRoomChanged);
 
-            Achievements.AchievementsManager.AchievementUnlocked -= OnNewAchievement;
+            AchievementsManager.AchievementUnlocked -= OnNewAchievement;
 
             GPGS.Services.Login -= ServicesOnLogin;
         }
@@ -102,7 +102,7 @@ namespace ValviNia
 
         private void ServicesOnLogin()
         {
-            SyncWithGoogle(0, Achievements.AchievementsManager.Achievements.Where(item => item.Unlocked).ToList());
+            SyncWithGoogle(0, AchievementsManager.Achievements.Where(item => item.Unlocked).ToList());
         }
 
         private void SyncWithGoogle(int index, List<Achievement> list)

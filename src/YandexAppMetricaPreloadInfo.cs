@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 [Serializable, StructLayout(LayoutKind.Sequential)]
@@ -12,9 +13,9 @@ public struct YandexAppMetricaPreloadInfo
         : this()
     {
         TrackingId = trackingId;
-        AdditionalInfo = new System.Collections.Generic.Dictionary<string, string>();
+        AdditionalInfo = new Dictionary<string, string>();
     }
 
     public string TrackingId { get; private set; }
-    public System.Collections.Generic.Dictionary<string, string> AdditionalInfo { get; private set; }
+    public Dictionary<string, string> AdditionalInfo { get; private set; }
 }

@@ -123,7 +123,7 @@ namespace ValviNia.Analytics {
                 levelAmount = _timeCounter.TotalTime;
             // Relies on the purchase item's enum name matching a booster type name; Enum.Parse
             // throws if no such name exists.
-            Events.GetItem((BoosterType) System.Enum.Parse(typeof(BoosterType), purchaseItem.ToString()),
+            Events.GetItem((BoosterType) Enum.Parse(typeof(BoosterType), purchaseItem.ToString()),
                 levelAmount,
                 (int) _shop.GetPrice(purchaseItem));
         }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Zenject;
 
 namespace ValviNia.Tools
 {
@@ -6,7 +7,7 @@ namespace ValviNia.Tools
     /// Adds the debug tools to the root object of the resolved MonoView, so they live as long as
     /// that object.
     /// </summary>
-    public class Installer : Zenject.Installer<Installer>
+    public class Installer : Installer<Installer>
     {
         public override void InstallBindings()
         {
