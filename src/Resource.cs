@@ -111,7 +111,7 @@ namespace ValviNia
 					break;
 				case Type.Moves:
 					// Moves ignore the amount and always add 15.
-					_addMoves.Fire((int)15);
+					_addMoves.Fire(15);
 					break;
 				default:
 					throw new ArgumentOutOfRangeException("type", type, null);

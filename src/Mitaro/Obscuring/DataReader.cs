@@ -119,7 +119,7 @@ namespace Mitaro.Obscuring
             if (elementType == null || objects == null)
                 return null;
             
-            var targetArray = (Array)Array.CreateInstance(elementType, objects.Count);
+            var targetArray = Array.CreateInstance(elementType, objects.Count);
             for (int i = 0; i < objects.Count; i++)
             {
                 targetArray.SetValue(GetValueForMember(elementType, objects[i], customAttributes), i);
