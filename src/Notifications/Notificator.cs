@@ -67,7 +67,7 @@ namespace ValviNia.Notifications
 		private bool SendLivesNotification()
 		{
 			// Five or more lives means nothing to refill, so no lives reminder is sent.
-			if (_livesCounter.Amount >= 5)
+			if (_livesCounter.Amount >= Constants.MAX_LIVES)
 				return false;
 
 			return CheckAndSendNotification(_livesCooldownCounter.GetFullCooldown(), Localization.GetText(LocalizationItem.PushLives));

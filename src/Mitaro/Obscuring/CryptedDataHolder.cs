@@ -74,9 +74,9 @@ namespace Mitaro.Obscuring
             }
             else
             {
-                // 16 is AES.IV_KEY_LENGTH, the length of the prefix that Write stores.
-                var ivkey = encoded.Substring(0, 16);
-                encoded = encoded.Substring(16);
+                // The IV is the prefix of AES.IV_KEY_LENGTH characters that Write stores.
+                var ivkey = encoded.Substring(0, AES.IV_KEY_LENGTH);
+                encoded = encoded.Substring(AES.IV_KEY_LENGTH);
                 var decodedString = AES.Decrypt(encoded, ivkey);
                 _dataReader.ReadFromJson(new JSON(decodedString));
             }

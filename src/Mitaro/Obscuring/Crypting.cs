@@ -13,7 +13,7 @@ namespace Mitaro.Obscuring
         /// </summary>
         public static string Decrypt(string encrypted)
         {
-            return AES.Decrypt(encrypted.Substring(16), encrypted.Substring(0, 16));
+            return AES.Decrypt(encrypted.Substring(AES.IV_KEY_LENGTH), encrypted.Substring(0, AES.IV_KEY_LENGTH));
         }
 
         public static string Encrypt(string str, Action callback = null)
