@@ -51,16 +51,16 @@ namespace ValviNia.Notifications
 		{
 			bool livesNotificationSent = SendLivesNotification();
 
-			var arr = new[] {LocalizationItem.LocalPush1, LocalizationItem.LocalPush2, LocalizationItem.LocalPush3, LocalizationItem.LocalPush4};
+			var texts = new[] {LocalizationItem.LocalPush1, LocalizationItem.LocalPush2, LocalizationItem.LocalPush3, LocalizationItem.LocalPush4};
 			// When a lives reminder is sent, day 1 is skipped, so the two are not stacked
 			// together.
 			var days = livesNotificationSent ? new[] {2, 5, 7, 10, 14, 17, 21} : new[] {1, 2, 5, 7, 10, 14, 17, 21};
 
-			foreach (int d in days)
+			foreach (int day in days)
 			{
 				// Each reminder picks a random one of the four texts; for day 2 the delay is
 				// 172800 s.
-				CheckAndSendNotification(SECONDS_IN_DAY * d, Localization.GetText(arr[Random.Range(0, arr.Length)]));
+				CheckAndSendNotification(SECONDS_IN_DAY * day, Localization.GetText(texts[Random.Range(0, texts.Length)]));
 			}
 		}
 
