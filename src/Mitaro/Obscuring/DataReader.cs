@@ -88,9 +88,9 @@ namespace Mitaro.Obscuring
 
                     // Each entry is a [key, value] array; a missing value is treated as null,
                     // matching the writer, which leaves out null values.
-                    foreach (var v in list)
+                    foreach (var entry in list)
                     {
-                        var pair = v as List<object>;
+                        var pair = entry as List<object>;
                         if (pair == null)
                             continue;
                         var val = pair.Count > 1 ? GetValueForMember(genArguments[1], pair[1], customAttributes) : null;

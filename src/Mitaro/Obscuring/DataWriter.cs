@@ -72,21 +72,21 @@ namespace Mitaro.Obscuring
                 {
                     // Each entry becomes [key] or [key, value], with the value left out when it is
                     // null.
-                    foreach (var dict in ((IEnumerable) collectionValue))
+                    foreach (var entry in ((IEnumerable) collectionValue))
                     {
                         var list = new List<object>();
-                        var dictType = dict.GetType();
-                        var genArguments = dictType.GetGenericArguments();
-                        var keyProperty = dictType.GetProperty("Key");
-                        var valProperty = dictType.GetProperty("Value");
+                        var entryType = entry.GetType();
+                        var genArguments = entryType.GetGenericArguments();
+                        var keyProperty = entryType.GetProperty("Key");
+                        var valProperty = entryType.GetProperty("Value");
                         object key = null, val = null;
                         if (keyProperty != null)
                         {
-                            key = keyProperty.GetValue(dict, null);
+                            key = keyProperty.GetValue(entry, null);
                         }
                         if (valProperty != null)
                         {
-                            val = valProperty.GetValue(dict, null);
+                            val = valProperty.GetValue(entry, null);
                         }
                         list.Add(GetJsonObjectForMember(genArguments[0], key, customAttributes));
                         if (val != null)
@@ -117,8 +117,8 @@ namespace Mitaro.Obscuring
             // parses again.
             if (typeof(ICryptedPrefsData).IsAssignableFrom(memberType))
             {
-                var deserializeType = typeof(DataWriter<>).MakeGenericType(memberType);
-                var method = deserializeType.GetMethod("GetSerializedJson", BindingFlags.Instance | BindingFlags.Public);
+                var writerType = typeof(DataWriter<>).MakeGenericType(memberType);
+                var method = writerType.GetMethod("GetSerializedJson", BindingFlags.Instance | BindingFlags.Public);
                 return method.Invoke(Activator.CreateInstance(typeof(DataWriter<>).MakeGenericType(memberType), value), null);
             }
             
@@ -154,10 +154,10 @@ namespace Mitaro.Obscuring
                 if (genericDef != null && genericDef == typeof (KeyValuePair<,>))
                 {
                     var list = new List<object>();
-                    var keyValuePair = value.GetType();
-                    var genArguments = keyValuePair.GetGenericArguments();
-                    var keyProperty = keyValuePair.GetProperty("Key");
-                    var valProperty = keyValuePair.GetProperty("Value");
+                    var pairType = value.GetType();
+                    var genArguments = pairType.GetGenericArguments();
+                    var keyProperty = pairType.GetProperty("Key");
+                    var valProperty = pairType.GetProperty("Value");
                     object key = null, val = null;
                     if (keyProperty != null)
                     {
