@@ -2,7 +2,7 @@ using System;
 
 namespace Mitaro.Obscuring
 {
-    [AttributeUsageAttribute(AttributeTargets.Class)]
+    [AttributeUsage(AttributeTargets.Class)]
     public class PrefsDataAttribute : PrefsBaseAttribute
     {
         /// <summary>
@@ -39,7 +39,7 @@ namespace Mitaro.Obscuring
     /// <summary>
     /// Sets the key name for a single field or property; see MemberInfoExtensions.GetPrefsKey.
     /// </summary>
-    [AttributeUsageAttribute(AttributeTargets.Field | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class PrefsFieldAttribute : PrefsBaseAttribute
     {
         public PrefsFieldAttribute() { }

@@ -8,7 +8,7 @@ namespace Mitaro.Obscuring
         Name
     }
 
-    [AttributeUsageAttribute(AttributeTargets.Field | AttributeTargets.Property)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public class EnumStoreTypeAttribute : Attribute
     {
         public readonly EnumStoreType StoreType;
