@@ -5,10 +5,6 @@ namespace ValviNia
 	/// </summary>
 	public static class Debug
 	{
-		public static class Logger
-		{
-		}
-
 		public static void Log(object message)
 		{
 			UnityEngine.Debug.Log(message);

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Logger = ValviNia.Debug.Logger;
 using Mitaro.Obscuring;
 
 namespace ValviNia.Data

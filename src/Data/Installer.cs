@@ -1,6 +1,5 @@
 using Zenject;
 using System.Linq;
-using Logger = ValviNia.Debug.Logger;
 using ModestTree;
 using Mitaro.Obscuring;
 
