@@ -72,8 +72,8 @@ namespace Mitaro.Obscuring
         public static void Read(string data = "")
         {
             _playerPrefs.Clear();
-            var str = Crypting.Decrypt(string.IsNullOrEmpty(data) ? PlayerPrefs.GetString(PLAYER_PREFS_KEY) : data);
-            var json = new JSON(str);
+            var decrypted = Crypting.Decrypt(string.IsNullOrEmpty(data) ? PlayerPrefs.GetString(PLAYER_PREFS_KEY) : data);
+            var json = new JSON(decrypted);
             foreach (var field in json.fields)
             {
                 _playerPrefs.Add(field.Key, field.Value as string);
@@ -168,7 +168,7 @@ namespace Mitaro.Obscuring
         /// The string must already be in encrypted form. Unless force is set, nothing is written
         /// before initialization or when nothing has changed.
         /// </summary>
-        public static void Flush(string str, bool force = false)
+        public static void Flush(string encrypted, bool force = false)
         {
             if (!force)
             {
@@ -178,7 +178,7 @@ namespace Mitaro.Obscuring
                 }
             }
 
-            PlayerPrefs.SetString(PLAYER_PREFS_KEY, str);
+            PlayerPrefs.SetString(PLAYER_PREFS_KEY, encrypted);
             PlayerPrefs.Save();
             Flushed = true;
         }
