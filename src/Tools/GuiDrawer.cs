@@ -44,9 +44,7 @@ namespace ValviNia.Tools
         
         public Message Draw(string text)
         {
-            var message = new Message(text);
-
-            return message;
+            return new Message(text);
         }
         
         private static void StopInternal(Message message, float seconds)
