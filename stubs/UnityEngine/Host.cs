@@ -51,7 +51,6 @@ namespace UnityEngine
 
         public static event Action Resetting;
         public static event Action BeforeUpdate;
-        public static event Action AfterLateUpdate;
 
         static Host() => Init(Environment.GetEnvironmentVariable("MATCH3_DATA") is string d && d != ""
             ? d : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".match3"));
@@ -549,7 +548,6 @@ namespace UnityEngine
             SendAll("Update");
             StepCoroutines(false);
             SendAll("LateUpdate");
-            AfterLateUpdate?.Invoke();
             if (s_Key != KeyCode.None)
             {
                 Event.current = new Event { type = EventType.KeyDown, keyCode = s_Key };
