@@ -8,6 +8,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using Spine.Unity;
+using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -83,7 +85,7 @@ namespace UnityEngine
             Time.time = 0;
             Quitting = false;
             DataFolder = dataFolder;
-            System.IO.Directory.CreateDirectory(dataFolder);
+            Directory.CreateDirectory(dataFolder);
             PlayerPrefs.Reset();
             Resources.prefabs.Clear();
             Resources.cache.Clear();
@@ -687,7 +689,7 @@ namespace UnityEngine
         // The text of the input field at PATH (or in its children), as if typed.
         public static void Type(string path, string text)
         {
-            var field = Resolve(path)?.GetComponentInChildren<TMPro.TMP_InputField>() ?? throw new ArgumentException("nothing to type in at " + path);
+            var field = Resolve(path)?.GetComponentInChildren<TMP_InputField>() ?? throw new ArgumentException("nothing to type in at " + path);
             field.text = text;
             Frame();
         }
@@ -755,13 +757,13 @@ namespace UnityEngine
             {
                 switch (c)
                 {
-                    case TMPro.TMP_Text t: sb.Append(" \"").Append(t.text?.Replace("\n", "\\n")).Append('"'); break;
-                    case TMPro.TMP_InputField f: sb.Append(" \"").Append(f.text).Append('"'); break;
+                    case TMP_Text t: sb.Append(" \"").Append(t.text?.Replace("\n", "\\n")).Append('"'); break;
+                    case TMP_InputField f: sb.Append(" \"").Append(f.text).Append('"'); break;
                     case Image i when i.sprite != null: sb.Append(" sprite=").Append(i.sprite.name); break;
                     case SpriteRenderer r when r.sprite != null: sb.Append(" sprite=").Append(r.sprite.name); break;
                     case Animator a when a.ints.Count > 0: sb.Append(' ').Append(string.Join(" ", a.ints.Select(p => p.Key + "=" + p.Value))); break;
                     case Button b when !b.interactable: sb.Append(" (not interactable)"); break;
-                    case Spine.Unity.SkeletonAnimation s when s.AnimationState.Current != null: sb.Append(" anim=").Append(s.AnimationState.Current); break;
+                    case SkeletonAnimation s when s.AnimationState.Current != null: sb.Append(" anim=").Append(s.AnimationState.Current); break;
                 }
             }
             sb.Append('\n');
