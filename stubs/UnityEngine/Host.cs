@@ -697,18 +697,18 @@ namespace UnityEngine
         // Pointer down on the first, held while it enters the second, released.
         public static void Drag(string from, string to)
         {
-            var a = Resolve(from) ?? throw new ArgumentException("no object at " + from);
-            var b = Resolve(to) ?? throw new ArgumentException("no object at " + to);
+            var first = Resolve(from) ?? throw new ArgumentException("no object at " + from);
+            var second = Resolve(to) ?? throw new ArgumentException("no object at " + to);
             var data = new PointerEventData(EventSystem.current);
             Input.mouseHeld = true;
-            Pointer<IPointerDownHandler>(a, h => h.OnPointerDown(data));
-            Mouse(a, "OnMouseDown");
+            Pointer<IPointerDownHandler>(first, h => h.OnPointerDown(data));
+            Mouse(first, "OnMouseDown");
             Frame();
-            Pointer<IPointerEnterHandler>(b, h => h.OnPointerEnter(data));
+            Pointer<IPointerEnterHandler>(second, h => h.OnPointerEnter(data));
             Frame();
             Input.mouseHeld = false;
-            Pointer<IPointerUpHandler>(a, h => h.OnPointerUp(data));
-            Mouse(a, "OnMouseUp");
+            Pointer<IPointerUpHandler>(first, h => h.OnPointerUp(data));
+            Mouse(first, "OnMouseUp");
             Input.mouseUp = true;
             Frame();
         }
