@@ -40,21 +40,21 @@ namespace UnityEngine
 
         public void SetParent(Transform p) => SetParent(p, true);
 
-        public void SetParent(Transform p, bool worldPositionStays)
+        public void SetParent(Transform parent, bool worldPositionStays)
         {
             var pos = position;
             var rot = rotation;
             var scl = LossyScale;
             parentField?.children.Remove(this);
-            parentField = p;
-            p?.children.Add(this);
+            parentField = parent;
+            parent?.children.Add(this);
             if (worldPositionStays)
             {
                 position = pos;
                 rotation = rot;
-                localScl = p == null ? scl : Vector3.Scale(Inverse(p.LossyScale), scl);
+                localScl = parent == null ? scl : Vector3.Scale(Inverse(parent.LossyScale), scl);
             }
-            if (p != null) Host.MoveToScene(gameObject, p.gameObject.sceneData, p.gameObject.isPrefab);
+            if (parent != null) Host.MoveToScene(gameObject, parent.gameObject.sceneData, parent.gameObject.isPrefab);
             Host.Sync(gameObject);
         }
 
