@@ -81,11 +81,11 @@ namespace DG.Tweening
 
             var loops = Duration <= 0 ? 1 : Loops < 0 ? int.MaxValue : Loops;
             var cycles = Duration > 0 ? (time - Delay) / (double) Duration : double.PositiveInfinity;
-            var k = (int) Math.Min(Math.Floor(cycles), loops);
-            if (k < _steps)
+            var completedLoops = (int) Math.Min(Math.Floor(cycles), loops);
+            if (completedLoops < _steps)
                 _complete = false;
-            _steps = Math.Max(Math.Min(_steps, k), k - 100);
-            while (_steps < k && !Killed)
+            _steps = Math.Max(Math.Min(_steps, completedLoops), completedLoops - 100);
+            while (_steps < completedLoops && !Killed)
             {
                 Apply(LoopType == LoopType.Yoyo && _steps % 2 == 1 ? 0 : 1, false);
                 _steps++;
@@ -103,8 +103,8 @@ namespace DG.Tweening
                     Kill();
                 return;
             }
-            var position = (float) (cycles - k);
-            Apply(LoopType == LoopType.Yoyo && k % 2 == 1 ? 1 - position : position, back);
+            var position = (float) (cycles - completedLoops);
+            Apply(LoopType == LoopType.Yoyo && completedLoops % 2 == 1 ? 1 - position : position, back);
         }
 
         internal void Rewind()
