@@ -8,6 +8,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using Spine.Unity;
+using TMPro;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -51,7 +53,6 @@ namespace UnityEngine
 
         public static event Action Resetting;
         public static event Action BeforeUpdate;
-        public static event Action AfterLateUpdate;
 
         static Host() => Init(Environment.GetEnvironmentVariable("MATCH3_DATA") is string d && d != ""
             ? d : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".match3"));
@@ -84,7 +85,7 @@ namespace UnityEngine
             Time.time = 0;
             Quitting = false;
             DataFolder = dataFolder;
-            System.IO.Directory.CreateDirectory(dataFolder);
+            Directory.CreateDirectory(dataFolder);
             PlayerPrefs.Reset();
             Resources.prefabs.Clear();
             Resources.cache.Clear();
@@ -549,7 +550,6 @@ namespace UnityEngine
             SendAll("Update");
             StepCoroutines(false);
             SendAll("LateUpdate");
-            AfterLateUpdate?.Invoke();
             if (s_Key != KeyCode.None)
             {
                 Event.current = new Event { type = EventType.KeyDown, keyCode = s_Key };
@@ -689,7 +689,7 @@ namespace UnityEngine
         // The text of the input field at PATH (or in its children), as if typed.
         public static void Type(string path, string text)
         {
-            var field = Resolve(path)?.GetComponentInChildren<TMPro.TMP_InputField>() ?? throw new ArgumentException("nothing to type in at " + path);
+            var field = Resolve(path)?.GetComponentInChildren<TMP_InputField>() ?? throw new ArgumentException("nothing to type in at " + path);
             field.text = text;
             Frame();
         }
@@ -697,18 +697,18 @@ namespace UnityEngine
         // Pointer down on the first, held while it enters the second, released.
         public static void Drag(string from, string to)
         {
-            var a = Resolve(from) ?? throw new ArgumentException("no object at " + from);
-            var b = Resolve(to) ?? throw new ArgumentException("no object at " + to);
+            var first = Resolve(from) ?? throw new ArgumentException("no object at " + from);
+            var second = Resolve(to) ?? throw new ArgumentException("no object at " + to);
             var data = new PointerEventData(EventSystem.current);
             Input.mouseHeld = true;
-            Pointer<IPointerDownHandler>(a, h => h.OnPointerDown(data));
-            Mouse(a, "OnMouseDown");
+            Pointer<IPointerDownHandler>(first, h => h.OnPointerDown(data));
+            Mouse(first, "OnMouseDown");
             Frame();
-            Pointer<IPointerEnterHandler>(b, h => h.OnPointerEnter(data));
+            Pointer<IPointerEnterHandler>(second, h => h.OnPointerEnter(data));
             Frame();
             Input.mouseHeld = false;
-            Pointer<IPointerUpHandler>(a, h => h.OnPointerUp(data));
-            Mouse(a, "OnMouseUp");
+            Pointer<IPointerUpHandler>(first, h => h.OnPointerUp(data));
+            Mouse(first, "OnMouseUp");
             Input.mouseUp = true;
             Frame();
         }
@@ -757,13 +757,13 @@ namespace UnityEngine
             {
                 switch (c)
                 {
-                    case TMPro.TMP_Text t: sb.Append(" \"").Append(t.text?.Replace("\n", "\\n")).Append('"'); break;
-                    case TMPro.TMP_InputField f: sb.Append(" \"").Append(f.text).Append('"'); break;
+                    case TMP_Text t: sb.Append(" \"").Append(t.text?.Replace("\n", "\\n")).Append('"'); break;
+                    case TMP_InputField f: sb.Append(" \"").Append(f.text).Append('"'); break;
                     case Image i when i.sprite != null: sb.Append(" sprite=").Append(i.sprite.name); break;
                     case SpriteRenderer r when r.sprite != null: sb.Append(" sprite=").Append(r.sprite.name); break;
                     case Animator a when a.ints.Count > 0: sb.Append(' ').Append(string.Join(" ", a.ints.Select(p => p.Key + "=" + p.Value))); break;
                     case Button b when !b.interactable: sb.Append(" (not interactable)"); break;
-                    case Spine.Unity.SkeletonAnimation s when s.AnimationState.Current != null: sb.Append(" anim=").Append(s.AnimationState.Current); break;
+                    case SkeletonAnimation s when s.AnimationState.Current != null: sb.Append(" anim=").Append(s.AnimationState.Current); break;
                 }
             }
             sb.Append('\n');
