@@ -27,7 +27,7 @@ namespace ValviNia.Extensions
 			return new Stack<T>(source);
 		}
 
-		public static Queue<T> TuQueue<T>(this IEnumerable<T> source)
+		public static Queue<T> ToQueue<T>(this IEnumerable<T> source)
 		{
 			return new Queue<T>(source);
 		}

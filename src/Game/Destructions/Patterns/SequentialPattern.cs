@@ -29,7 +29,7 @@ namespace ValviNia.Game.Destructions.Patterns
         public void Run(DestroyGroup group, Action callback = null)
         {
             // The queue is a field, so one instance must not run two groups at once.
-            _nodes = group.Nodes.TuQueue();
+            _nodes = group.Nodes.ToQueue();
             _monoView.StartCoroutine(VisualizeNext(0.02f, () =>
             {
                 if (group.CachedChangedCell != null)
